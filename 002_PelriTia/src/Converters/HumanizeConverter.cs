@@ -1,0 +1,44 @@
+using Humanizer;
+using Humanizer.Localisation;
+using Microsoft.Maui.Controls.Xaml;
+using IValueConverter = Microsoft.Maui.Controls.IValueConverter;
+
+namespace PelriTia.Converters;
+
+[AcceptEmptyServiceProvider]
+public class HumanizeConverter : IValueConverter
+{
+    /// <summary>
+    /// Any value renders as text; Humanizer failures become an empty string rather than breaking
+    /// the binding.
+    /// </summary>
+    public object? Convert(object? value, Type targetType, object? parameter, System.Globalization.CultureInfo culture)
+    {
+        if (value == null)
+            return "";
+
+        try
+        {
+            if (value is TimeSpan timeSpan)
+                return timeSpan.Humanize(1, maxUnit: TimeUnit.Week);
+            else if (value is DateTime date)
+            {
+                // Treats the value as local time so it compares against DateTime.Now with no UTC
+                // shift.
+                var date2 = DateTime.SpecifyKind(date, DateTimeKind.Local);
+
+                DateTime? dateToUse = DateTime.Now;
+
+                return date2.Humanize(utcDate: null, dateToCompareAgainst: dateToUse);
+            }
+            else
+                return value.ToString().Humanize();
+        }
+        catch (Exception)
+        {
+            return "";
+        }
+    }
+
+    public object ConvertBack(object? value, Type targetType, object? parameter, System.Globalization.CultureInfo culture) => throw new NotImplementedException();
+}

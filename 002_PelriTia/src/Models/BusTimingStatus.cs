@@ -1,0 +1,16 @@
+using System.Text.Json.Serialization;
+
+namespace PelriTia.Models;
+
+/// <summary>
+/// Written as names in JSON; a renamed member no longer matches server text.
+/// </summary>
+[JsonConverter(typeof(JsonStringEnumConverter))]
+public enum BusTimingStatus
+{
+    NotAvailable,
+    OnTime,
+    Late,
+    Early,
+    Cancelled
+}

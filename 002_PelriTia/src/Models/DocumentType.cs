@@ -1,0 +1,14 @@
+using System.Text.Json.Serialization;
+namespace PelriTia.Models;
+
+/// <summary>
+/// Written as names in JSON; renaming a member changes the wire value.
+/// </summary>
+[JsonConverter(typeof(JsonStringEnumConverter))]
+public enum DocumentType
+{
+    InternalUrl,
+    ExternalUrl,
+    Pdf,
+    Other,
+}

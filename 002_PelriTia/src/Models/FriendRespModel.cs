@@ -1,0 +1,22 @@
+using DMSModelLibrary.Shared.Models.Passenger.Identity;
+
+namespace PelriTia.Models
+{
+    public class FriendResponseModel: BasicObjectList<FriendEntity>
+    {
+	}
+
+    public class FriendEntity
+	{
+		public int Id { get; set; }
+
+		public ContactEntity User { get; set; }
+		public ContactEntity Friend { get; set; }
+    }
+    public class NewFriendInputModel
+	{
+		public string FirstName { get; set; }
+		public string LastName { get; set; }
+		public string EmailAddress { get; set; }
+    }
+}

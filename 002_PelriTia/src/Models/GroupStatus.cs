@@ -1,0 +1,15 @@
+using System.Text.Json.Serialization;
+
+namespace PelriTia.Models;
+
+/// <summary>
+/// Written as names in JSON; NotInGroup is the default value of a new variable.
+/// </summary>
+[JsonConverter(typeof(JsonStringEnumConverter))]
+public enum GroupStatus
+{
+    NotInGroup,
+    Requested,
+    Confirmed,
+    Refused
+}

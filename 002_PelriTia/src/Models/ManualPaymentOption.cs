@@ -1,0 +1,15 @@
+using System.Text.Json.Serialization;
+namespace PelriTia.Models;
+
+/// <summary>
+/// Written as names in JSON; renaming a member changes the wire value.
+/// </summary>
+[JsonConverter(typeof(JsonStringEnumConverter))]
+public enum ManualPaymentOption
+{
+    Cash,
+    Pdq,
+    Complimentary,
+    Account,
+    Card
+}

@@ -1,0 +1,18 @@
+using System.Text.Json.Serialization;
+namespace PelriTia.Models;
+
+/// <summary>
+/// Written as names in JSON; renaming a member changes the wire value.
+/// </summary>
+[JsonConverter(typeof(JsonStringEnumConverter))]
+public enum RequirementEnum
+{
+    Passenger,
+    Ticket,
+    Fare,
+    SMS,
+    Luggage,
+    Bikes,
+    GuideDog,
+    Seat
+}

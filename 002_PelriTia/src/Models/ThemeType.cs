@@ -1,0 +1,16 @@
+using System.Text.Json.Serialization;
+
+namespace PelriTia.Models;
+
+/// <summary>
+/// Written as names in JSON; None is the default value of a new variable.
+/// </summary>
+[JsonConverter(typeof(JsonStringEnumConverter))]
+public enum ThemeType
+{
+    None,
+    NBusRegional,
+    NBusArea,
+    NBusMetro
+    
+}

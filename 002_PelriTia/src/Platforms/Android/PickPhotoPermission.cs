@@ -1,0 +1,21 @@
+using Microsoft.Maui.ApplicationModel;
+using static Android.Provider.DocumentsContract;
+
+namespace PelriTia.Platforms.Android;
+
+/// <summary>
+/// A MAUI permission that asks Android for nothing.
+/// </summary>
+public class PickPhotoPermission : Permissions.BasePlatformPermission
+{
+    public override (string androidPermission, bool isRuntime)[] RequiredPermissions
+    {
+        get
+        {
+            // An empty list means the check needs no runtime grant.
+            var results = new List<(string androidPermission, bool isRuntime)>();
+
+            return results.ToArray();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace PelriTia.Platforms.Android
+{
+    /// <summary>
+    /// Has no members and holds no state.
+    /// </summary>
+    public class PlatformClass1
+    {
+        public PlatformClass1()
+        {
+        }
+    }
+}

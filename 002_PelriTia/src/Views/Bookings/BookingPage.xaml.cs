@@ -1,0 +1,16 @@
+using PelriTia.ViewModels.Bookings;
+
+namespace PelriTia.Views.Bookings;
+
+public partial class BookingPage : ContentPage
+{
+    /// <summary>
+    /// Receives the view model through its constructor; the page never creates one.
+    /// </summary>
+    public BookingPage(BookingViewModel vm)
+    {
+        InitializeComponent();
+        // Set after InitializeComponent so XAML bindings resolve against this view model.
+        BindingContext = vm;
+    }
+}

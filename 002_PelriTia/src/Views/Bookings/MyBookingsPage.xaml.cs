@@ -1,0 +1,17 @@
+using Microsoft.Maui.Controls;
+
+namespace PelriTia.Views.Bookings
+{
+    public partial class MyBookingsPage : ContentPage
+    {
+        /// <summary>
+        /// View model comes from the caller, typically dependency injection.
+        /// </summary>
+        public MyBookingsPage(MyBookingsViewModel vm)
+        {
+            InitializeComponent();
+            // Set after InitializeComponent so XAML bindings resolve against it.
+            BindingContext = vm;
+        }
+    }
+}

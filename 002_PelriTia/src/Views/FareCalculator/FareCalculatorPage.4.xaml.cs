@@ -1,0 +1,7 @@
+using CommunityToolkit.Mvvm.Input;
+
+namespace PelriTia.Views.FareCalculator;
+
+public partial class FareCalculatorPage : ContentPage
+{
+}

@@ -1,0 +1,33 @@
+using System.ComponentModel.DataAnnotations;
+using PelriTia.Models;
+using PelriTia.Services;
+using CommunityToolkit.Mvvm.Input;
+
+namespace PelriTia.Views.FareCalculator;
+
+public partial class FareCalculatorResultsPage : ContentPage
+{
+	public FareCalculatorResultsPage(FareCalculatorResultsViewModel vm)
+	{
+		InitializeComponent();
+		// The view model arrives through the constructor, so the container must be able to build
+		// it; bindings in the XAML resolve against it.
+		BindingContext = vm;
+	}
+}
+
+public class FareCalculatorResultsViewModel(IServiceProvider serviceProvider) : BaseViewModel(serviceProvider)
+{
+	/// <summary>
+	/// Returning a completed task meets the base contract without doing any work.
+	/// </summary>
+	internal override Task OnAppearing()
+	{
+		return Task.CompletedTask;
+	}
+
+	internal override Task OnDisappearing()
+	{
+		return Task.CompletedTask;
+	}
+}
