@@ -1,5 +1,4 @@
 using Humanizer;
-using Humanizer.Localisation;
 using Microsoft.Maui.Controls.Xaml;
 using IValueConverter = Microsoft.Maui.Controls.IValueConverter;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using Microsoft.Maui.Controls;
-using PelriTia.ViewModels.Booking;
 
 namespace PelriTia.Converters;
 

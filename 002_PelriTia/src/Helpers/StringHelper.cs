@@ -34,7 +34,7 @@ public static class StringHelper
 		return string.Empty;
 	}
 
-	public static string LocalityIndicatorOrBearing(string locality, string indicator, string bearing)
+	public static string LocalityIndicatorOrBearing(string locality, string indicator, string bearing = null)
 	{
 		var stop = GetStopFirstOrSecond(indicator, bearing);
 
@@ -78,12 +78,12 @@ public static class StringHelper
 		return Regex.Replace(input, @"\s+", "");
 	}
 
-	public static string RemoveTarget_Blank(string v)
+	public static string RemoveTarget_Blank(this string v)
 	{
 		return v.Replace("target=\"_blank\"", "");
 	}
 
-	public static string ExtractJsonApiWebExceptionMessage(string exceptionMessage, string defaultMessage)
+	public static string ExtractJsonApiWebExceptionMessage(this string exceptionMessage, string defaultMessage)
 	{
 		if (exceptionMessage is null)
 			return defaultMessage;

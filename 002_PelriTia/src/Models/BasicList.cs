@@ -1,4 +1,3 @@
-using PelriTia.ViewModels;
 
 namespace PelriTia.Models
 {

@@ -1,7 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using MibeNo.Models;
 using PelriTia.Views._Controls;
 
 namespace PelriTia.Models

@@ -1,4 +1,3 @@
-using DMSModelLibrary.Shared.Models.Passenger.Identity;
 
 namespace PelriTia.Models
 {

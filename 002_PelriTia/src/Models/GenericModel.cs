@@ -1,4 +1,3 @@
-using MibeNo.Models;
 
 namespace PelriTia.Models
 {

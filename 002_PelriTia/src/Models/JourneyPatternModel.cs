@@ -1,12 +1,6 @@
 using System.Collections.Generic;
-using MibeNo.ControllerDataAccess.Models;
 using PelriTia.Helpers;
 using System.Linq;
-using static BusHubLibrary.DataAccess.RouteDataAccess;
-using BusHubLibrary.DataAccess;
-using DMSModelLibrary.Enums;
-using DMSModelLibrary.Models.BusHubModels;
-using PelriTia.ViewModels;
 using SkiaSharp;
 using CommunityToolkit.Maui.Views;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DMSModelLibrary.Shared.Models.Transport;
 
 namespace PelriTia.Models
 {

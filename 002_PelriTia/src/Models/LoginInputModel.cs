@@ -1,6 +1,3 @@
-using DMSModelLibrary.Models.Utility;
-using DMSModelLibrary.Shared.Models.Passenger.Identity;
-using DMSModelLibrary.Shared.Models.Shop;
 using System.ComponentModel.DataAnnotations;
 using System.Text.Json.Serialization;
 

@@ -1,3 +1,4 @@
+using MibeNo;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,3 @@
-using DMSModelLibrary.Enums;
-using DMSModelLibrary.Shared.Models.Utility;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;

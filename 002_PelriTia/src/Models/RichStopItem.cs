@@ -51,7 +51,7 @@ public partial class RichStopItem : StopItem
     async Task SelectedStopCommandAsync()
     {
         // The key "AtcoCode" must match the parameter name the departures page reads.
-        await _navigationService.GoToAsync("BusStopDeparturesAll", new Dictionary<string, object>() { { "AtcoCode", AtcoCode } }, showNavBar: true);
+        await _navigationService.GoToAsync("BusStopDeparturesAll", new Dictionary<string, object>() { { "AtcoCode", AtcoCode } });
     }
 
     async Task ToggleFavouriteCommandAsync()

@@ -1,3 +1,4 @@
+using MibeNo;
 namespace PelriTia.Models;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using MibeNo.Models.Tickets; 
 
 namespace PelriTia.Models;
 

@@ -1,4 +1,3 @@
-using MibeNo.Models.Tokens;
 
 namespace PelriTia.Models;
 

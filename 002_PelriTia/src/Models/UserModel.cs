@@ -1,5 +1,4 @@
 using System;
-using MibeNo.Models.BusHub.Users;
 
 namespace PelriTia.Models;
 
@@ -25,9 +24,9 @@ public class UserModel : UsernameModel, IUserModel
     /// Pass false for apps with no profile image, so a missing image does not block completion;
     /// first name, last name and email are always required.
     /// </summary>
-    public bool HasBasicInfo(bool appHasProfileImage = true)
+    public bool HasBasicInfo(bool hasImage = true)
     {
-        return (!appHasProfileImage || HasImage)
+        return (!hasImage || HasImage)
                && !string.IsNullOrEmpty(FirstName)
                && !string.IsNullOrEmpty(LastName)
                && !string.IsNullOrEmpty(Email);

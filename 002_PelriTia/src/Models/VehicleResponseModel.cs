@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MibeNo.Models.Vehicles;
 using PelriTia.Services;
 
 namespace PelriTia.Models;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CommunityToolkit.Mvvm.Messaging.Messages;
-using MibeNo.Models.BusHubPrivate;
 
 namespace PelriTia.Models;
 

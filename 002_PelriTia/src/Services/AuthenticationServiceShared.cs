@@ -2,8 +2,9 @@ using System.Diagnostics;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
+using PelriTia.Helpers;
 using PelriTia.Models;
-using PelriTia.Models.WeakReferenceMessages;
+using static PelriTia.Models.WeakReferenceMessages;
 using PelriTia.Services;
 using System.Diagnostics.CodeAnalysis;
 

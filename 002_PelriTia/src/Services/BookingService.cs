@@ -8,7 +8,7 @@ using Microsoft.Maui.Controls;
 using PelriTia.Helpers;
 using PelriTia.Models;
 using PelriTia.Models.BookingLegacy;
-using PelriTia.Models.WeakReferenceMessages;
+using static PelriTia.Models.WeakReferenceMessages;
 using PelriTia.Resources.StringResources;
 using PelriTia.Views;
 using PelriTia.Views.Bookings;
@@ -97,7 +97,7 @@ public class BookingService : FareChartService, IBookingService
 
         // A region change invalidates the cached zones, passenger options and configuration before
         // reloading, so the reset fetches fresh data for the new region.
-        WeakReferenceMessenger.Default.Register<PreferenceChange<RegionModel>>(this, async (r, m) => {
+        WeakReferenceMessenger.Default.Register<PreferenceChange<Models.RegionModel>>(this, async (r, m) => {
             if (m.Value != null)
             {
                 _memoryCache.ClearCache(CacheKeys.BookingFareZones);

@@ -82,7 +82,7 @@ public partial class CountdownViewModel : ObservableObject
         // throwing.
         DoubleRemaining = TimeRemaining / OriginalDuration;
         PercentRemaining = DoubleRemaining * 100;
-        StringRemaining = TimeRemaining.Humanize(maxUnit: Humanizer.Localisation.TimeUnit.Week, minUnit: Humanizer.Localisation.TimeUnit.Second, collectionSeparator: ", ", toWords: false) + " " + StringAppend;
+        StringRemaining = TimeRemaining.Humanize(maxUnit: Humanizer.TimeUnit.Week, minUnit: Humanizer.TimeUnit.Second, collectionSeparator: ", ", toWords: false) + " " + StringAppend;
         // Below 25% danger, 25–50% warning, otherwise the default colour.
         ColorIndicator = PercentRemaining < 50 ?
             PercentRemaining < 25 ? colorDanger :

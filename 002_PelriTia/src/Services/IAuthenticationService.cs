@@ -32,7 +32,7 @@ namespace PelriTia.Services
         /// </summary>
         Task<bool> EnsureIsAuthenticatedAsync();
         Task<JWT> Register(RegisterUserPassInputModel registerUserPass);
-        Task<bool> ResetPasswordAsync(string token, string userId, string password);
+        Task<bool> ResetPasswordAsync(string token, string userId, string newPassword);
         /// <summary>
         /// Checks whether a new sign-in is needed.
         /// </summary>

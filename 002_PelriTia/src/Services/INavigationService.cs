@@ -23,15 +23,15 @@ namespace PelriTia.Services
         
         // Main functionality
 
-        Task GoToAsync(string route, IDictionary<string, object> routeParameters, bool animated = true);
+        Task GoToAsync(string route, IDictionary<string, object> routeParameters, bool animate = true);
 
-        Task GoToAsync(string route, bool animated = true);
+        Task GoToAsync(string route, bool animate = true);
 
         Task GoToUrl(string url, BrowserLaunchMode mode = BrowserLaunchMode.SystemPreferred);
 
         Task GoBackAsync();
 
-        Task GoToRootAsync(bool animated = true);
+        Task GoToRootAsync(bool animate = true);
 
         Task ManagePendingAppLinks();
 

@@ -1,4 +1,4 @@
-using PelriTia.Models.WeakReferenceMessages;
+using static PelriTia.Models.WeakReferenceMessages;
 using SkiaSharp.Extended.UI.Controls;
 using System.ComponentModel;
 

@@ -3,10 +3,10 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using MibeNo;
 using Microsoft.Maui.Devices.Sensors;
+using Location = Microsoft.Maui.Devices.Sensors.Location;
 using Microsoft.Maui.Maps;
 using PelriTia.Models;
-using PelriTia.Models.WeakReferenceMessages;
-using PelriTia.Services.Interface;
+using static PelriTia.Models.WeakReferenceMessages;
 using PelriTia.Views.Services;
 using System.Diagnostics;
 using System.Globalization;
@@ -481,7 +481,7 @@ public partial class MapService : ObservableObject, IMapService
     /// Each call stops the previous timer and makes a new one, so only the action from the last
     /// call within the delay runs. The Elapsed handler runs on a timer thread, not the main thread.
     /// </summary>
-    private void Debounce(Action action, int delayMilliseconds)
+    private void Debounce(System.Action action, int delayMilliseconds)
     {
         _debounceTimer?.Stop();
         _debounceTimer = new System.Timers.Timer(delayMilliseconds);

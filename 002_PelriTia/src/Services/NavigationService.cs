@@ -461,7 +461,7 @@ public class NavigationService : INavigationService
                     var queryDictionary = System.Web.HttpUtility.ParseQueryString(link.Query);
                     // A null key becomes "". A missing value becomes a placeholder object, not a
                     // string, so the receiving page must handle that type.
-                    var dict = queryDictionary.AllKeys.ToDictionary(t => t ?? "", t => (object)(queryDictionary[t] ?? new { }));
+                    var dict = queryDictionary.AllKeys.ToDictionary(t => t ?? "", t => (object)queryDictionary[t] ?? new { });
 
 
                     await GoToAsync("Authentication_ResetPassword", dict);

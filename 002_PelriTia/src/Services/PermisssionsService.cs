@@ -1,6 +1,6 @@
 using CommunityToolkit.Mvvm.Messaging;
 using static Microsoft.Maui.ApplicationModel.Permissions;
-using PelriTia.Models.WeakReferenceMessages;
+using static PelriTia.Models.WeakReferenceMessages;
 using System;
 using System.Threading.Tasks;
 

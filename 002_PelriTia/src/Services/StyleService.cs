@@ -14,7 +14,6 @@ using System.Linq;
 using System.Reflection.Metadata;
 using System.Threading.Tasks;
 using CommunityToolkit.Maui.Core.Extensions;
-using CommunityToolkit.Maui.Layouts;
 
 namespace PelriTia.Services
 {

@@ -10,14 +10,14 @@ using Microsoft.Maui.Dispatching;
 using SkiaSharp.Extended.UI.Controls;
 using PelriTia.Helpers;
 using PelriTia.Models;
-using PelriTia.Models.WeakReferenceMessages;
+using static PelriTia.Models.WeakReferenceMessages;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
 
 namespace PelriTia.Services
 {
-    public class VisualProgressService : ObservableObject, IVisualProgressService
+    public partial class VisualProgressService : ObservableObject, IVisualProgressService
     {
         private IPopupService popupService;
         private IFirebaseConfigService configService;

@@ -6,7 +6,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using Flurl.Http;
 using PelriTia.Helpers;
 using PelriTia.Models;
-using PelriTia.Models.WeakReferenceMessages;
+using static PelriTia.Models.WeakReferenceMessages;
 using PelriTia.Resources;
 using PelriTia.Resources.StringResources;
 using PelriTia.Services;

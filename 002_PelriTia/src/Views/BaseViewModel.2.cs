@@ -12,7 +12,7 @@ using Microsoft.Maui.Devices;
 using Microsoft.Maui.Storage;
 using PelriTia.Helpers;
 using PelriTia.Models;
-using PelriTia.Models.WeakReferenceMessages;
+using static PelriTia.Models.WeakReferenceMessages;
 using PelriTia.Resources.StringResources;
 using PelriTia.Services;
 using PelriTia.Views.Messaging;

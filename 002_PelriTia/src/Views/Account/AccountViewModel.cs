@@ -4,7 +4,6 @@ using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using PelriTia.Helpers;
-using PelriTia.Helpers.Extensions;
 using PelriTia.Models;
 using PelriTia.Resources.StringResources;
 using PelriTia.Services;

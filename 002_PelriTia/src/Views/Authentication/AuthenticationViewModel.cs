@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Input;
-using PelriTia.Layout;
 using PelriTia.Resources.StringResources;
 using PelriTia.Services;
 using PelriTia.Views._Controls;

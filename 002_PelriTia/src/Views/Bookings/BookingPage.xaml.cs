@@ -1,4 +1,3 @@
-using PelriTia.ViewModels.Bookings;
 
 namespace PelriTia.Views.Bookings;
 

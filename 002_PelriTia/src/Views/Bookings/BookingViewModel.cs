@@ -8,10 +8,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 using PelriTia.Models;
 using PelriTia.Services;
-using PelriTia.Styles;
-using PelriTia.Views.LocationSearch;
 using Flurl.Http;
-using AppContext = PelriTia.Models.AppContext;
 using StringResources = PelriTia.Resources.StringResources;
 
 namespace PelriTia.Views.Bookings;

@@ -1,10 +1,8 @@
 using System.ComponentModel.DataAnnotations;
 
 using CommunityToolkit.Mvvm.ComponentModel;
-using MibeNo.Models.RequestModels.Bookings;
 using PelriTia.Models;
 using PelriTia.Resources.StringResources;
-using PelriTia.Services.Interfaces;
 
 namespace PelriTia.Views.Bookings;
 

@@ -1,8 +1,6 @@
 using Microsoft.Maui.Controls.Xaml;
 using CommunityToolkit.Mvvm.ComponentModel;
 using PelriTia.Models;
-using PelriTia.Models.PaymentModels.ConnectedPayment;
-using PelriTia.Models.TicketLine;
 using PelriTia.Views.Tickets;
 
 namespace PelriTia.Views.Bookings;

@@ -4,7 +4,6 @@ using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using PelriTia.Extensions;
 using System.Collections.Immutable;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 

@@ -1,8 +1,5 @@
 using Microsoft.Maui.Handlers;
 using Microsoft.Maui.Platform;
-using PelriTia.ViewModels.Bookings;
-using PelriTia.Style;
-using PelriTia.Style.Resources;
 
 namespace PelriTia.Views.Bookings;
 

@@ -1,8 +1,5 @@
 using PelriTia.Converters;
 using PelriTia.Models;
-using PelriTia.Services.Bookings;
-using PelriTia.Services.Common;
-using PelriTia.ViewModels.Bookings;
 using PelriTia.Views._Controls;
 
 namespace PelriTia.Views.Bookings;

@@ -1,10 +1,6 @@
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Handlers;
 using Microsoft.Maui.Platform;
-using PelriTia.Models.Enums;
-using PelriTia.ViewModels.Bookings.Creation;
-using PelriTia.ViewModels.UI;
-using PelriTia.Equtables.Mappings.Configs;
 
 namespace PelriTia.Views.Bookings;
 

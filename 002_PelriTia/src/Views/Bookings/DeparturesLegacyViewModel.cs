@@ -1,15 +1,12 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using DMS.Resources.Extensions;
 using MibeNo;
 using MemoryPack.Compression;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Maui.Controls;
-using PelriTia.Configuration.Models;
 using PelriTia.Models;
 using PelriTia.Resources.StringResources;
 using PelriTia.Services;
-using PelriTia.Services.Api;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,13 +5,8 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using MibeNo;
 using Microsoft.Maui.Platform;
 using PelriTia.Models;
-using PelriTia.Models.Booking;
-using PelriTia.Models.Pricing;
-using PelriTia.Models.Queue;
-using PelriTia.Models.Trips;
 using PelriTia.Services;
 using PelriTia.Views._Controls;
-using PelriTia.Views._Controls.Charts;
 using PelriTia.Helpers;
 
 #nullable enable

@@ -4,10 +4,9 @@ using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using PelriTia.Enums;
 using PelriTia.Helpers;
 using PelriTia.Models;
-using PelriTia.Models.WeakReferenceMessages;
+using static PelriTia.Models.WeakReferenceMessages;
 using PelriTia.Services;
 
 namespace PelriTia.Views.Company;

@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.Resources;
 using CommunityToolkit.Mvvm.Input;
-using PelriTia.Enums;
 using PelriTia.Models;
 using PelriTia.Services;
 using System.Runtime;
@@ -12,7 +11,7 @@ namespace PelriTia.Views.Company;
 
 public class CompanyViewModel : BaseViewModel
 {
-    public Contacts Contacts { get; private set; }
+    public Models.Contacts Contacts { get; private set; }
 
 
     public IAsyncRelayCommand<string> Url_Tapped_Command { get; }
@@ -27,7 +26,7 @@ public class CompanyViewModel : BaseViewModel
         Build = AppInfo.BuildString;
         Culture = CultureInfo.InstalledUICulture.Name;
         // Taken from config once; a later config change is not reflected here.
-        Contacts = ConfigurationService.Get<Contacts>("contacts");
+        Contacts = ConfigurationService.Get<Models.Contacts>("contacts");
 
         Url_Tapped_Command = new AsyncRelayCommand<string>(UrlTappedAsync);
     }

@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.Messaging;
-using PelriTia.Models.WeakReferenceMessages;
+using static PelriTia.Models.WeakReferenceMessages;
 using PelriTia.Resources.StringResources;
-using PelriTia.Views.Behaviours;
 
 namespace PelriTia.Views.Company;
 

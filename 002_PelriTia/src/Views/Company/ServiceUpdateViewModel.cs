@@ -1,11 +1,9 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using CommunityToolkit.Maui.Extensions;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using PelriTia.Converters;
 using PelriTia.Helpers;
-using PelriTia.Interfaces;
 using PelriTia.Models;
 using Flurl;
 using System.Globalization;

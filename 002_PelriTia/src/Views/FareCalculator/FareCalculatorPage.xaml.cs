@@ -2,7 +2,6 @@ namespace PelriTia.Views.FareCalculator;
 
 using Microsoft.Maui.Handlers;
 using Microsoft.Maui.Platform;
-using PelriTia.ViewModels.FareCalculator;
 
 public partial class FareCalculatorPage : ContentPage
 {

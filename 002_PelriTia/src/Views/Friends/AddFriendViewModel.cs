@@ -9,8 +9,6 @@ using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Controls;
-using PelriTia.Configuration;
-using PelriTia.Extensions;
 using PelriTia.Models;
 using PelriTia.Resources.StringResources;
 using PelriTia.Services;

@@ -13,13 +13,10 @@ using Flurl;
 using Flurl.Http;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Microsoft.Maui.Controls;
-using PelriTia.Configuration;
-using PelriTia.Extensions;
 using PelriTia.Models;
-using PelriTia.Models.WeakReferenceMessages;
+using static PelriTia.Models.WeakReferenceMessages;
 using PelriTia.Resources.StringResources;
 using PelriTia.Services;
-using PelriTia.Services.DataManagementService;
 using PelriTia.Views.Messaging;
 
 

@@ -1,5 +1,4 @@
 using Microsoft.Maui.Controls;
-using PelriTia.ViewModels;
 
 namespace PelriTia.Views.Home
 {

@@ -1,4 +1,3 @@
-using SkiaSharp.Views.Maui;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Maps;
@@ -6,9 +5,7 @@ using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Maps;
 using Microsoft.Maui.Storage;
 using CommunityToolkit.Mvvm.Messaging;
-using CommunityToolkit.Maui.Extensions;
 using Microsoft.Maui.Devices.Sensors;
-using static PelriTia.Views.ExtAnalogClockPage;
 using Location = Microsoft.Maui.Devices.Sensors.Location;
 using MibeNo;
 

@@ -1,8 +1,5 @@
 using CommunityToolkit.Maui.Views;
-using PelriTia.Configuration;
 using PelriTia.Services;
-using PelriTia.ViewModels.Events;
-using PelriTia.Views.CommonElements;
 using SkiaSharp;
 
 namespace PelriTia.Views.JourneyPlanner;

@@ -2,7 +2,6 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Handlers;
 using Microsoft.Maui.Platform;
-using PelriTia.ViewModels.JourneyPlanner;
 
 namespace PelriTia.Views.JourneyPlanner;
 

@@ -3,9 +3,6 @@ using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using MibeNo;
-using PelriTia.Clients.NavigationClient;
-using PelriTia.PopUps;
-using PelriTia.Utility;
 using PelriTia.Views;
 
 namespace PelriTia.Views.Menu;

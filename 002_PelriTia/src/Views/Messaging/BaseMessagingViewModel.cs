@@ -2,7 +2,6 @@ using CommunityToolkit.Maui;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Controls;
-using PelriTia.Data;
 using PelriTia.Helpers;
 using PelriTia.Models;
 using PelriTia.Resources.StringResources;
@@ -90,7 +89,7 @@ public partial class BaseMessagingViewModel : ObservableObject, IQueryAttributab
 				// Cancelling the token closes the popup with a false result, unlike the true
 				// result from the button. Registration errors are swallowed so that applying the
 				// attributes still completes.
-				_ = value?.Register((Action)(() => popupService.ClosePopupAsync<bool>(Shell.Current, false)));
+				_ = value?.Register((System.Action)(() => popupService.ClosePopupAsync<bool>(Shell.Current, false)));
 			}
 			catch (ObjectDisposedException)
 			{

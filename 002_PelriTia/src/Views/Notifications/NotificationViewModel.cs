@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.Controls;
-using PelriTia.ViewModels.VMBase;
 
 namespace PelriTia.Views.Notifications;
 

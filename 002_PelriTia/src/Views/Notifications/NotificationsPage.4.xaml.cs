@@ -1,20 +1,8 @@
-using PelriTia.ViewModels.Notifications;
 
 namespace PelriTia.Views.Notifications;
 
 public partial class NotificationsPage : ContentPage
 {
-	public NotificationsPage(NotificationsViewModel vm)
-	{
-		// The binding context is set before InitializeComponent so bindings declared in XAML
-		// resolve against the view model when they are created.
-		BindingContext = vm;
-
-        this.ViewTranslateController = new ContentPageViewTranslateController(this, true);
-
-        InitializeComponent();
-	}
-
 	private DataTemplate CreateScannedOnTemplate() => new DataTemplate(() =>
 	{
 		var container = new StackLayout
@@ -88,11 +76,4 @@ public partial class NotificationsPage : ContentPage
 		container.Children.Add(row);
 		return container;
 	});
-
-	/// <summary>
-	/// Application resources are read with the indexer, so a key missing from both dictionaries
-	/// throws rather than returning null.
-	/// </summary>
-	private object FindStaticResource(string key) =>
-		Resources.TryGetValue(key, out var value) ? value : Application.Current?.Resources[key];
 }

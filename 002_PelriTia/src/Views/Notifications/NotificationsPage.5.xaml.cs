@@ -1,6 +1,5 @@
 namespace PelriTia.Views.Notifications;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class NotificationsPage : ContentPage
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;
 using PelriTia.Models;
-using PelriTia.Views.Rides;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
@@ -14,7 +13,7 @@ public partial class NotificationsPage : ContentPage
     /// Builds the item template for notification rows: a date line above a row of icon, subject and
     /// message on a white card padded by 15 on every side.
     /// </summary>
-    private DataTemplate CreateNotificationTemplate()
+    private DataTemplate CreateBookingNotificationTemplate()
     {
         return new DataTemplate(() =>
         {

@@ -2,11 +2,6 @@ namespace PelriTia.Views.Notifications;
 
 public partial class NotificationsPage : ContentPage
 {
-    public NotificationsPage()
-    {
-        InitializeComponent();
-    }
-
     private DataTemplate CreateServiceUpdateTemplate()
     {
         // The factory runs once per rendered item, so each entry gets its own views and bindings.

@@ -3,7 +3,7 @@ using PelriTia.Models;
 
 namespace PelriTia.Views.Notifications;
 
-public class SubscriptionItem(string name, string key,
+public partial class SubscriptionItem(string name, string key,
                                 AppNotificationActionEnum type,
                                 bool? isSubscribed = null) : ObservableObject
 {

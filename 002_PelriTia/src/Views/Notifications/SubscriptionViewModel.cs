@@ -3,7 +3,7 @@ using PelriTia.Models;
 
 namespace PelriTia.Views.Notifications;
 
-public class SubscriptionViewModel(string userId, DateTime date, DateTime? lastUpdated) : ObservableObject
+public partial class SubscriptionViewModel(string userId, DateTime date, DateTime? lastUpdated) : ObservableObject
 {
     public string UserId { get; set; } = userId;
     /// <summary>

@@ -2,14 +2,11 @@ using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Humanizer;
-using Humanizer.Localisation;
 using Flurl.Http;
-using PelriTia.Messages;
 using PelriTia.Models;
 using PelriTia.Resources.StringResources;
 using PelriTia.Services;
 using System.Data;
-using PelriTia.Services.DataManagementService;
 namespace PelriTia.Views.Notifications;
 
 public partial class SubscriptionsViewModel : BaseViewModel

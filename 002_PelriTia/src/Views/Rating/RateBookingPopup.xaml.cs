@@ -1,5 +1,4 @@
 using PelriTia.Helpers;
-using PelriTia.ViewModels;
 using CommunityToolkit.Maui.Views;
 using PelriTia.Resources.StringResources;
 using PelriTia.Services;

@@ -1,8 +1,6 @@
 using PelriTia.Models;
-using PelriTia.Views.Search;
 using PelriTia.Views.Messaging;
 using PelriTia.Helpers;
-using DMSLibrary.Models;
 using static PelriTia.Resources.StringResources;
 using PelriTia.Services;
 using System.ComponentModel.DataAnnotations;

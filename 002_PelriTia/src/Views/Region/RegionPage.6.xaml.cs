@@ -5,13 +5,6 @@ namespace PelriTia.Views.Region;
 
 public partial class RegionPage : ContentPage
 {
-    public RegionPage()
-    {
-        InitializeComponent();
-
-        MapImage.ClassId = AppEnvironment.RegionName.ToLower();
-    }
-
     private static DataTemplate CreateMapTemplate() => new DataTemplate(() =>
     {
         var image = new Image

@@ -12,7 +12,6 @@ using PelriTia.Helpers;
 using PelriTia.Resources.StringResources;
 using PelriTia.Models;
 using PelriTia.Services;
-using PelriTia.ViewModels;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.ApplicationModel;
 using System.ComponentModel;
@@ -191,7 +190,7 @@ namespace PelriTia.Views.Region
 
             IsLoading = false;
             // Clears the stack so the back button cannot return to this list after a choice.
-            await navigationService.GoToRootAsync(clearNavigationStack: true);
+            await navigationService.GoToRootAsync();
             INavigationService.CurrentShell.FlyoutIsPresented = false;
         }
 

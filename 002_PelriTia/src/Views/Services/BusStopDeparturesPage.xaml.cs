@@ -1,7 +1,5 @@
 using CommunityToolkit.Maui.Alerts;
 using Microsoft.Maui.Media;
-using PelriTia.Models.Departures;
-using PelriTia.Models.Departures.Formatting;
 using PelriTia.Resources.StringResources;
 
 namespace PelriTia.Views.Services;

@@ -1,6 +1,6 @@
 namespace PelriTia.Views.Services;
 using CommunityToolkit.Mvvm.Messaging;
-using PelriTia.Models.WeakReferenceMessages;
+using static PelriTia.Models.WeakReferenceMessages;
 
 public partial class ServicesPage : ContentPage
 {

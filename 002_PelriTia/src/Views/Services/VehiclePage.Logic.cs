@@ -1,7 +1,6 @@
 namespace PelriTia.Views.Services
 {
     using System.Collections.Generic;
-    using CommunityToolkit.Maui.Extensions;
     using CommunityToolkit.Maui.Views;
     using Microsoft.Maui;
     using Microsoft.Maui.Controls;

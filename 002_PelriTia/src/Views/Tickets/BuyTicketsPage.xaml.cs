@@ -1,4 +1,3 @@
-using PelriTia.Skeleton;
 
 namespace PelriTia.Views.Tickets;
 

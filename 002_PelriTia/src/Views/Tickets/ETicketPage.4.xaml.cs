@@ -1,14 +1,6 @@
 namespace PelriTia.Views.Tickets;
 public partial class ETicketPage : ContentPage
 {
-	public ETicketPage()
-	{
-		InitializeComponent();
-#if IOS
-        MainBtn.Margin = new(0, 0, 0, 20);
-#endif
-    }
-
 	static readonly DataTemplate PassengerNameTemplate = new(() =>
 	{
 		var formattedText = new FormattedString();

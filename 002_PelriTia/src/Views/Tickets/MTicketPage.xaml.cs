@@ -1,17 +1,12 @@
 using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Views;
-using MibeNo.Text;
 using PelriTia.Models;
 using PelriTia.Services;
-using PelriTia.ViewModels;
 using Humanizer;
-using PelriTia.Views.Pages;
-using PelriTia.Views.Popups;
 using Button = Microsoft.Maui.Controls.Button;
 
 namespace PelriTia.Views.Tickets;
 
-[XamlFilePath("Views/Tickets/MTicketPage.xaml")]
 public partial class MTicketPage : ContentPage
 {
     /// <summary>

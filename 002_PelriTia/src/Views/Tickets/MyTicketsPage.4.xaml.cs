@@ -8,7 +8,7 @@ using PelriTia.Resources.StringResources;
 
 public partial class MyTicketsPage : ContentPage
 {
-    private sealed partial class TicketItemTemplate
+    private sealed partial class TicketItemTemplatePaused
     {
         internal object LoadDataTemplate()
         {

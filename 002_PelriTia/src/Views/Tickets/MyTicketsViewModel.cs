@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.Collections;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Humanizer;
-using PelriTia.Managers;
 using PelriTia.Models;
 using PelriTia.Resources.StringResources;
 using PelriTia.Services;

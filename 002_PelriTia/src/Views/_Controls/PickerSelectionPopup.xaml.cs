@@ -1,4 +1,4 @@
-using PelriTia.Models.WeakReferenceMessages;
+using static PelriTia.Models.WeakReferenceMessages;
 
 namespace PelriTia.Views._Controls;
 

@@ -2,10 +2,7 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 
-using PelriTia.ViewModels;
 using PelriTia.Models;
-using PelriTia.Plugins;
-using CommunityToolkit.Maui.Extensions;
 using CommunityToolkit.Mvvm.Input;
 using Font = Microsoft.Maui.Font;
 
