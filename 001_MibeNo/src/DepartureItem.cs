@@ -10,8 +10,8 @@ public partial class DepartureItem : Departure
     {
     }
 
-    public DateTime DepartureTime { get; set; }
-    public TripSpecificJourney Journey { get; set; }
+    public new DateTime DepartureTime { get; set; }
+    public new TripSpecificJourney Journey { get; set; }
 
     /// <summary>
     /// Days matches today when any of its patterns covers the current weekday, taken from the local

@@ -9,6 +9,15 @@ public partial class ServiceUpdateViewItem
     public DateTime LastUpdated { get; set; }
 }
 
+/// <summary>
+/// The last update of each line in a region, compared with DMSData.LineIdUpdates.
+/// </summary>
+[MemoryPackable]
+public partial class ServiceUpdateViewModel
+{
+    public List<ServiceUpdateViewItem> Items { get; set; } = null!;
+}
+
 [MemoryPackable]
 public partial class JourneyPatternWaypointRespModel
 {

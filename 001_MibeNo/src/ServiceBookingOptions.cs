@@ -1,0 +1,9 @@
+using MemoryPack;
+
+namespace MibeNo;
+
+[MemoryPackable]
+public partial class ServiceBookingOptions
+{
+    public int? HoursBeforeBookingAdvance { get; set; }
+}
