@@ -1,3 +1,4 @@
+using System.Text.Json.Serialization;
 using MemoryPack;
 
 namespace MibeNo;
@@ -41,27 +42,12 @@ public partial class ServiceItem
         Departures = s.Departures.Select(d => new DepartureItem(d, journeyLookup)).ToList();
     }
 
-    public ServiceItem(ServiceItem x) // Copy Constructor
+    /// <summary>
+    /// Carries the dated departures only: RichServiceItem, the one caller, copies the header and
+    /// the journeys itself.
+    /// </summary>
+    public ServiceItem(ServiceItem x)
     {
-        BaseService = x.BaseService;
-        Id = x.Id;
-        LineName = x.LineName;
-        LiveBusServiceId = x.LiveBusServiceId;
-        LineId = x.LineId;
-        OperatorCode = x.OperatorCode;
-        Description = x.Description;
-        Origin = x.Origin;
-        Destination = x.Destination;
-        OperatingPeriodStart = x.OperatingPeriodStart;
-        OperatingPeriodEnd = x.OperatingPeriodEnd;
-        Mode = x.Mode;
-        TicketMachine = x.TicketMachine;
-        OperationalDescription = x.OperationalDescription;
-        LateMinutes = x.LateMinutes;
-        LatenessEmail = x.LatenessEmail;
-        TimetablePdf = x.TimetablePdf;
-        BookingOptions = x.BookingOptions;
-        Journeys = x.Journeys;
         Departures = x.Departures;
     }
 
@@ -89,6 +75,6 @@ public partial class ServiceItem
     /// <summary>
     /// One journey pattern per direction, the first of each.
     /// </summary>
-    [MemoryPackIgnore]
+    [MemoryPackIgnore, JsonIgnore]
     public List<TripJourney> Directions => Journeys.DistinctBy(j => j.Direction).ToList();
 }

@@ -1,3 +1,4 @@
+using System.Text.Json.Serialization;
 using MemoryPack;
 
 namespace MibeNo;
@@ -13,6 +14,6 @@ public partial class TicketMachine
     /// <summary>
     /// The single codes in Code, split on commas as the app splits it.
     /// </summary>
-    [MemoryPackIgnore]
+    [MemoryPackIgnore, JsonIgnore]
     public string[] Strings => Code.Split(',');
 }
