@@ -13,6 +13,7 @@ namespace PelriTia.Models
         Booking,
         Manual,
         Ticket,
-        Contact
+        Contact,
+        Account
     }
 }

@@ -12,5 +12,6 @@ public enum TicketStatus
     Expired,
     Pending,
     Paused,
-    Cancelled
+    Cancelled,
+    NotDetermined
 }
