@@ -10,6 +10,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using MemoryPack;
 using Microsoft.Maui.Storage;
 using PelriTia.Services;
+using static PelriTia.Models.WeakReferenceMessages;
 
 namespace PelriTia.Helpers;
 

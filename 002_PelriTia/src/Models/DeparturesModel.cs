@@ -5,4 +5,4 @@ namespace PelriTia.Models;
 /// <summary>
 /// A list of departures using the shared list base, so it is handled like the other list responses.
 /// </summary>
-public class DeparturesModel : BasicObjectList<DepartureModel>;
+public class DeparturesModel : BasicObjectList<BusStopDepartureItemModel>;

@@ -2,6 +2,20 @@
 namespace PelriTia.Models
 {
     /// <summary>
+    /// Paging of a list response.
+    /// </summary>
+    public class MetaResponse
+    {
+        public int? Limit { get; set; }
+        public int? Offset { get; set; }
+        public int? Total { get; set; }
+    }
+
+    public class PaginationMeta : MetaResponse
+    {
+    }
+
+    /// <summary>
     /// This holds a feed response: its metadata, channel fields and a sequence of items of type T.
     /// </summary>
     public class FeedConfigurationModel<T>

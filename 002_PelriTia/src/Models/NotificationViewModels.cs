@@ -17,6 +17,15 @@ namespace PelriTia.Models
     {
     }
 
+    public class BookingNotificationAction : ActionViewModel
+    {
+        public string? Subject { get; set; }
+        public string? Message { get; set; }
+        public int? Id { get; set; }
+        public string? UserId { get; set; }
+        public string? Event { get; set; }
+    }
+
     public class ActionViewModel
     {
         public string Name { get; set; }

@@ -12,6 +12,7 @@ using PelriTia.Resources.StringResources;
 using PelriTia.Services;
 using PelriTia.Views.Company;
 using PelriTia.Views.Notifications;
+using static PelriTia.Models.WeakReferenceMessages;
 
 namespace PelriTia.Models;
 

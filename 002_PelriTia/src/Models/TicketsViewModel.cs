@@ -68,4 +68,12 @@ namespace PelriTia.Models
         public DateTime? StartDate { get; set; }
         public DateTime? EndDate { get; set; }
     }
+
+    public class TicketFaresViewModel
+    {
+        public int Id { get; set; }
+        public string? Type { get; set; }
+        public decimal Price { get; set; }
+        public int? MaximumAvailable { get; set; }
+    }
 }

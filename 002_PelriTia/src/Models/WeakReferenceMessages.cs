@@ -15,6 +15,12 @@ public class WeakReferenceMessages
     public class PaymentSuccessMessage { }
     public class PaymentCancelledMessage { }
     public class ClearMyTicketsAndBookingsCache { }
+    public class ExceptionMessage : ValueChangedMessage<Exception>
+    {
+        public ExceptionMessage(Exception v) : base(v)
+        {
+        }
+    }
     public class BookingCartUpdatedMessage : ValueChangedMessage<CartSessionEntity>
     {
         public BookingCartUpdatedMessage(CartSessionEntity v) : base(v)
@@ -117,3 +123,5 @@ public class WeakReferenceMessages
     public class DMSDataUpdatedMessage { }
     public class RichServicesUpdatedMessage { }
 }
+
+public class TicketUpdatedMessage { }

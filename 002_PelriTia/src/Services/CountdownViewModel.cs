@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using Humanizer;
+using static PelriTia.Models.WeakReferenceMessages;
 
 namespace PelriTia.Services;
 
@@ -40,7 +41,7 @@ public partial class CountdownViewModel : ObservableObject
         timer.Tick += TimerElapsed;
         // The timer only starts once SetExpiry receives a date.
         timer.Stop();
-        colorDefault = StyleService.GetResourceValue<Color>("ColorHighlight") ?? StyleService.GetResourceValue<Color>("Colorprimary")!;
+        colorDefault = StyleService.GetResourceValue<Color>("ColorHighlight") ?? StyleService.GetResourceValue<Color>("ColorPrimary")!;
         colorWarning = StyleService.GetResourceValue<Color>("ColorWarning")!;
         colorDanger = StyleService.GetResourceValue<Color>("ColorDanger")!;
     }
@@ -65,7 +66,7 @@ public partial class CountdownViewModel : ObservableObject
                     OnExpired().ContinueWith(t =>
                     {
                         if (t.Exception != null)
-                            WeakReferenceMessenger.Default.Send(t.Exception);
+                            WeakReferenceMessenger.Default.Send(new ExceptionMessage(t.Exception));
                     }, TaskScheduler.FromCurrentSynchronizationContext());
                 }
                 catch (Exception ex)

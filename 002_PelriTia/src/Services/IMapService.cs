@@ -69,7 +69,7 @@ public interface IMapService
     /// <summary>
     /// May leave the current trip unset when no trip can be matched to the departure.
     /// </summary>
-    Task TryGetTripFromDeparture(BusStopDepartureItemViewModel departure);
+    Task TryGetTripFromDeparture(BusStopDepartureItemModel departure);
     Task TryGetTripFromVehicle(LiveBusLocationUpdateModel vehicle);
 
     void Reset();

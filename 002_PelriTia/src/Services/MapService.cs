@@ -533,7 +533,7 @@ public partial class MapService : ObservableObject, IMapService
         return IDataManagementService.GetSafeMapStyle(Theme, machineCode);
     }
 
-    public async Task TryGetTripFromDeparture(BusStopDepartureItemViewModel departure)
+    public async Task TryGetTripFromDeparture(BusStopDepartureItemModel departure)
     {
         Processing = true;
         var service = _dataManagementService.QueryServices.GetServices().Find(x => x.LineId.ToString() == departure.LineId);

@@ -11,4 +11,19 @@ namespace PelriTia.Models.BookingLegacy
         /// </summary>
         public IEnumerable<FareViewModel> Fares { get; set; }
     }
+
+    [ObservableObject]
+    public partial class FareViewModel : TicketFareItemModel
+    {
+    }
+
+    /// <summary>
+    /// A ticket the passenger already owns; IsInCart says whether it is used for this booking.
+    /// </summary>
+    [ObservableObject]
+    public partial class MyTicketViewModel : TicketItem
+    {
+        [ObservableProperty]
+        bool isInCart;
+    }
 }
