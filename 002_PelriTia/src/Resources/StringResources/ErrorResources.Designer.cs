@@ -153,6 +153,12 @@ namespace PelriTia.Resources.StringResources {
             }
         }
         
+        internal static string CannotGetPreferencesLogIn {
+            get {
+                return ResourceManager.GetString("CannotGetPreferencesLogIn", resourceCulture);
+            }
+        }
+        
         internal static string CannotGetRailDepartures {
             get {
                 return ResourceManager.GetString("CannotGetRailDepartures", resourceCulture);
@@ -228,6 +234,12 @@ namespace PelriTia.Resources.StringResources {
         internal static string CannotSentForm {
             get {
                 return ResourceManager.GetString("CannotSentForm", resourceCulture);
+            }
+        }
+        
+        internal static string CannotSentSubscriptions {
+            get {
+                return ResourceManager.GetString("CannotSentSubscriptions", resourceCulture);
             }
         }
         
@@ -645,6 +657,12 @@ namespace PelriTia.Resources.StringResources {
             }
         }
         
+        internal static string PleaseTry {
+            get {
+                return ResourceManager.GetString("PleaseTry", resourceCulture);
+            }
+        }
+        
         internal static string ProfileNotComplete {
             get {
                 return ResourceManager.GetString("ProfileNotComplete", resourceCulture);
@@ -864,6 +882,12 @@ namespace PelriTia.Resources.StringResources {
         internal static string YourDetailsSaved {
             get {
                 return ResourceManager.GetString("YourDetailsSaved", resourceCulture);
+            }
+        }
+        
+        internal static string YourSubscriptions {
+            get {
+                return ResourceManager.GetString("YourSubscriptions", resourceCulture);
             }
         }
     }
