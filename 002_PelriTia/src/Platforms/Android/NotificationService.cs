@@ -3,7 +3,7 @@ using Android.Content.PM;
 using Android.OS;
 using CommunityToolkit.Mvvm.Messaging;
 using _Microsoft.Android.Resource.Designer;
-using PelriTia.Models.WeakReferenceMessages;
+using static PelriTia.Models.WeakReferenceMessages;
 using PelriTia.Services;
 using AndroidX.Core.App;
 using PelriTia.Platforms.Android;
