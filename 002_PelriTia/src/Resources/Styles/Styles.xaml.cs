@@ -1,0 +1,9 @@
+namespace PelriTia.Resources.Styles;
+
+public partial class Styles : ResourceDictionary
+{
+    public Styles()
+    {
+        InitializeComponent();
+    }
+}
