@@ -152,9 +152,11 @@ public class StopSeed
     {
         Timings = timings,
         AtcoCode = Id, NaptanCode = Id, Name, Locality, Bearing, Indicator, BusStopType, StopType,
-        Location = new { Latitude = Latitude.ToString(CultureInfo.InvariantCulture), Longitude = Longitude.ToString(CultureInfo.InvariantCulture) },
+        Location = LocationJson,
         Languages = new object[0]
     };
+
+    public object LocationJson => new { Latitude = Latitude.ToString(CultureInfo.InvariantCulture), Longitude = Longitude.ToString(CultureInfo.InvariantCulture) };
 
     public double MetresTo(double lat, double lng)
     {

@@ -55,10 +55,12 @@ public class State
         return AccessTokens.TryGetValue(h[7..].Trim(), out var g) && g.Expires > Now ? Users.Find(u => u.Id == g.UserId) : null;
     }
 
+    public string Display(decimal total) => Seed.Settings.Symbol + total.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+
     public object Price(decimal total) => new
     {
         Total = total,
-        DisplayTotal = Seed.Settings.Symbol + total.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture),
+        DisplayTotal = Display(total),
         Seed.Settings.Symbol,
         Seed.Settings.Currency
     };

@@ -64,7 +64,7 @@ public static class TicketEndpoints
         my.MapGet("/my/tickets", (HttpContext c, int? limit, int? offset, string searchTerm, bool? includeCancelled, bool? includeGifted) =>
         {
             var u = c.Me();
-            var list = s.Issued.Where(t => (t.OwnerId == u.Id || (includeGifted == true && t.GiftedById == u.Id)) && (includeCancelled == true || !t.Cancelled))
+            var list = s.Issued.Where(t => !t.Ticket.Booking && (t.OwnerId == u.Id || (includeGifted == true && t.GiftedById == u.Id)) && (includeCancelled == true || !t.Cancelled))
                 .Where(t => string.IsNullOrEmpty(searchTerm) || t.Ticket.Name.Contains(searchTerm, StringComparison.OrdinalIgnoreCase))
                 .OrderByDescending(t => t.Purchased).ToList();
             return new
@@ -82,7 +82,7 @@ public static class TicketEndpoints
         {
             var t = Mine(s, c.Me(), t => t.UniqueCode == x.UniqueCode);
             var status = Status(s, t);
-            if (status != "Purchased")
+            if (status != "Purchased" || t.Trips.Count >= t.ActivationsTotal)
                 throw new ApiError(status switch { "Active" => "This ticket is already active.", "Paused" => "This ticket is paused; resume it first.", _ => "This ticket can no longer be activated." });
             var trip = new TicketTrip { Id = s.NextId(), ActivatedOn = s.Now, Start = s.Now, Expiry = s.Now.AddMinutes(t.Ticket.ValidMinutes), Location = c.Request.Headers["BHA-Location"] };
             t.Trips.Add(trip);
@@ -246,7 +246,7 @@ public static class TicketEndpoints
 
     public static string Status(State s, Issued t) =>
         t.Cancelled ? "Cancelled" : t.Paused ? "Paused" : ActiveTrip(s, t) != null ? "Active"
-        : t.Trips.Count < t.ActivationsTotal && s.Now < t.MustActivateBefore ? "Purchased" : "Expired";
+        : (t.Trips.Count < t.ActivationsTotal && s.Now < t.MustActivateBefore) || t.Trips.Any(x => x.Start > s.Now) ? "Purchased" : "Expired";
 
     public static object MyTicketJson(State s, User me, Issued t)
     {
@@ -267,7 +267,7 @@ public static class TicketEndpoints
         };
     }
 
-    public static object TicketItemJson(State s, Issued t, int? tripId)
+    public static object TicketItemJson(State s, Issued t, int? tripId, bool issuedId = false)
     {
         var trip = t.Trips.Find(x => x.Id == tripId) ?? ActiveTrip(s, t) ?? t.Trips.LastOrDefault();
         var status = Status(s, t);
@@ -287,7 +287,7 @@ public static class TicketEndpoints
             Status = status switch { "Active" => "Activated", "Purchased" => "NotActivated", _ => status },
             Details = new
             {
-                t.Ticket.Id, t.Ticket.Name, Fare = t.Fare.Name, t.Fare.Price, StartDate = (DateTime?)t.Purchased, EndDate = (DateTime?)t.MustActivateBefore,
+                Id = issuedId ? t.Id : t.Ticket.Id, t.Ticket.Name, Fare = t.Fare.Name, t.Fare.Price, StartDate = (DateTime?)t.Purchased, EndDate = (DateTime?)t.MustActivateBefore,
                 PrimaryColour = t.Ticket.Colour, SecondaryColour = t.Ticket.ColourSecondary, ExternalCode = t.Ticket.ExternalTicketCode,
                 ValidTimes = t.ActivationsTotal, MaximumPassengers = t.Fare.MaximumPassengers ?? 1, t.Ticket.Terms, Description = t.Ticket.Content,
                 Image = new { Url = t.Ticket.Image, Base64 = (object)null }, t.Ticket.Category, t.Ticket.Theme, t.Ticket.Banner
