@@ -13,6 +13,30 @@ namespace PelriTia.Models
         public List<Prediction> predictions { get; set; }
     }
 
+    /// <summary>
+    /// One place suggestion; isFav and latLng are set by the app (recent places, "My location"),
+    /// not sent by the service.
+    /// </summary>
+    public class Prediction
+    {
+        public string description { get; set; }
+        public string place_id { get; set; }
+        public string reference { get; set; }
+        public List<Matched_Substrings> matched_substrings { get; set; }
+        public Structured_Formatting structured_formatting { get; set; }
+        public List<Term> terms { get; set; }
+        public List<string> types { get; set; }
+        public bool isFav { get; set; }
+        public string latLng { get; set; }
+    }
+
+    public class Structured_Formatting
+    {
+        public string main_text { get; set; }
+        public List<Main_Text_Matched_Substrings> main_text_matched_substrings { get; set; }
+        public string secondary_text { get; set; }
+    }
+
     public class Main_Text_Matched_Substrings
     {
         public int length { get; set; }

@@ -4,6 +4,54 @@ using System.Linq;
 
 namespace PelriTia.Models
 {
+    /// <summary>
+    /// IsUnfiltered is the app's own flag: it stays true unless the operator filter kept only
+    /// some routes.
+    /// </summary>
+    public class DirectionsRequestRespModel
+    {
+        public string status { get; set; }
+        public object[] geocoded_waypoints { get; set; }
+        public Route[] routes { get; set; }
+        public bool IsUnfiltered { get; set; } = true;
+    }
+
+    public class Route
+    {
+        public Bounds bounds { get; set; }
+        public string copyrights { get; set; }
+        public Leg[] legs { get; set; }
+        public Overview_Polyline overview_polyline { get; set; }
+        public string summary { get; set; }
+        public string[] warnings { get; set; }
+    }
+
+    public class Transit_Details
+    {
+        public Arrival_Stop arrival_stop { get; set; }
+        public G_Time arrival_time { get; set; }
+        public Departure_Stop departure_stop { get; set; }
+        public G_Time departure_time { get; set; }
+        public string headsign { get; set; }
+        public Line line { get; set; }
+        public int num_stops { get; set; }
+    }
+
+    public class Agency
+    {
+        public string name { get; set; }
+        public string phone { get; set; }
+        public string url { get; set; }
+    }
+
+    public class GoogleVehicle
+    {
+        public string icon { get; set; }
+        public string local_icon { get; set; }
+        public string name { get; set; }
+        public string type { get; set; }
+    }
+
     public class Bounds
     {
         public Northeast northeast { get; set; }
