@@ -175,9 +175,8 @@ public static class TicketEndpoints
             if (p == null) return Results.NotFound();
             if (p.Status != "Paid") p.Status = "Cancelled";
             var next = p.Status == "Paid" ? success_url : cancel_url;
-            var html = $"<html><body><p>Payment {(p.Status == "Paid" ? "received" : "not taken")}.</p>{(next == null ? "" : $"<a href=\"{next}\">Continue</a>")}</body></html>";
-            if (next != null) return Results.Redirect(next);
-            return Results.Content(html, "text/html");
+            return next != null ? Results.Redirect(next)
+                : Results.Content($"<html><body><p>Payment {(p.Status == "Paid" ? "received" : "not taken")}.</p></body></html>", "text/html");
         });
 
         // Test-only: the payments made, marking one paid (as the card processor would), and an operator pausing a ticket.
