@@ -16,6 +16,7 @@ namespace PelriTia.Services
         BookingConfiguration,
         BookingsCacheCollection,
         MyTickets,
+        MyTicketsCacheCollection,
         Friends
     }
 }
