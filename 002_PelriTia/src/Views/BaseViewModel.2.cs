@@ -144,13 +144,13 @@ public abstract partial class BaseViewModel : ObservableObject, IDisposable
     }
 
     /// <summary>
-    /// Logs the exception chain to crash reporting, then shows an error pop-up with the title
-    /// defaulting to the generic error text.
+    /// Logs the exception chain to crash reporting, then, unless showMessage is false, shows an
+    /// error pop-up with the title defaulting to the generic error text.
     /// </summary>
-    internal async Task HandleException(Exception ex, string message, string title = "", bool skipRecording = false)
+    internal async Task HandleException(Exception e, string message = "", string title = "", bool skipRecording = false, bool showMessage = true)
     {
         // A 400 response is still logged and shown, but not recorded as a crash.
-        if (ex is FlurlHttpException flurlEx && flurlEx.Call.Response?.StatusCode == 400)
+        if (e is FlurlHttpException flurlEx && flurlEx.Call.Response?.StatusCode == 400)
         {
             skipRecording = true;
         }
@@ -158,7 +158,7 @@ public abstract partial class BaseViewModel : ObservableObject, IDisposable
         // A cancelled request (an inner Flurl exception wrapping TaskCanceledException) returns
         // here with no log, crash record or pop-up.
         if (
-            ex.InnerException is FlurlHttpException flurlInnerEx &&
+            e.InnerException is FlurlHttpException flurlInnerEx &&
             flurlInnerEx.InnerException is TaskCanceledException)
         {
             return;
@@ -172,15 +172,17 @@ public abstract partial class BaseViewModel : ObservableObject, IDisposable
             }
             // Falls back to the inner exception's message, then to an empty string, when the outer
             // message is empty.
-            var x = !string.IsNullOrEmpty(ex.Message) ? ex.Message : ex.InnerException?.Message ?? string.Empty;
+            var x = !string.IsNullOrEmpty(e.Message) ? e.Message : e.InnerException?.Message ?? string.Empty;
             var exceptionMessage = x.ExtractJsonApiWebExceptionMessage(message);
-            crashService.Log(ex.Message, ex.InnerException?.Message ?? "", ex.InnerException?.InnerException?.Message ?? "");
+            crashService.Log(e.Message, e.InnerException?.Message ?? "", e.InnerException?.InnerException?.Message ?? "");
             crashService.Log(title, exceptionMessage);
             if (!skipRecording)
             {
-                crashService.RecordException(ex);
+                crashService.RecordException(e);
             }
 
+            if (!showMessage)
+                return;
             HapticFeedback.Default.Perform(HapticFeedbackType.LongPress);
             await DisplayErrorMessage(title, exceptionMessage);
         });

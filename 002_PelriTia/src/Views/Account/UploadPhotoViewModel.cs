@@ -199,4 +199,7 @@ public partial class UploadPhotoViewModel : BaseViewModel, IQueryAttributable
             CanUpload = false;
         }
     }
+
+    internal override Task OnAppearing() => Task.CompletedTask;
+    internal override Task OnDisappearing() => Task.CompletedTask;
 }

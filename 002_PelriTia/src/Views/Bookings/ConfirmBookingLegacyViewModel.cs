@@ -78,4 +78,7 @@ public partial class ConfirmBookingLegacyViewModel : BaseCreateBookingViewModel
         }
 		finally { IsBusy = false; }
     }
+
+	internal override Task OnAppearing() => Task.CompletedTask;
+	internal override Task OnDisappearing() => Task.CompletedTask;
 }

@@ -225,5 +225,8 @@ namespace PelriTia.Views.Bookings
                 HandleException(ex, string.Empty, ErrorResources.Error, false);
             }
         }
+
+        internal override Task OnAppearing() => Task.CompletedTask;
+        internal override Task OnDisappearing() => Task.CompletedTask;
     }
 }

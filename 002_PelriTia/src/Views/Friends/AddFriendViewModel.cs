@@ -78,4 +78,7 @@ public partial class AddFriendViewModel : BaseViewModel
             IsBusy = false;
         }
     }
+
+    internal override Task OnAppearing() => Task.CompletedTask;
+    internal override Task OnDisappearing() => Task.CompletedTask;
 }

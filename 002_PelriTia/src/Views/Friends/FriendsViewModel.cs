@@ -169,4 +169,6 @@ public partial class FriendsViewModel : BaseViewModel, IQueryAttributable
             }
         }
     }
+
+    internal override Task OnDisappearing() => Task.CompletedTask;
 }

@@ -43,4 +43,7 @@ public partial class NotificationViewModel : BaseViewModel, IQueryAttributable
         ButtonAction = query.ContainsKey("Action") ? query["Action"] as Func<Task> : null;
     }
     #endregion
+
+    internal override Task OnAppearing() => Task.CompletedTask;
+    internal override Task OnDisappearing() => Task.CompletedTask;
 }

@@ -176,4 +176,6 @@ public partial class SubscriptionsViewModel : BaseViewModel
 			GetSubsCommandAsync();
 		});
 	}
+
+	internal override Task OnDisappearing() => Task.CompletedTask;
 }

@@ -84,4 +84,7 @@ public partial class VehicleViewModel : BaseViewModel, IQueryAttributable
         await this.navigationService.GoBackAsync();
         return;
     }
+
+    internal override Task OnAppearing() => Task.CompletedTask;
+    internal override Task OnDisappearing() => Task.CompletedTask;
 }
