@@ -43,11 +43,11 @@ public class CompanyViewModel : BaseViewModel
 
     internal override Task OnAppearing()
     {
-        return NotImplmented();
+        return Task.CompletedTask;
     }
 
     internal override Task OnDisappearing()
     {
-        return NotImplmented();
+        return Task.CompletedTask;
     }
 }

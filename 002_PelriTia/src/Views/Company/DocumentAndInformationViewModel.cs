@@ -29,7 +29,7 @@ public partial class DocumentAndInformationViewModel : CompanyViewModel
 
     internal override Task OnDisappearing()
     {
-        return NotImplmented();
+        return Task.CompletedTask;
     }
 
     private async Task GetDocuments()

@@ -22,9 +22,9 @@ public partial class ServiceUpdateViewModel : BaseViewModel, IQueryAttributable
         ServiceUpdate = query["Item"] as ServiceUpdateModel;
     }
 
-    internal override Task OnAppearing() => NotImplmented();
+    internal override Task OnAppearing() => Task.CompletedTask;
 
-    internal override Task OnDisappearing() => NotImplmented();
+    internal override Task OnDisappearing() => Task.CompletedTask;
 }
 
 

@@ -37,7 +37,7 @@ public partial class ServiceUpdatesViewModel : BaseViewModel
 
     internal override Task OnDisappearing()
     {
-        return NotImplmented();
+        return Task.CompletedTask;
     }
 
 

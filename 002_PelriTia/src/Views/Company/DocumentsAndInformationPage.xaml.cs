@@ -1,0 +1,10 @@
+namespace PelriTia.Views.Company;
+
+public partial class DocumentsAndInformationPage : ContentPage
+{
+    public DocumentsAndInformationPage(DocumentAndInformationViewModel vm)
+    {
+        InitializeComponent();
+        BindingContext = vm;
+    }
+}
