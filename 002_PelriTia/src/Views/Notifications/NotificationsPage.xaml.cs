@@ -4,9 +4,8 @@ namespace PelriTia.Views.Notifications;
 
 public partial class NotificationsPage : ContentPage
 {
-	public NotificationsPage(NotificationsViewModel vm)
+	public NotificationsPage(NotificationsViewModel vm) : this()
 	{
-		InitializeComponent();
 		BindingContext = vm;
 
 		// Login state is read once at construction, so the settings button appears or stays hidden

@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using PelriTia.Models;
+using PelriTia.Resources.StringResources;
 using PelriTia.Views.Company;
 
 namespace PelriTia.Views.Notifications;
