@@ -1,4 +1,5 @@
 using PelriTia.Helpers;
+using PelriTia.Resources.StringResources;
 
 namespace PelriTia.Models;
 
@@ -35,4 +36,15 @@ public class BusStopDepartureItemModel : BusStopDepartureInterface
     public BookingDisplayItemModel BookingOptions { get; set; }
     public BusStopModelWithDepartureTimes Pickup { get; set; }
     public BusStopModelWithDepartureTimes DropOff { get; set; }
+
+    // What the departure row shows, read from the live status.
+    public bool IsCancelled => RealTimeStatus == BusTimingStatus.Cancelled;
+    public bool IsOnSchedule => DepartureTime == ScheduledDepartureTime;
+    public string EstimatedStr => RealTimeStatus switch
+    {
+        BusTimingStatus.OnTime => AppResources.BusTimingStatusOnTime,
+        BusTimingStatus.Late => AppResources.BusTimingStatusLate,
+        BusTimingStatus.Early => AppResources.BusTimingStatusEarly,
+        _ => AppResources.BusTimingStatusNotAvailable,
+    };
 }

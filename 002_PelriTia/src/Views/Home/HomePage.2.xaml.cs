@@ -1,4 +1,5 @@
 using Microsoft.Maui.Controls;
+using PelriTia.Converters;
 
 namespace PelriTia.Views.Home
 {
@@ -14,12 +15,13 @@ namespace PelriTia.Views.Home
             // These typed bindings resolve against the page's BindingContext, so they only take
             // effect once that context is a HomeViewModel.
             TicketView.Carousel.SetBinding(
-                CarouselView.SelectedItemProperty,
+                CarouselView.ItemsSourceProperty,
                 static (HomeViewModel src) => src.ActiveTickets);
 
             TicketView.GradientColumn.SetBinding(
                 Grid.IsVisibleProperty,
-                static (HomeViewModel src) => src.ActiveTickets);
+                static (HomeViewModel src) => src.ActiveTickets,
+                converter: new NotEmptyListToBoolConverter());
             #endregion
 
             #region Navigation button bind
@@ -34,7 +36,8 @@ namespace PelriTia.Views.Home
 
             #region News bind
             NewsCarrousel.SetBinding(IsVisibleProperty,
-                static (HomeViewModel src) => src.NewsFeed);
+                static (HomeViewModel src) => src.NewsFeed,
+                converter: new IsNotNullObjectConverter());
 
             NewsCarrousel.SetBinding(Button.CommandProperty,
                 static (HomeViewModel src) => src.GoToUrlCommand);

@@ -9,9 +9,9 @@ public partial class HomePage : ContentPage
     private double _lastPanY;
     private double _currentHeight;
 
-    public HomePage(HomeViewModel vm)
+    // The parameterless constructor (HomePage.2) loads the page and sets its bindings.
+    public HomePage(HomeViewModel vm) : this()
     {
-        InitializeComponent();
         BindingContext = vm;
     }
 

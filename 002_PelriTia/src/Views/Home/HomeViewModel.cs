@@ -134,7 +134,7 @@ public partial class HomeViewModel : BaseViewModel
 			{
 				await navigationService.GoToAsync("Service", new Dictionary<string, object>
 				{
-					{ nameof(ServiceViewModel.VehicleRef), MapService.CurrentVehicle.Vehicle.Ref }
+					{ "VehicleRef", MapService.CurrentVehicle.Vehicle.Ref }
 				});
 			});
 		}
@@ -172,7 +172,7 @@ public partial class HomeViewModel : BaseViewModel
 	{
 		await navigationService.GoToAsync("Booking", new Dictionary<string, object>
 		{
-			{ nameof(BookingViewModel.Id), arg }
+			{ "Id", arg }
 		});
 	}
 
@@ -199,8 +199,8 @@ public partial class HomeViewModel : BaseViewModel
 	{
 		await navigationService.GoToAsync("MTicket", new Dictionary<string, object>
 		{
-			{ nameof(MTicketViewModel.Id), trip.TicketId },
-			{ nameof(MTicketViewModel.TripId), trip.TripId },
+			{ "Id", trip.TicketId },
+			{ "TripId", trip.TripId },
 		});
 	}
 

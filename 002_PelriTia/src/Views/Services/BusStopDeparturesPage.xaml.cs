@@ -6,12 +6,11 @@ namespace PelriTia.Views.Services;
 
 public partial class BusStopDeparturesPage : ContentPage
 {
-	/// <summary>
-	/// Sets no BindingContext, yet every binding and the Appearing/Disappearing commands expect a
-	/// BusStopDeparturesViewModel.
-	/// </summary>
-	public BusStopDeparturesPage()
+	public BusStopDeparturesPage(BusStopDeparturesViewModel vm)
 	{
 		InitializeComponent();
+		// The XAML's DepartureTemplate is empty; its rows are built in code.
+		((DataTemplate)Resources["DepartureTemplate"]).LoadTemplate = LoadDepartureTemplate;
+		BindingContext = vm;
 	}
 }

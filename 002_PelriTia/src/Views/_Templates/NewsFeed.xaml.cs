@@ -12,4 +12,11 @@ public partial class NewsFeed : ContentView
     {
         InitializeComponent();
     }
+
+    /// <summary>
+    /// The feed's own link, run by a tap on its title; the page sets them under Button's
+    /// properties.
+    /// </summary>
+    public System.Windows.Input.ICommand Command => (System.Windows.Input.ICommand)GetValue(Button.CommandProperty);
+    public object CommandParameter => GetValue(Button.CommandParameterProperty);
 }
