@@ -35,8 +35,9 @@ public partial class HomeViewModel : BaseViewModel
 	[ObservableProperty]
 	public List<BookingViewModelBase> bookingItems;
 
+	// A partial property, so HomePage's typed bindings (NewsFeed?.Link) can see its type.
 	[ObservableProperty]
-	FeedConfigurationModel<NewsItemModel> newsFeed;
+	public partial FeedConfigurationModel<NewsItemModel> NewsFeed { get; set; }
 
 	[ObservableProperty]
 	[NotifyPropertyChangedFor(nameof(ShowMap))]
