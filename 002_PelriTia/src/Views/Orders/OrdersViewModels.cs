@@ -139,7 +139,7 @@ namespace PelriTia.Views.Orders
 
         public async Task GotoMyTicketsCommandAsync()
         {
-            await navigationService.GoToAsync("Tickets_MyTickets", true);
+            await navigationService.GoToAsync("///MyTickets", true);
         }
 
         internal override Task OnAppearing()

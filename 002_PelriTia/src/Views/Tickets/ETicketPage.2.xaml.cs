@@ -7,6 +7,8 @@ namespace PelriTia.Views.Tickets;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class ETicketPage : ContentPage
 {
+	private ETicketPage CurrentPage;
+
 	public ETicketPage()
 	{
 		InitializeComponent();
@@ -224,7 +226,7 @@ public partial class ETicketPage : ContentPage
 		passengersStack.Children.Add(TextLabel(AppResources.BookingPassengers, "ETicketTitle"));
 		var passengersList = new VerticalStackLayout();
 		passengersList.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Booking.PassengerDetails"));
-		BindableLayout.SetItemTemplate(passengersList, new DataTemplate(new fl { root = this }.LoadDataTemplate));
+		BindableLayout.SetItemTemplate(passengersList, PassengerNameTemplate);
 		passengersStack.Children.Add(passengersList);
 		bookingStack.Children.Add(passengersStack);
 
@@ -232,8 +234,8 @@ public partial class ETicketPage : ContentPage
 		productsStack.Children.Add(TextLabel(AppResources.BookingAdditionalProducts, "ETicketTitle"));
 		var productsList = new VerticalStackLayout();
 		productsList.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Booking.AllFields"));
-		BindableLayout.SetItemTemplate(productsList, new DataTemplate(new fm { root = this }.LoadDataTemplate));
-		BindableLayout.SetEmptyViewTemplate(productsList, new DataTemplate(new fn { root = this }.LoadDataTemplate));
+		BindableLayout.SetItemTemplate(productsList, new DataTemplate(new CartItemTemplate().LoadDataTemplate));
+		BindableLayout.SetEmptyViewTemplate(productsList, EmptyTemplate);
 		productsStack.Children.Add(productsList);
 		bookingStack.Children.Add(productsStack);
 

@@ -138,7 +138,7 @@ namespace PelriTia.Views.Tickets {
 				// overwrites what the user has typed.
 				codeEntry.SetBinding(Entry.TextProperty, new Binding("BindingContext.Code", BindingMode.OneWayToSource, source: currentPage));
 				codeEntry.ReturnType = ReturnType.Next;
-				codeEntry.SetBinding(Entry.ReturnCommandProperty, new Binding("RequestAccessByCodeCommand", source: currentPage));
+				codeEntry.SetBinding(Entry.ReturnCommandProperty, new Binding("BindingContext.RequestAccessByCodeCommand", source: currentPage));
 				codeEntry.SetBinding(Entry.ReturnCommandParameterProperty, new Binding("Id"));
 				codeEntry.StyleClass = new List<string> { "FormControl" };
 				codeEntry.Margin = new Thickness(0);
@@ -185,14 +185,12 @@ namespace PelriTia.Views.Tickets {
 			}
 
 			/// <summary>
-			/// Resources of the parent elements are checked first, then the application's. The
-			/// IsResourcesCreated check means a parent whose dictionary was never created is passed
-			/// over. A missing key throws KeyNotFoundException, so every key used here must exist
-			/// somewhere.
+			/// Resources of the parent elements are checked first, then the application's. A missing
+			/// key throws KeyNotFoundException, so every key used here must exist somewhere.
 			/// </summary>
 			private object FindResource(string key) {
 				foreach (object parent in parentValues) {
-					if (parent is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out object value)) {
+					if (parent is VisualElement element && element.Resources.TryGetValue(key, out object value)) {
 						return value;
 					}
 				}

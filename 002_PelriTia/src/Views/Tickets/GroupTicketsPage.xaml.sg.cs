@@ -3,9 +3,36 @@ using global::System.Collections.ObjectModel;
 using global::CommunityToolkit.Maui.Behaviors;
 using global::Microsoft.Maui.Controls;
 using PelriTia.Models;
+using PelriTia.Resources.StringResources;
+using INameScope = global::Microsoft.Maui.Controls.Internals.INameScope;
+using NameScope = global::Microsoft.Maui.Controls.Internals.NameScope;
 namespace PelriTia.Views.Tickets {
     public partial class GroupTicketsPage : global::Microsoft.Maui.Controls.ContentPage
     {
+        private GroupTicketsPage CurrentPage;
+
+        /// <summary>
+        /// The layout, with each group drawn by the fo card; the cards find the page's commands
+        /// under the name "CurrentPage".
+        /// </summary>
+        private void InitializeComponent()
+        {
+            Title = AppResources.MenuGroupTickets;
+            CurrentPage = this;
+            var scope = new NameScope();
+            NameScope.SetNameScope(this, scope);
+            ((INameScope)scope).RegisterName(nameof(CurrentPage), this);
+
+            BuildGroupTicketsLayout();
+            ((CollectionView)((RefreshView)Content).Content).ItemTemplate = new DataTemplate(new fo { parentValues = [this], _scope0 = scope }.LoadDataTemplate);
+        }
+
+        private sealed partial class fo
+        {
+            internal object[] parentValues;
+            internal INameScope _scope0, _scope23, _scope24;
+        }
+
         private void BuildGroupTicketsLayout()
         {
             var appearingBehavior = new EventToCommandBehavior

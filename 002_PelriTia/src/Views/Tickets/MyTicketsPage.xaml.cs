@@ -13,9 +13,10 @@ public partial class MyTicketsPage : ContentPage
    private DateTime lastUpdated;
    private MyTicketsPage CurrentPage;
 
-   public MyTicketsPage()
+   public MyTicketsPage(MyTicketsViewModel vm)
    {
       InitializeComponent();
+      BindingContext = vm;
       Title = AppResources.MyTicketsTitle;
 
       // Each ticket update reloads the list through the view model, so BindingContext must already
@@ -29,6 +30,7 @@ public partial class MyTicketsPage : ContentPage
    private void InitializeComponent()
    {
       CurrentPage = this;
+      RegisterCurrentPage();
 
       var ticketTemplateActive = new DataTemplate(LoadTicketTemplateActive);
       var ticketTemplatePurchased = new DataTemplate(LoadTicketTemplatePurchased);

@@ -126,7 +126,7 @@ public partial class MyTicketsViewModel : BaseViewModel
 
             // A purchased ticket that cannot be activated yet falls through and is opened as it
             // is.
-            if (ticket.Status == TicketStatus.Purchased && ticket.DateCanActivateState == DateCanActivateStateEnum.CanActivateNow)
+            if (ticket.Status == TicketStatus.Purchased && ticket.DateCanActivateState == DateCanActivateState.OK)
             {
                 var yes = await popupService.ShowPopupAsync<TicketActivationViewModel, bool>(Shell.Current, options: IStyleService.DefaultPopupOptions, shellParameters: new Dictionary<string, object>
                 {
@@ -204,6 +204,11 @@ public partial class MyTicketsViewModel : BaseViewModel
         });
     }
 
+    /// <summary>
+    /// Reloads from the server, as pull-to-refresh does.
+    /// </summary>
+    public Task RefreshTicketsAsync() => GetTickets_CommandAsync(true);
+
     private async Task GetTickets_CommandAsync(bool force = false)
     {
         if (IsRefreshing && IsBusy)
@@ -215,7 +220,7 @@ public partial class MyTicketsViewModel : BaseViewModel
             var data = await dataManagementService.GetMyTickets(force);
 
             AllItems = [.. data.Data.Objects.Select(MyTicketItemViewModel.Convert)];
-            OnIsShowingExpiredChanged(false);
+            OnIsShowingExpiredChanged(IsShowingExpired);
 
             // Cached stays null when the data was created within the last minute, so only older
             // cached data gets a timestamp; e.g. data created 5 minutes ago sets Cached to that
