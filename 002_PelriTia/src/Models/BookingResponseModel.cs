@@ -61,7 +61,7 @@ namespace PelriTia.Models
         /// </summary>
         [JsonConverter(typeof(LocalDateTimeConverter))]
         public DateTime DateOfDravel { get; set; }
-        public ServiceItem Service { get; set; }
+        public BookingServiceItem Service { get; set; }
         public BookingStatus Status { get; set; }
         public Vehicle Vehicle { get; set; }
         public string Direction { get; set; }
@@ -124,6 +124,14 @@ namespace PelriTia.Models
         /// For example, Key "Adult" with two passengers shows "Adult x 2".
         /// </summary>
         public string DisplayText => $"{Key} x {Count}";
+    }
+    /// <summary>
+    /// The timetable service of a booking, as the server sends it with the journey patterns of the
+    /// booked trip.
+    /// </summary>
+    public class BookingServiceItem : ServiceItem
+    {
+        public List<JourneySequenceModel> Patterns { get; set; }
     }
     public class BookingTicketStandardResponseModel
     {

@@ -15,7 +15,7 @@ namespace PelriTia.Views.Bookings;
 
 public partial class BookingViewModel : BaseViewModel, IQueryAttributable
 {
-    private int Id;
+    public int Id;
     private IBookingService? bookingService;
 
     [ObservableProperty]

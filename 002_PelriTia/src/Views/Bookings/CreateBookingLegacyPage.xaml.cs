@@ -13,6 +13,7 @@ public partial class CreateBookingLegacyPage : ContentPage
 	public CreateBookingLegacyPage(CreateBookingLegacyViewModel vm)
 	{
 		InitializeComponent();
+		InitializeBindings();
 		BindingContext = vm;
 	}
 
@@ -25,6 +26,7 @@ public partial class CreateBookingLegacyPage : ContentPage
             // this call only shows once the binding updates.
             OutboundDate.Focus();
         }
+#if ANDROID
         // Otherwise click it
         else if (OutboundDate.Handler is IDatePickerHandler pickerHandler &&
             pickerHandler.PlatformView is MauiDatePicker platformDatePicker)
@@ -33,6 +35,7 @@ public partial class CreateBookingLegacyPage : ContentPage
             // dialog.
             platformDatePicker.PerformClick();
         }
+#endif
 
         // If not selected, select the current date
         if(((CreateBookingLegacyViewModel)BindingContext).Form.Date == null)
@@ -47,6 +50,7 @@ public partial class CreateBookingLegacyPage : ContentPage
         {
             ReturnDate.Focus();
         }
+#if ANDROID
         // Otherwise click it
         else if (ReturnDate.Handler is IDatePickerHandler pickerHandler &&
             pickerHandler.PlatformView is MauiDatePicker platformDatePicker)
@@ -54,6 +58,7 @@ public partial class CreateBookingLegacyPage : ContentPage
             // If the outbound date is also null, the return date stays null after this handler.
             platformDatePicker.PerformClick();
         }
+#endif
 
         // If not selected, select the outbound date
         if(((CreateBookingLegacyViewModel)BindingContext).ReturnForm.Date == null)

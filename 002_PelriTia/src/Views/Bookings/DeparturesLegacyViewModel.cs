@@ -114,7 +114,7 @@ namespace PelriTia.Views.Bookings
             }
 
             departures = departures.Where(x => x.Pickup.Timings.DepartureTime > earliestBookableTime).ToList();
-            if (form.Direction == MibeNo.Direction.IN)
+            if (form.Direction == MibeNo.Direction.Inbound)
             {
                 // Return trips must leave strictly after the outbound arrival passed in; when no
                 // outbound departure is held, the current time is used instead.

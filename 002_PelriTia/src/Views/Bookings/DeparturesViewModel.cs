@@ -1,3 +1,5 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using PelriTia.Models;
 
 namespace PelriTia.Views.Bookings

@@ -77,7 +77,7 @@ public partial class MyBookingsViewModel : BaseBookingsViewModel
 
     private async Task ChooseDateRangeCommandAsync()
     {
-        var result = await popupService.ShowPopupAsync<PickerPopupViewModel, PickerSearchModel?>(Shell.Current, IStyleService.DefaultPopupOptions, new Dictionary<string, object>
+        var result = (await popupService.ShowPopupAsync<PickerPopupViewModel, PickerSearchModel?>(Shell.Current, IStyleService.DefaultPopupOptions, new Dictionary<string, object>
         {
             {"PlaceHolder", "Search by year or month" },
             {"Items", DateSpans.Select(x => new PickerSearchModel
@@ -90,7 +90,7 @@ public partial class MyBookingsViewModel : BaseBookingsViewModel
                 IsHighlighted = x.Item1 == CurrentDate.Item1
             }).ToList()
             }
-        }).Result;
+        })).Result;
 
         if (result != null)
         {

@@ -1,7 +1,7 @@
 using PelriTia.Models;
 using PelriTia.Views.Messaging;
 using PelriTia.Helpers;
-using static PelriTia.Resources.StringResources;
+using PelriTia.Resources.StringResources;
 using PelriTia.Services;
 using System.ComponentModel.DataAnnotations;
 using CommunityToolkit.Mvvm.ComponentModel;
