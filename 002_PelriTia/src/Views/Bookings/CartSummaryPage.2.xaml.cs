@@ -212,4 +212,41 @@ public partial class CartSummaryPage : ContentPage
 		rootGrid.Children.Add(scrollView);
 		Content = rootGrid;
 	}
+
+	// Price rows of the summary: a pricing item, and a discount with the code that gave it.
+	private sealed class ItemTemplateLoader
+	{
+		internal CartSummaryPage root;
+
+		internal object LoadDataTemplate() => PriceRow(
+			new MultiBinding { Bindings = { new Binding("Name"), new Binding("Quantity") }, StringFormat = "{0} x {1}" },
+			new Binding("Total.DisplayTotal"));
+	}
+
+	private sealed class DiscountTemplateLoader
+	{
+		internal CartSummaryPage root;
+
+		internal object LoadDataTemplate() => PriceRow(new Binding("CodeApplied"), new Binding("Total.DisplayTotal", stringFormat: "- {0}"));
+	}
+
+	private static Grid PriceRow(BindingBase name, BindingBase price)
+	{
+		var row = new Grid
+		{
+			ColumnDefinitions =
+			{
+				new ColumnDefinition(GridLength.Star),
+				new ColumnDefinition(GridLength.Auto)
+			}
+		};
+		var nameLabel = new Label();
+		nameLabel.SetBinding(Label.TextProperty, name);
+		row.Children.Add(nameLabel);
+		var priceLabel = new Label { HorizontalOptions = LayoutOptions.End };
+		Grid.SetColumn(priceLabel, 1);
+		priceLabel.SetBinding(Label.TextProperty, price);
+		row.Children.Add(priceLabel);
+		return row;
+	}
 }

@@ -1,3 +1,4 @@
+using Microsoft.Extensions.DependencyInjection;
 using PelriTia.Converters;
 using PelriTia.Models;
 using PelriTia.Views._Controls;
@@ -19,7 +20,7 @@ public partial class CreateBookingPage : ContentPage
 
     public CreateBookingPage()
     {
-        BindingContext = new CreateBookingViewModel();
+        BindingContext = PelriTiaApp.serviceProvider.GetRequiredService<CreateBookingViewModel>();
 
         // The named date pickers exist only after this call, so their limits must be set below it.
         InitializeComponent();
