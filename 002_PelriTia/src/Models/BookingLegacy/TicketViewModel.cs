@@ -15,6 +15,11 @@ namespace PelriTia.Models.BookingLegacy
     [ObservableObject]
     public partial class FareViewModel : TicketFareItemModel
     {
+        /// <summary>
+        /// How many of this fare the booking being edited is buying.
+        /// </summary>
+        [ObservableProperty]
+        int countInCart;
     }
 
     /// <summary>

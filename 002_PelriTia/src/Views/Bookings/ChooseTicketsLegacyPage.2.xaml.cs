@@ -9,9 +9,14 @@ namespace PelriTia.Views.Bookings;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class ChooseTicketsLegacyPage : ContentPage
 {
-	public ChooseTicketsLegacyPage()
+	public ChooseTicketsLegacyPage(ChooseTicketsLegacyViewModel vm)
 	{
 		InitializeComponent();
+		// The ticket rows look the page up by this name to reach its commands.
+		var scope = new Microsoft.Maui.Controls.Internals.NameScope();
+		((Microsoft.Maui.Controls.Internals.INameScope)scope).RegisterName(nameof(CurrentPage), this);
+		Microsoft.Maui.Controls.Internals.NameScope.SetNameScope(this, scope);
+		BindingContext = vm;
 	}
 
 	// Row template for a MyTicketViewModel.

@@ -8,6 +8,9 @@ public partial class ChooseTicketsLegacyPage
 {
     private sealed partial class rc
     {
+        internal ChooseTicketsLegacyPage root;
+        internal object[] parentValues;
+
         internal object LoadDataTemplate()
         {
             object FindResource(string key)

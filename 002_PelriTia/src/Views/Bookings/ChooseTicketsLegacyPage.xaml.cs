@@ -235,4 +235,8 @@ public partial class ChooseTicketsLegacyPage : ContentPage
         rootGrid.Children.Add(mainGrid);
         Content = rootGrid;
     }
+
+    // Item views of the two ticket lists, built by the templates in the sibling files.
+    private object LoadMyTicketTemplate() => CreateMyTicketTemplate().CreateContent();
+    private object LoadTicketTemplate() => new rc { root = this, parentValues = [] }.LoadDataTemplate();
 }

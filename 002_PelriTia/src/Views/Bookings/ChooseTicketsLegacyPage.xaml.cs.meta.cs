@@ -8,6 +8,9 @@ namespace PelriTia.Views.Bookings {
 
         private sealed partial class rc {
             internal sealed partial class rd {
+                internal ChooseTicketsLegacyPage root;
+                internal object[] parentValues;
+
 
                 /// <summary>
                 /// Builds a fresh view tree on each call, so rows never share controls.

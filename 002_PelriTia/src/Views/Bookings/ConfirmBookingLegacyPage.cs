@@ -123,6 +123,7 @@ namespace PelriTia.Views.Bookings
             // Called by the DataTemplate once per booking, so each item gets its own template
             // instance.
             var summary = new BookingSummaryTemplate();
+            summary.Content = CreateBookingView();
             // Page resources take precedence over application resources; if neither holds the key,
             // the template keeps its default style.
             if (Resources.TryGetValue("BookingSummaryStyle", out var style)

@@ -13,6 +13,10 @@ public partial class ConfirmBookingLegacyPage : ContentPage
     private object FindResource(string key) =>
         Resources.TryGetValue(key, out var value) ? value : Application.Current?.Resources[key];
 
+    // Item views of the two ticket lists, built by the templates in the sibling files.
+    private object CreateMyTicketView() => CreateExistingTicketTemplate().CreateContent();
+    private object CreatePurchasingTicketView() => CreateTicketFareTemplate().CreateContent();
+
     /// <summary>
     /// Builds one booking card in code. Every binding is relative to the card's binding context,
     /// which is one booking, except ticket visibility, which reads the page's view model.
