@@ -300,6 +300,82 @@ public partial class BookingPage : ContentPage
         Content = refreshView;
     }
 
+    // Item templates of the passenger groups, the additional products, the tickets and the stops.
+
+    private object CreatePassengerGroupItem()
+    {
+        var group = new VerticalStackLayout { Padding = new Thickness(0, 5) };
+        var title = new Label { StyleClass = new List<string> { "Bold" } };
+        title.SetBinding(Label.TextProperty, new Binding("DisplayText"));
+        group.Children.Add(title);
+        var names = new VerticalStackLayout();
+        names.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Passengers"));
+        BindableLayout.SetItemTemplate(names, new DataTemplate(() =>
+        {
+            var name = new Label { StyleClass = new List<string> { "Muted" } };
+            name.SetBinding(Label.TextProperty, new MultiBinding
+            {
+                Bindings = { new Binding("FirstName"), new Binding("LastName") },
+                StringFormat = "{0} {1}"
+            });
+            return name;
+        }));
+        group.Children.Add(names);
+        return group;
+    }
+
+    private object CreateCartFieldItem()
+    {
+        var row = new Grid
+        {
+            ColumnDefinitions =
+            {
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Auto)
+            }
+        };
+        var name = new Label();
+        name.SetBinding(Label.TextProperty, new MultiBinding
+        {
+            Bindings = { new Binding("Name"), new Binding("Quantity") },
+            StringFormat = "{0} x {1}"
+        });
+        row.Children.Add(name);
+        var total = new Label { StyleClass = new List<string> { "Bold" } };
+        Grid.SetColumn(total, 1);
+        total.SetBinding(Label.TextProperty, new Binding("Total", stringFormat: "{0:0.00}"));
+        row.Children.Add(total);
+        return row;
+    }
+
+    private object CreateEmptyCartFieldsItem() => new Label
+    {
+        Text = "None",
+        StyleClass = new List<string> { "Muted" }
+    };
+
+    private object CreateTicketItem()
+    {
+        var button = new Button
+        {
+            Text = AppResources.OpenTicket,
+            StyleClass = new List<string> { "Success" }
+        };
+        button.SetBinding(Button.CommandProperty, new Binding("BindingContext.ViewTicketCommand", source: this));
+        button.SetBinding(Button.CommandParameterProperty, new Binding("."));
+        return button;
+    }
+
+    private object CreateStopItem()
+    {
+        var row = new HorizontalStackLayout { Spacing = 8 };
+        row.Children.Add(new Image { Source = CreateIcon("bus", "ColorGrey") });
+        var name = new Label();
+        name.SetBinding(Label.TextProperty, new Binding("Stop.Name"));
+        row.Children.Add(name);
+        return row;
+    }
+
     /// <summary>
     /// Throws if the key is missing from application resources or holds another type.
     /// </summary>

@@ -2,8 +2,10 @@ namespace PelriTia.Views.Bookings
 {
     public partial class MyBookingsPage : global::Microsoft.Maui.Controls.ContentPage
     {
-        private sealed partial class ty
+        private sealed partial class ListHeaderTemplateLoader
         {
+            internal MyBookingsPage root;
+
             /// <summary>
             /// Each call builds a fresh header Grid with its own trigger and label bindings.
             /// </summary>

@@ -6,6 +6,16 @@ namespace PelriTia.Views.Bookings
 {
 	public partial class MyBookingsPage
 	{
+		private MyBookingsPage CurrentPage;
+
+		// The booking card, as the item template of the grouped list.
+		private sealed class BookingTemplateLoader
+		{
+			internal MyBookingsPage root;
+
+			internal object LoadDataTemplate() => root.LoadBookingTemplate();
+		}
+
 		private object LoadBookingTemplate()
 		{
 			var card = new Border
