@@ -527,9 +527,9 @@ public static class BookingEndpoints
                 service?.Id, o.LineName, o.LineId, Description = o.ServiceDescription, o.Origin, o.Destination, service?.OperatorCode, service?.TicketMachine,
                 Patterns = service?.Journeys.Where(j => j.Id == o.JourneyId).Select(j => new
                 {
-                    Objects = j.Items.Select((i, n) => new
+                    Objects = j.Items.Select(i => new
                     {
-                        Id = n + 1, Stop = new { AtcoCode = i.Stop.Id, i.Stop.Name, Location = new { i.Stop.Location.Latitude, i.Stop.Location.Longitude } }, Events = new object[0]
+                        Id = j.Id, Stop = new { AtcoCode = i.Stop.Id, i.Stop.Name, Location = new { i.Stop.Location.Latitude, i.Stop.Location.Longitude } }, Events = new object[0]
                     }),
                     BushubRouteRefs = new[] { j.Id }, Origin = j.Items[0].Stop.Name, Destination = j.Items[^1].Stop.Name
                 })
