@@ -307,6 +307,8 @@ public class BookingService : FareChartService, IBookingService
         var service = form.Service.Value as ServiceItem;
         var stop = form.Origin.Value as StopItem;
         var destination = form.Destination.Value as StopItem;
+        // A return form holds the submitted route; its journeys run from the destination back.
+        if (form.Direction == Direction.Inbound) (stop, destination) = (destination, stop);
 
         // Form values must be a ServiceItem and StopItems; other types become null and fail here.
         // The x.LineId parse throws on non-numeric ids.

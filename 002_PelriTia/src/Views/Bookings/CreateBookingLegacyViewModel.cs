@@ -107,10 +107,10 @@ public partial class CreateBookingLegacyViewModel : BaseCreateBookingViewModel
 			Form.ValidateOrThrow();
 			if (IsReturn)
 			{
-				// The way back runs the same service between the same stops, from the destination.
+				// The way back runs the same route; the search reverses its stops.
 				ReturnForm.Service = Form.Service;
-				ReturnForm.Origin = Form.Destination;
-				ReturnForm.Destination = Form.Origin;
+				ReturnForm.Origin = Form.Origin;
+				ReturnForm.Destination = Form.Destination;
 				ReturnForm.Passengers = Form.Passengers;
 				ReturnForm.ValidateOrThrow();
 			}
