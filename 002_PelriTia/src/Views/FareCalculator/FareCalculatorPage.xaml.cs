@@ -25,6 +25,7 @@ public partial class FareCalculatorPage : ContentPage
         // ANDROID
         else
         {
+#if ANDROID
             // Any platform other than iOS reaches this branch. If the handler or native view is
             // not a MauiDatePicker, no dialog opens, but the empty-date default below still runs.
             if (this.OutboundDate.Handler is IDatePickerHandler platformPicker
@@ -32,6 +33,7 @@ public partial class FareCalculatorPage : ContentPage
             {
                 mauiDatePicker.PerformClick();
             }
+#endif
         }
 
         // 値がnullだったら本日を入れる
@@ -53,6 +55,7 @@ public partial class FareCalculatorPage : ContentPage
         // ANDROID
         else
         {
+#if ANDROID
             if (this.ReturnDate.Handler is IDatePickerHandler platformPicker
                 && platformPicker.PlatformView is MauiDatePicker mauiDatePicker)
             {
@@ -60,6 +63,7 @@ public partial class FareCalculatorPage : ContentPage
                 // OutboundDate, which is still null if the outbound picker was never tapped.
                 mauiDatePicker.PerformClick();
             }
+#endif
         }
 
         // 値がnullの場合はOutboundDateを入れる

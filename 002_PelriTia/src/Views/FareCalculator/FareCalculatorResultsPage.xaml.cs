@@ -16,8 +16,14 @@ public partial class FareCalculatorResultsPage : ContentPage
 	}
 }
 
-public class FareCalculatorResultsViewModel(IServiceProvider serviceProvider) : BaseViewModel(serviceProvider)
+public class FareCalculatorResultsViewModel(IServiceProvider serviceProvider, IFareCalculatorService calculatorService) : BaseViewModel(serviceProvider)
 {
+	/// <summary>
+	/// The fares and the form of the last QueryFaresAsync, which ran before the navigation here.
+	/// </summary>
+	public BookingTimesResp? SearchFaresResults => calculatorService.SearchFaresResults;
+	public QueryTimesFormViewModel? SubmittedForm => calculatorService.SubmittedForm;
+
 	/// <summary>
 	/// Returning a completed task meets the base contract without doing any work.
 	/// </summary>
