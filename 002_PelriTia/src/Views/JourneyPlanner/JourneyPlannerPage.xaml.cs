@@ -30,6 +30,7 @@ public partial class JourneyPlannerPage : ContentPage
       return;
     }
 
+#if ANDROID
     // For Android, the control needs to be triggered manually
     var handler = Date.Handler as IDatePickerHandler;
     // Handler is null until the control is attached to a platform view, and the pattern check also
@@ -40,6 +41,7 @@ public partial class JourneyPlannerPage : ContentPage
       // Simulates a click on the native view so its own picker dialog opens.
       nativePicker.PerformClick();
     }
+#endif
   }
 
   private void Time_Tapped(object sender, TappedEventArgs e)
@@ -51,6 +53,7 @@ public partial class JourneyPlannerPage : ContentPage
       return;
     }
 
+#if ANDROID
     // For Android, the control needs to be triggered manually
     var handler = Time.Handler as ITimePickerHandler;
     // Same guard as the date picker: no handler or an unexpected view means the tap is ignored.
@@ -59,5 +62,6 @@ public partial class JourneyPlannerPage : ContentPage
     {
       nativePicker.PerformClick();
     }
+#endif
   }
 }

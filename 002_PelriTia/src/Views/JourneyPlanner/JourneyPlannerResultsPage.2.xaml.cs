@@ -8,6 +8,8 @@ public partial class JourneyPlannerResultsPage : ContentPage
 {
     private sealed partial class ly
     {
+        internal JourneyPlannerResultsPage root;
+
         internal object LoadDataTemplate()
         {
             HorizontalStackLayout stepLayout = new HorizontalStackLayout

@@ -1,12 +1,87 @@
 using System.Collections.Generic;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Layouts;
+using CommunityToolkit.Maui.Behaviors;
 using PelriTia.Models;
+using PelriTia.Resources.StringResources;
 
 namespace PelriTia.Views.JourneyPlanner;
 
 public partial class JourneyPlannerResultsPage : ContentPage
 {
+    public JourneyPlannerResultsPage(JourneyPlannerResultsViewModel vm)
+    {
+        InitializeComponent();
+        BindingContext = vm;
+    }
+
+    /// <summary>
+    /// The step chip template goes into the page's resources first, because each leg looks it up
+    /// when it is drawn.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        Resources = new ResourceDictionary
+        {
+            { "JourneyPlannerStepsTemplate", new DataTemplate(new ly { root = this }.LoadDataTemplate) },
+        };
+
+        Title = AppResources.Journeys;
+
+        // The routes are read from the journey planner service when the page appears.
+        var appearingBehavior = new EventToCommandBehavior { EventName = "Appearing" };
+        appearingBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("OnAppearingCommand"));
+        appearingBehavior.SetBinding(BindingContextProperty, new Binding("BindingContext", source: this));
+        Behaviors.Add(appearingBehavior);
+
+        var originLabel = new Label { StyleClass = new List<string> { "Heading2" } };
+        originLabel.SetBinding(Label.TextProperty, new Binding("Origin"));
+        var destinationLabel = new Label { StyleClass = new List<string> { "Heading2" } };
+        destinationLabel.SetBinding(Label.TextProperty, new Binding("Destination"));
+        var header = new VerticalStackLayout
+        {
+            Padding = new Thickness(20, 10),
+            Spacing = 5,
+            Children = { originLabel, new Label { Text = "to", StyleClass = new List<string> { "Muted" } }, destinationLabel }
+        };
+
+        var routes = new CollectionView
+        {
+            SelectionMode = SelectionMode.None,
+            ItemTemplate = new DataTemplate(CreateRouteTemplateContent),
+            EmptyView = new Label { Text = "No routes found", StyleClass = new List<string> { "NoItems" }, Padding = new Thickness(20) }
+        };
+        routes.SetBinding(ItemsView.ItemsSourceProperty, new Binding("Results.routes"));
+        Grid.SetRow(routes, 1);
+
+        Content = new Grid
+        {
+            RowDefinitions = { new RowDefinition(GridLength.Auto), new RowDefinition(GridLength.Star) },
+            Children = { header, routes }
+        };
+    }
+
+    /// <summary>
+    /// One route: its legs drawn with the leg template, the whole card opening the route's detail.
+    /// </summary>
+    private View CreateRouteTemplateContent()
+    {
+        var legsLayout = new VerticalStackLayout();
+        legsLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("legs"));
+        BindableLayout.SetItemTemplate(legsLayout, new DataTemplate(CreateLegTemplateContent));
+
+        var tap = new TapGestureRecognizer();
+        tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.ItemSelectedCommand", source: this));
+        tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+
+        var separator = new BoxView { HeightRequest = 1 };
+        separator.SetValue(VisualElement.BackgroundColorProperty, FindResource("ColorSeperator"));
+
+        var card = new VerticalStackLayout { Children = { legsLayout, separator } };
+        card.GestureRecognizers.Add(tap);
+        return card;
+    }
+
     /// <summary>
     /// Builds the visual for one journey option; every binding path is relative to the option's
     /// binding context, so the template only works with items exposing these member names.
