@@ -35,8 +35,9 @@ public partial class HomeViewModel : BaseViewModel
 	[ObservableProperty]
 	public List<BookingViewModelBase> bookingItems;
 
+	// A partial property, so HomePage's typed bindings (NewsFeed?.Link) can see its type.
 	[ObservableProperty]
-	FeedConfigurationModel<NewsItemModel> newsFeed;
+	public partial FeedConfigurationModel<NewsItemModel> NewsFeed { get; set; }
 
 	[ObservableProperty]
 	[NotifyPropertyChangedFor(nameof(ShowMap))]
@@ -134,7 +135,7 @@ public partial class HomeViewModel : BaseViewModel
 			{
 				await navigationService.GoToAsync("Service", new Dictionary<string, object>
 				{
-					{ nameof(ServiceViewModel.VehicleRef), MapService.CurrentVehicle.Vehicle.Ref }
+					{ "VehicleRef", MapService.CurrentVehicle.Vehicle.Ref }
 				});
 			});
 		}
@@ -172,7 +173,7 @@ public partial class HomeViewModel : BaseViewModel
 	{
 		await navigationService.GoToAsync("Booking", new Dictionary<string, object>
 		{
-			{ nameof(BookingViewModel.Id), arg }
+			{ "Id", arg }
 		});
 	}
 
@@ -199,8 +200,8 @@ public partial class HomeViewModel : BaseViewModel
 	{
 		await navigationService.GoToAsync("MTicket", new Dictionary<string, object>
 		{
-			{ nameof(MTicketViewModel.Id), trip.TicketId },
-			{ nameof(MTicketViewModel.TripId), trip.TripId },
+			{ "Id", trip.TicketId },
+			{ "TripId", trip.TripId },
 		});
 	}
 
