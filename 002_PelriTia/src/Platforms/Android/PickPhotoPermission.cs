@@ -1,5 +1,4 @@
 using Microsoft.Maui.ApplicationModel;
-using static Android.Provider.DocumentsContract;
 
 namespace PelriTia.Platforms.Android;
 
@@ -8,6 +7,7 @@ namespace PelriTia.Platforms.Android;
 /// </summary>
 public class PickPhotoPermission : Permissions.BasePlatformPermission
 {
+#if ANDROID
     public override (string androidPermission, bool isRuntime)[] RequiredPermissions
     {
         get
@@ -18,4 +18,5 @@ public class PickPhotoPermission : Permissions.BasePlatformPermission
             return results.ToArray();
         }
     }
+#endif
 }

@@ -9,6 +9,8 @@ namespace PelriTia.Views.Region;
 /// </summary>
 public partial class RegionPage : ContentPage
 {
+    private ContentPage CurrentPage;
+
     /// <summary>
     /// Builds the page in code; FindResource runs during the build, so every key it asks for must
     /// already be in page or application resources.
@@ -330,5 +332,43 @@ public partial class RegionPage : ContentPage
 
         // A missing key fails the page build rather than yielding null.
         throw new KeyNotFoundException($"StaticResource not found for key {key}");
+    }
+
+    private object CreateDummyCardTemplate() => CreateMapTemplate().CreateContent();
+
+    private object CreatePlaceholderTemplate() => CreateLoadingTemplate().CreateContent();
+
+    /// <summary>
+    /// A square tile of the featured view: the region's featured picture with its name on top;
+    /// a tap chooses the region.
+    /// </summary>
+    private View CreateFeaturedItemTemplate()
+    {
+        var tile = new Border { Margin = new Thickness(8), Padding = new Thickness(0) };
+        tile.SetBinding(VisualElement.WidthRequestProperty, new Binding(nameof(GridWidth), source: this));
+        tile.SetBinding(VisualElement.HeightRequestProperty, new Binding(nameof(GridWidth), source: this));
+
+        var tap = new TapGestureRecognizer();
+        tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.SelectedCommand", source: this));
+        tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+        tile.GestureRecognizers.Add(tap);
+
+        var content = new Grid();
+        var image = new Image { Aspect = Aspect.AspectFill };
+        image.SetBinding(Image.SourceProperty, new Binding("ImageFeatured"));
+        content.Children.Add(image);
+
+        var nameLabel = new Label
+        {
+            Margin = new Thickness(12),
+            VerticalOptions = LayoutOptions.End,
+            TextColor = Colors.White,
+            StyleClass = new List<string> { "Bold" }
+        };
+        nameLabel.SetBinding(Label.TextProperty, new Binding("DisplayName"));
+        content.Children.Add(nameLabel);
+
+        tile.Content = content;
+        return tile;
     }
 }

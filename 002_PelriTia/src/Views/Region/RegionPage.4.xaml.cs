@@ -8,7 +8,7 @@ using Microsoft.Maui.Controls;
 
 public partial class RegionPage : ContentPage
 {
-    private View LoadRegionItemTemplate()
+    private View CreateRegionItemTemplate()
     {
         // Page resources take priority; otherwise the application dictionary's indexer is used,
         // which throws when the key is absent there too.

@@ -127,6 +127,9 @@ namespace PelriTia.Views.Region
 
         private async Task ClearRegionCommandAsync()
         {
+            // Forgets the stored choice, so the list is shown again and a region must be chosen.
+            StorageHelper.Region = null;
+            Region = null;
         }
 
         public async Task GetRegions()

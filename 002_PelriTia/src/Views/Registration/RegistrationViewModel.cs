@@ -3,7 +3,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Maui.ApplicationModel;
 using PelriTia.Models;
-using PelriTia.Resources;
+using StringResources = PelriTia.Resources.StringResources;
 using PelriTia.Services;
 using PelriTia.Views.Authentication;
 
