@@ -19,6 +19,7 @@ public class BlurBorderHandler : BorderHandler
     {
     }
 
+#if ANDROID
     protected override void ConnectHandler(ContentViewGroup platformView)
     {
         base.ConnectHandler(platformView);
@@ -29,6 +30,7 @@ public class BlurBorderHandler : BorderHandler
     {
         base.DisconnectHandler(platformView);
     }
+#endif
 
     private void UpdateValuesBasedOnLayout()
     {

@@ -1,9 +1,11 @@
+#if ANDROID
 using Android.Content;
 using Android.Graphics;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Microsoft.Maui.Controls.Handlers.Compatibility;
+#endif
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Handlers;
 using Microsoft.Maui;
@@ -15,6 +17,7 @@ namespace PelriTia.Handlers;
 
 public class PreventScreenshotImageHandler : ImageHandler
 {
+#if ANDROID
     Window window;
 
     protected override void ConnectHandler(ImageView platformView)
@@ -34,4 +37,5 @@ public class PreventScreenshotImageHandler : ImageHandler
 
         window.ClearFlags(WindowManagerFlags.Secure);
     }
+#endif
 }

@@ -1,5 +1,7 @@
 using Microsoft.Maui.ApplicationModel;
+#if ANDROID
 using static Android.Provider.DocumentsContract;
+#endif
 
 namespace PelriTia.Platforms.Android;
 
@@ -8,6 +10,7 @@ namespace PelriTia.Platforms.Android;
 /// </summary>
 public class PickPhotoPermission : Permissions.BasePlatformPermission
 {
+#if ANDROID
     public override (string androidPermission, bool isRuntime)[] RequiredPermissions
     {
         get
@@ -18,4 +21,5 @@ public class PickPhotoPermission : Permissions.BasePlatformPermission
             return results.ToArray();
         }
     }
+#endif
 }
