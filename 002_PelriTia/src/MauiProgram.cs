@@ -3,6 +3,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using Firebase;
 using Flurl.Http.Configuration;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.LifecycleEvents;
 using PelriTia.Controls;
 using PelriTia.Handlers;
@@ -35,6 +36,15 @@ namespace PelriTia
 {
     public static class MauiProgram
     {
+        public static MauiApp CreateMauiApp()
+        {
+            var builder = MauiApp.CreateBuilder();
+            builder.UseMauiApp<PelriTiaApp>();
+            ConfigurePassengerAppBuilder(builder);
+            builder.Services.AddSingleton<NSAppShell>();
+            return builder.Build();
+        }
+
         public static MauiAppBuilder ConfigurePassengerAppBuilder(MauiAppBuilder appBuilder)
         {
             //.NET MAUI Community Toolkit

@@ -1,0 +1,33 @@
+// Stands in for the phone's user: reads commands from standard input, one a line, and prints the screen after each.
+using System.Globalization;
+using Firebase.RemoteConfig;
+using Microsoft.Maui.Devices.Sensors;
+using Phone;
+
+var dataFolder = Path.Combine(Path.GetTempPath(), "pelritia-phone");
+var options = new PhoneOptions();
+for (var i = 0; i + 1 < args.Length; i += 2)
+{
+	switch (args[i])
+	{
+		case "--data":
+			dataFolder = args[i + 1];
+			break;
+		case "--location":
+			var latLng = args[i + 1].Split(',').Select(n => double.Parse(n, CultureInfo.InvariantCulture)).ToArray();
+			options.Location = new Location(latLng[0], latLng[1]);
+			break;
+		case "--photo":
+			options.PhotoFile = args[i + 1];
+			break;
+		case "--remote":
+			var pair = args[i + 1].Split('=', 2);
+			FirebaseRemoteConfig.RemoteValues[pair[0]] = pair[1];
+			break;
+	}
+}
+
+using var phone = PhoneHost.Start(dataFolder, options);
+Console.Write(phone.Show());
+while (Console.ReadLine() is { } line && line.Trim() != "quit")
+	Console.Write(phone.Command(line));
