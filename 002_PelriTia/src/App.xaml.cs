@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Messaging;
-using Microsoft.Extensions.DependencyInjection;
 using PelriTia.Services;
 using static PelriTia.Models.WeakReferenceMessages;
 

@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using Firebase;
 using Flurl.Http.Configuration;
 using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.LifecycleEvents;
 using PelriTia.Controls;
 using PelriTia.Handlers;
