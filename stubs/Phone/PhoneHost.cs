@@ -11,6 +11,7 @@ using Firebase.Messaging;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Devices.Sensors;
+using Microsoft.Maui.Handlers;
 
 namespace Phone;
 
@@ -55,6 +56,9 @@ public sealed class PhoneHost : IDisposable
 			app.OnCreate();
 			app.StartActivity(app.PackageManager.GetLaunchIntentForPackage(app.PackageName)!);
 			var window = Microsoft.Maui.Controls.Application.Current!.Windows[0];
+			var handler = new WindowHandler();
+			handler.SetMauiContext(new MauiContext(((IPlatformApplication)app).Services));
+			window.Handler = handler;
 			var alertScreen = DispatchProxy.Create(AlertManagerType, typeof(AlertScreen));
 			((AlertScreen)alertScreen).Phone = this;
 			AlertManager.SetValue(window, alertScreen);
@@ -445,6 +449,15 @@ public sealed class PhoneHost : IDisposable
 		{
 			ui.Stop();
 		}
+	}
+
+	/// <summary>
+	/// The platform's window handler, as far as the app needs one: it hands the window's elements the
+	/// MauiContext whose services create a shell content's page and a route's page. It draws nothing.
+	/// </summary>
+	sealed class WindowHandler() : ElementHandler<IWindow, object>(new PropertyMapper<IWindow, WindowHandler>())
+	{
+		protected override object CreatePlatformElement() => new();
 	}
 
 	/// <summary>The window's alert manager: an alert stays on the screen until a button is tapped.</summary>

@@ -27,7 +27,10 @@ for (var i = 0; i + 1 < args.Length; i += 2)
 	}
 }
 
+// The screen goes to standard output; what the app itself writes to the console is its log, as logcat, on standard error.
+var screen = Console.Out;
+Console.SetOut(Console.Error);
 using var phone = PhoneHost.Start(dataFolder, options);
-Console.Write(phone.Show());
+screen.Write(phone.Show());
 while (Console.ReadLine() is { } line && line.Trim() != "quit")
-	Console.Write(phone.Command(line));
+	screen.Write(phone.Command(line));

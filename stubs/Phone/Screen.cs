@@ -52,8 +52,8 @@ sealed class Screen
 	public static string? Describe(Element element) => element switch
 	{
 		Label label => label.FormattedText is { } formatted ? string.Concat(formatted.Spans.Select(s => s.Text)) : label.Text,
-		Button button => $"({Name(button.Text, button.AutomationId)}{(button.IsEnabled ? "" : ", disabled")})",
-		ImageButton button => $"({Name(button.AutomationId, Source(button.Source))}{(button.IsEnabled ? "" : ", disabled")})",
+		Button button => Tappable(Name(button.Text, button.AutomationId) ?? Source(button.ImageSource), button),
+		ImageButton button => Tappable(Name(button.AutomationId, Source(button.Source)), button),
 		Entry entry => $"[{entry.Placeholder}: {(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}]",
 		Editor editor => $"[{editor.Placeholder}: {editor.Text}]",
 		SearchBar search => $"[{search.Placeholder}: {search.Text}]",
@@ -69,6 +69,9 @@ sealed class Screen
 	};
 
 	static string? Name(string? first, string? second) => string.IsNullOrEmpty(first) ? second : first;
+
+	/// <summary>A button shows its name, or nothing when it has none to tap it by (an icon).</summary>
+	static string? Tappable(string? name, VisualElement button) => string.IsNullOrEmpty(name) ? null : $"({name}{(button.IsEnabled ? "" : ", disabled")})";
 
 	/// <summary>Font icons draw no text worth reading, so they are left out.</summary>
 	static string? Source(ImageSource? source) => source switch
