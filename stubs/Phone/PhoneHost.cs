@@ -33,7 +33,6 @@ public sealed class PhoneHost : IDisposable
 	readonly List<string> events = new();
 	readonly List<AlertArguments> alerts = new();
 	readonly List<Exception> crashes = new();
-	readonly Android.App.Application application;
 	int notificationsShown;
 
 	/// <summary>
@@ -45,11 +44,12 @@ public sealed class PhoneHost : IDisposable
 
 	PhoneHost(string dataFolder, PhoneOptions options)
 	{
+		Network.Listen();
 		ui = new UiThread(Crashed);
 		Essentials.Install(dataFolder, options, ui, Report);
 		// A new process: nothing of an app started before is listening.
 		WeakReferenceMessenger.Default.Reset();
-		application = ui.Run(() =>
+		ui.Run(() =>
 		{
 			var type = Assembly.Load("PelriTia").GetTypes().Single(t => t.IsDefined(typeof(ApplicationAttribute)));
 			var app = (Android.App.Application)Activator.CreateInstance(type)!;
@@ -64,7 +64,7 @@ public sealed class PhoneHost : IDisposable
 			AlertManager.SetValue(window, alertScreen);
 			if (window.Page is Shell shell)
 				shell.Navigated += (_, _) => ShowCurrentPage();
-			return app;
+			return true;
 		}).GetAwaiter().GetResult();
 		WaitIdle();
 	}
@@ -167,25 +167,28 @@ public sealed class PhoneHost : IDisposable
 		}
 		if (Shell is not { } shell)
 			return "the app is closed";
-		if (shell.FlyoutIsPresented && Screen.Find(FlyoutLines(shell), text) is { } entry)
+		if (shell.FlyoutIsPresented)
 		{
+			if (Screen.Find(FlyoutLines(shell), text) is not { } entry)
+				return $"nothing to tap at '{text}'";
 			if (entry.Element is BaseShellItem or MenuItem)
 			{
 				shell.FlyoutIsPresented = false;
 				((IShellController)shell).OnFlyoutItemSelected(entry.Element);
 				return null;
 			}
-			return Screen.TapTarget(entry)?.Invoke() is "disabled" ? $"'{text}' is disabled" : null;
+			return Press(entry, text);
 		}
 		if (Popups(shell).LastOrDefault() is null && UnderPopups(shell)?.ToolbarItems.FirstOrDefault(t => text.Equals(t.Text, StringComparison.OrdinalIgnoreCase)) is IMenuItemController item)
 		{
 			item.Activate();
 			return null;
 		}
-		if (Screen.Find(TopLines(shell), text) is not { } line)
-			return $"nothing to tap at '{text}'";
-		return Screen.TapTarget(line) is { } target ? target() is "disabled" ? $"'{text}' is disabled" : null : $"'{text}' takes no tap";
+		return Screen.Find(TopLines(shell), text) is { } line ? Press(line, text) : $"nothing to tap at '{text}'";
 	});
+
+	static string? Press(Line line, string text) => Screen.TapTarget(line) is not { } target ? $"'{text}' takes no tap"
+		: target() is "disabled" ? $"'{text}' is disabled" : null;
 
 	/// <summary>Types into the entry, editor or search bar found by placeholder, AutomationId or the label before it; a search bar then searches.</summary>
 	public string Enter(string field, string text) => Touch(() =>
@@ -478,6 +481,9 @@ public sealed class PhoneHost : IDisposable
 static class Network
 {
 	static int inFlight;
+
+	/// <summary>Starts counting; requests already under way are not counted.</summary>
+	public static void Listen() { }
 
 	static Network() => DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
 	{
