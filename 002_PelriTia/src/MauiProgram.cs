@@ -35,6 +35,15 @@ namespace PelriTia
 {
     public static class MauiProgram
     {
+        public static MauiApp CreateMauiApp()
+        {
+            var builder = MauiApp.CreateBuilder();
+            builder.UseMauiApp<PelriTiaApp>();
+            ConfigurePassengerAppBuilder(builder);
+            builder.Services.AddSingleton<NSAppShell>();
+            return builder.Build();
+        }
+
         public static MauiAppBuilder ConfigurePassengerAppBuilder(MauiAppBuilder appBuilder)
         {
             //.NET MAUI Community Toolkit

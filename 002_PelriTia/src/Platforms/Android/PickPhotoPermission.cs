@@ -1,4 +1,7 @@
 using Microsoft.Maui.ApplicationModel;
+#if ANDROID
+using static Android.Provider.DocumentsContract;
+#endif
 
 namespace PelriTia.Platforms.Android;
 
