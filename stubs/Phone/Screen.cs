@@ -126,10 +126,11 @@ sealed class Screen
 		if (template is DataTemplateSelector selector)
 			template = selector.SelectTemplate(item, items);
 		view = item as View ?? template?.CreateContent() as View ?? new Label { Text = item.ToString() };
-		if (view.Parent == null)
-			items.AddLogicalChild(view);
+		// As the platform's item holder does: the item is the view's context before it joins the list.
 		if (view != item)
 			view.BindingContext = item;
+		if (view.Parent == null)
+			items.AddLogicalChild(view);
 		return cache[item] = view;
 	}
 
