@@ -69,6 +69,7 @@ public static class ContentEndpoints
             list.Add(x.NewToken);
             return new { Token = x.NewToken, ExpiryDate = s.Now.AddDays(60) };
         });
+        app.MapGet("/test/push-tokens", (string email) => s.UserByEmail(email)?.PushTokens);
 
         var my = app.MapGroup("/api").Authorized(s);
         my.MapGet("/notifications", (HttpContext c) => new
