@@ -13,10 +13,10 @@ public partial class NewsFeed : ContentView
         InitializeComponent();
     }
 
-    /// <summary>
-    /// The feed's own link, run by a tap on its title; the page sets them under Button's
-    /// properties.
-    /// </summary>
-    public System.Windows.Input.ICommand Command => (System.Windows.Input.ICommand)GetValue(Button.CommandProperty);
-    public object CommandParameter => GetValue(Button.CommandParameterProperty);
+    public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(System.Windows.Input.ICommand), typeof(NewsFeed));
+    public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(NewsFeed));
+
+    /// <summary>The feed's own link, run by a tap on its title.</summary>
+    public System.Windows.Input.ICommand Command => (System.Windows.Input.ICommand)GetValue(CommandProperty);
+    public object CommandParameter => GetValue(CommandParameterProperty);
 }
