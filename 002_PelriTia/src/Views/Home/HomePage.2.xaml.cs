@@ -1,5 +1,6 @@
 using Microsoft.Maui.Controls;
 using PelriTia.Converters;
+using PelriTia.Views._Templates;
 
 namespace PelriTia.Views.Home
 {
@@ -39,12 +40,12 @@ namespace PelriTia.Views.Home
                 static (HomeViewModel src) => src.NewsFeed,
                 converter: new IsNotNullObjectConverter());
 
-            NewsCarrousel.SetBinding(Button.CommandProperty,
+            NewsCarrousel.SetBinding(NewsFeed.CommandProperty,
                 static (HomeViewModel src) => src.GoToUrlCommand);
 
             // With no news item the parameter becomes null rather than throwing, so GoToUrlCommand
             // can receive null.
-            NewsCarrousel.SetBinding(Button.CommandParameterProperty,
+            NewsCarrousel.SetBinding(NewsFeed.CommandParameterProperty,
                 static (HomeViewModel src) => src.NewsFeed?.Link);
 
             // The title falls back to null, which leaves the label empty, while NewsFeed is unset.

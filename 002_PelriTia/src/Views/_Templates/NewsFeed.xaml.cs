@@ -14,9 +14,19 @@ public partial class NewsFeed : ContentView
     }
 
     /// <summary>
-    /// The feed's own link, run by a tap on its title; the page sets them under Button's
-    /// properties.
+    /// Run with CommandParameter (the feed's own link) by a tap on the feed's title.
     /// </summary>
-    public System.Windows.Input.ICommand Command => (System.Windows.Input.ICommand)GetValue(Button.CommandProperty);
-    public object CommandParameter => GetValue(Button.CommandParameterProperty);
+    public System.Windows.Input.ICommand Command
+    {
+        get => (System.Windows.Input.ICommand)GetValue(CommandProperty);
+        set => SetValue(CommandProperty, value);
+    }
+    public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(System.Windows.Input.ICommand), typeof(NewsFeed));
+
+    public object CommandParameter
+    {
+        get => GetValue(CommandParameterProperty);
+        set => SetValue(CommandParameterProperty, value);
+    }
+    public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(NewsFeed));
 }
