@@ -111,7 +111,12 @@ public sealed class PhoneHost : IDisposable
 		var created = content != null && content.Page == null && content.GetOrCreateContent() != null;
 		foreach (var page in shell.Navigation.ModalStack.Append(shell.CurrentPage))
 			if (page != null)
+			{
 				page.IsPlatformEnabled = true;
+				// A map on the page gets its handler, as the platform's map view would.
+				foreach (var map in page.GetVisualTreeDescendants().OfType<Microsoft.Maui.Controls.Maps.Map>().Where(m => m.Handler == null))
+					Microsoft.Maui.Platform.ElementExtensions.ToHandler(map, shell.Window.Handler!.MauiContext!);
+			}
 		return created;
 	}
 
