@@ -13,10 +13,20 @@ public partial class NewsFeed : ContentView
         InitializeComponent();
     }
 
+    /// <summary>
+    /// Run with CommandParameter (the feed's own link) by a tap on the feed's title.
+    /// </summary>
+    public System.Windows.Input.ICommand Command
+    {
+        get => (System.Windows.Input.ICommand)GetValue(CommandProperty);
+        set => SetValue(CommandProperty, value);
+    }
     public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(System.Windows.Input.ICommand), typeof(NewsFeed));
-    public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(NewsFeed));
 
-    /// <summary>The feed's own link, run by a tap on its title.</summary>
-    public System.Windows.Input.ICommand Command => (System.Windows.Input.ICommand)GetValue(CommandProperty);
-    public object CommandParameter => GetValue(CommandParameterProperty);
+    public object CommandParameter
+    {
+        get => GetValue(CommandParameterProperty);
+        set => SetValue(CommandParameterProperty, value);
+    }
+    public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(NewsFeed));
 }
