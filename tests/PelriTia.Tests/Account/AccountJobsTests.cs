@@ -32,9 +32,9 @@ public class AccountJobsTests
     }
 
     /// <summary>Zoe has an account on the server (made on another device).</summary>
-    static async Task RegisterAsync(PhoneApp app) =>
+    static async Task RegisterAsync(PhoneApp app, string firstName = "Zoe", string lastName = "Quinn") =>
         (await app.Server.PostAsJsonAsync("/api/account/register",
-            new { Username = Email, Password, Terms = true, FirstName = "Zoe", LastName = "Quinn", client_id = "test" })).EnsureSuccessStatusCode();
+            new { Username = Email, Password, Terms = true, FirstName = firstName, LastName = lastName, client_id = "test" })).EnsureSuccessStatusCode();
 
     /// <summary>Account, Sign in, her e-mail and the password, terms ticked, Next.</summary>
     static string LogIn(PhoneApp app, string password)
@@ -218,6 +218,26 @@ public class AccountJobsTests
         var readOnly = app.Do("tap Your Details");
         Assert.Contains("Account_YourDetailsReadonly", readOnly);
         Assert.Contains("+447700900123", readOnly);
+    }
+
+    [Fact]
+    public async Task B10_complete_the_profile_when_checkout_asks_for_it()
+    {
+        await using var app = await PhoneApp.StartAsync(Settings("FEATURE_TICKETS", "OPTION_DISABLE_PROFILE_IMAGE"));
+        app.Do("tap Northvale");
+        await RegisterAsync(app, null, null);
+        LogIn(app, Password);
+        app.Do("go ///BuyTickets");
+        app.Do("tap View Fares");
+        app.Do("tap Buy");
+        Assert.Contains("Complete your profile", app.Do("tap Proceed to Checkout"));
+        Assert.Contains("Your profile is not complete.", app.Do("tap Done"));
+        app.Do("back");
+        app.Do("tap Proceed to Checkout");
+        app.Do("enter \"First name\" Zoe");
+        app.Do("enter \"Last name\" Quinn");
+        Assert.Contains("> toast: Your details have been saved.", app.Do("tap Save"));
+        Assert.Contains("/Checkout)", app.Do("tap Done"));
     }
 
     [Fact]
