@@ -113,13 +113,14 @@ public partial class JourneyPlannerViewModel : BaseViewModel
     internal override async Task OnAppearing()
     {
         // The page appears again after each popup and on the way back from the results, so the
-        // chosen date and time are only set to now while they lie in the past.
-        Form.MinDate = DateTime.Today;
-        if (Form.Date < Form.MinDate)
+        // chosen date and time are only set to now while they lie in the past. The minimum date
+        // comes after, as the date picker raises an earlier date to it.
+        if (Form.Date < DateTime.Today)
         {
             Form.Date = DateTime.Today;
             Form.Time = new TimeSpan(DateTime.Now.Hour, DateTime.Now.Minute, 0);
         }
+        Form.MinDate = DateTime.Today;
     }
 
     internal override async Task OnDisappearing()
