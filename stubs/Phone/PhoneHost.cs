@@ -195,7 +195,7 @@ public sealed class PhoneHost : IDisposable
 	static string? Press(Line line, string text) => Screen.TapTarget(line) is not { } target ? $"'{text}' takes no tap"
 		: target() is "disabled" ? $"'{text}' is disabled" : null;
 
-	/// <summary>Types into the entry, editor or search bar found by placeholder, AutomationId or the label before it; a search bar then searches.</summary>
+	/// <summary>Types into the entry, editor or search bar found by placeholder, AutomationId or the label before it; a search bar then searches, an entry gets the keyboard's return key.</summary>
 	public string Enter(string field, string text) => Touch(() =>
 	{
 		if (Field(field, l => l.Element is InputView) is not InputView input)
@@ -203,6 +203,8 @@ public sealed class PhoneHost : IDisposable
 		input.Text = text;
 		if (input is SearchBar search)
 			((ISearchBarController)search).OnSearchButtonPressed();
+		if (input is Entry entry)
+			((IEntryController)entry).SendCompleted();
 		return null;
 	});
 
@@ -334,21 +336,22 @@ public sealed class PhoneHost : IDisposable
 		};
 	}
 
-	/// <summary>Words split at spaces; "double quotes" keep spaces in one word (key="a b" too).</summary>
+	/// <summary>Words split at spaces; "double quotes" keep spaces in one word (key="a b" too), and "" is an empty word (a field with no name).</summary>
 	static List<string> Words(string line)
 	{
 		var words = new List<string>();
 		var word = new StringBuilder();
-		var quoted = false;
+		bool quoted = false, hadQuotes = false;
 		foreach (var c in line.Trim() + " ")
 		{
 			if (c == '"')
-				quoted = !quoted;
+				(quoted, hadQuotes) = (!quoted, true);
 			else if (c == ' ' && !quoted)
 			{
-				if (word.Length > 0)
+				if (word.Length > 0 || hadQuotes)
 					words.Add(word.ToString());
 				word.Clear();
+				hadQuotes = false;
 			}
 			else
 				word.Append(c);
