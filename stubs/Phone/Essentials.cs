@@ -40,6 +40,7 @@ static class Essentials
 		Set(typeof(PhoneDialer), "SetDefault", apps);
 		Set(typeof(HapticFeedback), "SetDefault", new PhoneHaptics());
 		Set(typeof(MediaPicker), "SetDefault", new PhoneMediaPicker(options.PhotoFile));
+		Microsoft.Maui.Controls.DependencyService.RegisterSingleton<Microsoft.Maui.Controls.Internals.IFontNamedSizeService>(new PhoneFontSizes());
 	}
 
 	static void Set(Type type, string setter, object? implementation) =>
@@ -255,6 +256,20 @@ class PhoneHaptics : IHapticFeedback
 	public bool IsSupported => true;
 
 	public void Perform(HapticFeedbackType type) { }
+}
+
+/// <summary>The text sizes (sp) of the phone's named text appearances, for Device.GetNamedSize.</summary>
+class PhoneFontSizes : Microsoft.Maui.Controls.Internals.IFontNamedSizeService
+{
+	public double GetNamedSize(Microsoft.Maui.Controls.NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+	{
+		Microsoft.Maui.Controls.NamedSize.Micro => 10,
+		Microsoft.Maui.Controls.NamedSize.Caption => 12,
+		Microsoft.Maui.Controls.NamedSize.Medium => 18,
+		Microsoft.Maui.Controls.NamedSize.Large => 22,
+		Microsoft.Maui.Controls.NamedSize.Title => 24,
+		_ => 14
+	};
 }
 
 /// <summary>The gallery and the camera give the photo file named by option; without one the user backs out (null).</summary>

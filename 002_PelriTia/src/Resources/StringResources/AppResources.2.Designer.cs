@@ -975,7 +975,7 @@ namespace PelriTia.Resources.StringResources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to dd/MM/yyyy HH:mm:ss.
+        ///   Looks up a localized string similar to {0:dd/MM/yyyy HH:mm:ss}.
         /// </summary>
         internal static string DateTimeFormat {
             get {

@@ -20,6 +20,7 @@ public partial class BuyTicketsViewModel : BaseViewModel, IQueryAttributable
     private int? groupId;
     private string[] tags = [];
     private List<TicketViewModel> Items = [];
+    private int loads;
 
     [ObservableProperty]
     string searchString;
@@ -70,10 +71,15 @@ public partial class BuyTicketsViewModel : BaseViewModel, IQueryAttributable
         try
         {
             IsBusy = true;
+            var load = ++loads;
             var region = StorageHelper.Region?.Name;
             var tickets = groupId is int id
                 ? await apiService.GetGroupTickets(id, 100, 0, null, region, tags, null)
                 : await apiService.GetTickets(100, 0, null, region, tags, null);
+
+            // A later load (another filter, or the page appearing again) has the newer list.
+            if (load != loads)
+                return;
 
             HasSplitFares = tickets.Objects.All(x => x.Fares.Count() == 1);
             Items = HasSplitFares
