@@ -44,10 +44,20 @@ sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
 
 	public bool IsOnThread => Thread.CurrentThread == thread;
 
+	/// <summary>Once the app has closed (Stop), work posted by its leftover timers is dropped.</summary>
 	public void Post(Action work)
 	{
 		Interlocked.Increment(ref pending);
-		queue.Add(work);
+		if (!queue.IsAddingCompleted)
+		{
+			try
+			{
+				queue.Add(work);
+				return;
+			}
+			catch (InvalidOperationException) { }
+		}
+		Interlocked.Decrement(ref pending);
 	}
 
 	public void Stop() => queue.CompleteAdding();
