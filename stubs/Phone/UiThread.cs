@@ -44,19 +44,19 @@ sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
 
 	public bool IsOnThread => Thread.CurrentThread == thread;
 
-	/// <summary>Once the app is closed the looper has quit and, as on Android, work posted to it is dropped.</summary>
+	/// <summary>Once the app has closed (Stop), work posted by its leftover timers is dropped.</summary>
 	public void Post(Action work)
 	{
 		Interlocked.Increment(ref pending);
 		if (!queue.IsAddingCompleted)
+		{
 			try
 			{
 				queue.Add(work);
 				return;
 			}
-			catch (InvalidOperationException)
-			{
-			}
+			catch (InvalidOperationException) { }
+		}
 		Interlocked.Decrement(ref pending);
 	}
 
