@@ -1,7 +1,8 @@
-// Stands in for the phone's MAUI Essentials, which plain net10.0 leaves empty: storage kept in the phone's data folder, the device's facts, and the apps a link opens.
+// Stands in for the phone's MAUI Essentials, which plain net10.0 leaves empty: storage kept in the phone's data folder, the device's facts, the apps a link opens, permissions, picked files and named font sizes.
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json;
+using HarmonyLib;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Microsoft.Maui.Devices;
@@ -40,6 +41,10 @@ static class Essentials
 		Set(typeof(PhoneDialer), "SetDefault", apps);
 		Set(typeof(HapticFeedback), "SetDefault", new PhoneHaptics());
 		Set(typeof(MediaPicker), "SetDefault", new PhoneMediaPicker(options.PhotoFile));
+		EssentialsBodies.Install(new StoredValues(Path.Combine(dataFolder, "permissions.json")));
+#pragma warning disable CS0612, CS0618 // what Android's MAUI registers for FontSize="Small" and Device.GetNamedSize
+		DependencyService.Register<Microsoft.Maui.Controls.Internals.IFontNamedSizeService, PhoneFontSizes>();
+#pragma warning restore CS0612, CS0618
 	}
 
 	static void Set(Type type, string setter, object? implementation) =>
@@ -256,6 +261,83 @@ class PhoneHaptics : IHapticFeedback
 
 	public void Perform(HapticFeedbackType type) { }
 }
+
+/// <summary>
+/// Plain net10.0 gives a permission's status and a picked file's contents no setter: each throws in
+/// its base class, so the phone puts its own body in their place, as Android's build of Essentials has.
+/// The phone's user allows each permission the app asks for; Android keeps the grant.
+/// </summary>
+static class EssentialsBodies
+{
+	static StoredValues granted = null!;
+
+	static readonly Harmony Patches = new("phone");
+
+	/// <summary>Once a process; a later phone in the same process brings its own grants.</summary>
+	public static void Install(StoredValues grants)
+	{
+		granted = grants;
+		if (Patches.GetPatchedMethods().Any())
+			return;
+		var permission = typeof(Permissions.BasePlatformPermission);
+		Patch(permission, nameof(Permissions.BasePermission.CheckStatusAsync), nameof(CheckStatus));
+		Patch(permission, nameof(Permissions.BasePermission.RequestAsync), nameof(Request));
+		Patch(permission, nameof(Permissions.BasePermission.EnsureDeclared), nameof(Declared));
+		Patch(permission, nameof(Permissions.BasePermission.ShouldShowRationale), nameof(NoRationale));
+		Patch(typeof(FileBase), "PlatformOpenReadAsync", nameof(OpenRead));
+	}
+
+	static void Patch(Type type, string method, string body) =>
+		Patches.Patch(AccessTools.Method(type, method), prefix: new HarmonyMethod(typeof(EssentialsBodies), body));
+
+	/// <summary>Android says Denied for a permission it was never asked for.</summary>
+	static bool CheckStatus(Permissions.BasePermission __instance, ref Task<PermissionStatus> __result)
+	{
+		__result = Task.FromResult(granted.TryGet(__instance.GetType().Name, out _) ? PermissionStatus.Granted : PermissionStatus.Denied);
+		return false;
+	}
+
+	static bool Request(Permissions.BasePermission __instance, ref Task<PermissionStatus> __result)
+	{
+		granted.Set(__instance.GetType().Name, nameof(PermissionStatus.Granted));
+		__result = Task.FromResult(PermissionStatus.Granted);
+		return false;
+	}
+
+	static bool Declared() => false;
+
+	static bool NoRationale(ref bool __result)
+	{
+		__result = false;
+		return false;
+	}
+
+	static bool OpenRead(FileBase __instance, ref Task<Stream> __result)
+	{
+		__result = Task.FromResult<Stream>(File.OpenRead(__instance.FullPath));
+		return false;
+	}
+}
+
+/// <summary>Android's default text sizes, in sp: a label's default is the small size, an entry's or editor's the medium one, a button's 14.</summary>
+#pragma warning disable CS0612, CS0618
+class PhoneFontSizes : Microsoft.Maui.Controls.Internals.IFontNamedSizeService
+{
+	public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+	{
+		NamedSize.Default when typeof(Label).IsAssignableFrom(targetElementType) => 14,
+		NamedSize.Default when typeof(Button).IsAssignableFrom(targetElementType) => 14,
+		NamedSize.Default or NamedSize.Medium => 18,
+		NamedSize.Micro => 10,
+		NamedSize.Small or NamedSize.Header => 14,
+		NamedSize.Large => 22,
+		NamedSize.Body or NamedSize.Subtitle => 16,
+		NamedSize.Caption => 12,
+		NamedSize.Title => 24,
+		_ => throw new ArgumentOutOfRangeException(nameof(size)),
+	};
+}
+#pragma warning restore CS0612, CS0618
 
 /// <summary>The gallery and the camera give the photo file named by option; without one the user backs out (null).</summary>
 class PhoneMediaPicker(string? photoFile) : IMediaPicker
