@@ -54,16 +54,23 @@ public sealed class PhoneHost : IDisposable
 			var type = Assembly.Load("PelriTia").GetTypes().Single(t => t.IsDefined(typeof(ApplicationAttribute)));
 			var app = (Android.App.Application)Activator.CreateInstance(type)!;
 			app.OnCreate();
+			// As the activity's platform window does: the window is drawn, its shown page with it,
+			// before the activity tells the app that it has started.
+			Microsoft.Maui.Controls.Application.Current!.ChildAdded += (_, e) =>
+			{
+				if (e.Element is not Window window)
+					return;
+				var handler = new WindowHandler();
+				handler.SetMauiContext(new MauiContext(((IPlatformApplication)app).Services));
+				window.Handler = handler;
+				var alertScreen = DispatchProxy.Create(AlertManagerType, typeof(AlertScreen));
+				((AlertScreen)alertScreen).Phone = this;
+				AlertManager.SetValue(window, alertScreen);
+				if (window.Page is Shell shell)
+					shell.Navigated += (_, _) => ShowCurrentPage();
+				ShowCurrentPage();
+			};
 			app.StartActivity(app.PackageManager.GetLaunchIntentForPackage(app.PackageName)!);
-			var window = Microsoft.Maui.Controls.Application.Current!.Windows[0];
-			var handler = new WindowHandler();
-			handler.SetMauiContext(new MauiContext(((IPlatformApplication)app).Services));
-			window.Handler = handler;
-			var alertScreen = DispatchProxy.Create(AlertManagerType, typeof(AlertScreen));
-			((AlertScreen)alertScreen).Phone = this;
-			AlertManager.SetValue(window, alertScreen);
-			if (window.Page is Shell shell)
-				shell.Navigated += (_, _) => ShowCurrentPage();
 			return true;
 		}).GetAwaiter().GetResult();
 		WaitIdle();
@@ -267,9 +274,12 @@ public sealed class PhoneHost : IDisposable
 		return null;
 	});
 
+	/// <summary>Opens the flyout, unless a modal page or popup covers the shell, as on Android.</summary>
 	public string Flyout() => Touch(() =>
 	{
-		Shell!.FlyoutIsPresented = true;
+		if (Shell!.Navigation.ModalStack.Count > 0)
+			return "a modal page covers the flyout";
+		Shell.FlyoutIsPresented = true;
 		return null;
 	});
 

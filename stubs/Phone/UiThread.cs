@@ -44,10 +44,18 @@ sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
 
 	public bool IsOnThread => Thread.CurrentThread == thread;
 
+	/// <summary>Once the looper has stopped, work that arrives late (a reply to a request of the closed app) is dropped.</summary>
 	public void Post(Action work)
 	{
 		Interlocked.Increment(ref pending);
-		queue.Add(work);
+		try
+		{
+			queue.Add(work);
+		}
+		catch (InvalidOperationException) when (queue.IsAddingCompleted)
+		{
+			Interlocked.Decrement(ref pending);
+		}
 	}
 
 	public void Stop() => queue.CompleteAdding();
