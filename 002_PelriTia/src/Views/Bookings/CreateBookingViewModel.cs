@@ -15,8 +15,9 @@ public class CreateBookingViewModel(IServiceProvider serviceProvider, IBookingSe
 
 	public void ApplyQueryAttributes(IDictionary<string, object> query)
 	{
+		// A bool from the app's own navigation, or "true" from a route's query string.
 		if (query.TryGetValue("redeem", out var redeem))
-			Form.IsRedeem = (bool)redeem;
+			Form.IsRedeem = Convert.ToBoolean(redeem);
 
 		// Home's "Where to?" opens the page with the origin picker already showing.
 		if (query.TryGetValue("open", out var open) && (string)open == "OriginPopup")
