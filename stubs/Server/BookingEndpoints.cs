@@ -463,7 +463,7 @@ public static class BookingEndpoints
                     .Select(a => new { Name = a.Description, Total = s.Price(a.Cost), Quantity = 1 }),
                 Outbound = Pricing("Outbound", x.Outbound), Inbound = Pricing("Inbound", x.Inbound),
                 SubTotal = s.Price(t.total + t.discount),
-                Discount = x.PromoCode == null ? null : new { PromoCode = x.PromoCode, Items = new[] { new { CodeApplied = x.PromoCode, Total = s.Price(t.discount) } }, Total = s.Price(t.discount) },
+                Discount = new { PromoCode = x.PromoCode, Items = x.PromoCode == null ? [] : new[] { new { CodeApplied = x.PromoCode, Total = s.Price(t.discount) } }, Total = s.Price(t.discount) },
                 Total = s.Price(t.total)
             },
             PaymentTypesAvailable = t.total > 0 ? new[] { "Card" } : new[] { "Complimentary" },
