@@ -61,6 +61,7 @@ namespace PelriTia.Views.Bookings {
                         converterParameter: FindResource ("ColorPrimary"),
                         source: "fas, minus"));
                     imageButton1.BackgroundColor = Colors.Transparent;
+                    imageButton1.AutomationId = "Remove ticket";
                     // The row's BindingContext is the fare item, so the command is taken from the
                     // BindingContext of the element named "CurrentPage". The fare item itself goes
                     // along as CommandParameter.
@@ -79,6 +80,7 @@ namespace PelriTia.Views.Bookings {
                         converterParameter: FindResource ("ColorPrimary"),
                         source: "fas, plus"));
                     imageButton2.BackgroundColor = Colors.Transparent;
+                    imageButton2.AutomationId = "Add ticket";
                     imageButton2.SetBinding (ImageButton.CommandProperty, new Binding ("BindingContext.AddTicketCommand", source: root.FindByName ("CurrentPage")));
                     imageButton2.SetBinding (ImageButton.CommandParameterProperty, new Binding ("."));
                     horizontalStackLayout2.Children.Add (imageButton2);
