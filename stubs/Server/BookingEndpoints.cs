@@ -180,7 +180,8 @@ public static class BookingEndpoints
             foreach (var o in x.Objects ?? [])
             {
                 var r = s.Seed.Regions.Find(r => r.Stop(o.PickupAtcocode) != null) ?? throw new ApiError("Unknown stop.", "PickupAtcocode");
-                var vehicleJourney = (string)o.Service?["VehicleJourneyId"]?.ToString();
+                // The app sends 0 when its departure did not name the vehicle journey.
+                var vehicleJourney = o.Service?["VehicleJourneyId"]?.ToString() is { } v and not "0" ? v : null;
                 var match = r.Timetable.Runs(o.Date.AddHours(-3), o.Date.AddHours(3))
                     .Where(run => run.Service.LineId == o.LineId && (vehicleJourney == null || run.Departure.Id == vehicleJourney))
                     .Select(run => Match(run, [o.PickupAtcocode], [o.DropoffAtcocode], s.Now)).FirstOrDefault(m => m != null && m.Value.run.Calls[m.Value.i].Departure == o.Date)
