@@ -46,6 +46,9 @@ sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
 
 	public void Post(Action work)
 	{
+		// A stopped phone takes no more work, e.g. from a timer the app left running.
+		if (queue.IsAddingCompleted)
+			return;
 		Interlocked.Increment(ref pending);
 		queue.Add(work);
 	}
