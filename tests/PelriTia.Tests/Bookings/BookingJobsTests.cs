@@ -1,0 +1,218 @@
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
+using Microsoft.Extensions.DependencyInjection;
+using PelriTia.Models;
+using PelriTia.Tests.Phone;
+using PelriTia.Views.Bookings;
+using Xunit;
+
+namespace PelriTia.Tests.Bookings;
+
+/// <summary>Jobs G1-G7, run from the phone against the stand-in server, and the rules they rest on.</summary>
+[Collection(PhoneCollection.Name)]
+public class BookingJobsTests
+{
+    const string Email = "ann@example.com", Password = "secret1";
+    static readonly DateTime Tomorrow = DateTime.Today.AddDays(1);
+    static readonly string Day = Tomorrow.ToString("yyyy-MM-dd");
+
+    /// <summary>
+    /// A new phone in Northvale; the server's seed has one passenger type (so the booking form
+    /// counts one adult by itself) and whatever <paramref name="change"/> makes of it.
+    /// </summary>
+    static async Task<PhoneApp> StartAsync(Action<JsonObject>? change = null, IDictionary<string, string>? remote = null)
+    {
+        var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")))!.AsObject();
+        seed["PassengerTypes"] = new JsonArray(seed["PassengerTypes"]![0]!.DeepClone());
+        change?.Invoke(seed);
+        var path = Path.GetTempFileName();
+        File.WriteAllText(path, seed.ToJsonString());
+        var app = await PhoneApp.StartAsync(remote, null, $"--Seed={path}");
+        app.Do("tap Northvale");
+        return app;
+    }
+
+    /// <summary>Ann's account on the server, and her own calls to it.</summary>
+    static async Task<HttpClient> AnnAsync(PhoneApp app)
+    {
+        (await app.Server.PostAsJsonAsync("/api/account/register",
+            new { Username = Email, Password, Terms = true, FirstName = "Ann", LastName = "Lee", client_id = "test" })).EnsureSuccessStatusCode();
+        var login = await (await app.Server.PostAsJsonAsync("/api/account/login", new { Username = Email, Password, client_id = "test" })).Content.ReadFromJsonAsync<JsonObject>();
+        var client = app.Server;
+        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)login!["access_token"]);
+        return client;
+    }
+
+    /// <summary>The login page, as the app opens it.</summary>
+    static string LogIn(PhoneApp app)
+    {
+        app.Do($"enter \"Email address\" {Email}");
+        app.Do($"enter Password {Password}");
+        app.Do("tap switch");
+        return app.Do("tap Next");
+    }
+
+    /// <summary>Ann, signed in on the phone, holds a Flex booking from the bus station to the hospital tomorrow at 09:00.</summary>
+    static async Task<(HttpClient ann, int id)> BookedAsync(PhoneApp app)
+    {
+        var ann = await AnnAsync(app);
+        var made = await (await ann.PostAsJsonAsync("/api/bookings", new
+        {
+            Objects = new[] { new { Date = Tomorrow.AddHours(9), PickupAtcocode = "NV0001", DropoffAtcocode = "NV0003", LineId = 150, Passengers = 1, Direction = "Outbound" } }
+        })).Content.ReadFromJsonAsync<JsonObject>();
+        app.Do("go Authentication_Login");
+        LogIn(app);
+        return (ann, (int)made!["Objects"]![0]!["Id"]!);
+    }
+
+    /// <summary>The zone form for tomorrow, with <paramref name="more"/> entries, searched.</summary>
+    static string Departures(PhoneApp app, string route = "Bookings_CreateBooking", params string[] more)
+    {
+        app.Do($"go {route}");
+        app.Do("tap \"Travelling from\"");
+        app.Do("tap \"Town Centre\"");
+        app.Do("tap \"Travelling to\"");
+        app.Do("tap Hospital");
+        app.Do($"pick OutboundDate {Day}");
+        foreach (var command in more)
+            app.Do(command);
+        return app.Do("tap Search");
+    }
+
+    static string Passenger(PhoneApp app, string email = Email)
+    {
+        app.Do("enter \"First name\" Ann");
+        app.Do("enter \"Last name\" Lee");
+        app.Do($"enter E-mail {email}");
+        return app.Do("tap proceed");
+    }
+
+    [Fact]
+    public async Task G1_my_bookings_lists_a_booking_and_opens_it()
+    {
+        await using var app = await StartAsync();
+        var (_, id) = await BookedAsync(app);
+        var list = app.Do("go ///Bookings_MyBookings");
+        Assert.Contains($"REF : {id}", list);
+        var booking = app.Do($"tap \"REF : {id}\"");
+        Assert.Contains($"== REF : {id} (//Bookings_MyBookings/Booking)", booking);
+        Assert.Contains($"{Tomorrow:MMMM d, yyyy} 09:00", booking);
+        Assert.Contains("General Hospital", booking);
+    }
+
+    [Fact]
+    public async Task G2_booking_is_cancelled()
+    {
+        await using var app = await StartAsync();
+        var (ann, id) = await BookedAsync(app);
+        app.Do("go ///Bookings_MyBookings");
+        app.Do($"tap \"REF : {id}\"");
+        Assert.Contains("snackbar: Your booking has been cancelled.", app.Do("tap Cancel"));
+        var booking = await ann.GetFromJsonAsync<JsonObject>($"/api/bookings/{id}");
+        Assert.Equal("Cancelled", (string)booking!["Status"]!);
+    }
+
+    [Fact]
+    public async Task G3_booking_moves_to_another_departure()
+    {
+        await using var app = await StartAsync();
+        var (_, id) = await BookedAsync(app);
+        app.Do("go ///Bookings_MyBookings");
+        app.Do($"tap \"REF : {id}\"");
+        app.Do("tap \"Change date or time\"");
+        app.Do("tap \"Find trips\"");
+        var moved = app.Do("tap 11:00");
+        Assert.Contains("snackbar: Your booking has been moved to 11:00", moved);
+        Assert.Contains($"{Tomorrow:MMMM d, yyyy} 11:00", moved);
+    }
+
+    [Fact]
+    public async Task G4_booking_through_zones_asks_to_sign_in_then_pays_by_card()
+    {
+        await using var app = await StartAsync();
+        var ann = await AnnAsync(app);
+        Assert.Contains("Town Centre → Hospital", Departures(app));
+        Assert.Contains("You must be logged in to book.", app.Do("tap 09:00"));
+        app.Do("tap Login");
+        LogIn(app);
+        app.Do("tap 09:00");
+        Assert.Contains("Text me before pickup", Passenger(app));
+        app.Do("tap \"Text me\"");
+        Assert.Contains("£3.70", app.Do("tap proceed"));
+        app.Do("enter \"Promo code\" SAVE10");
+        Assert.Contains("£3.33", app.Do("tap Apply"));
+        app.Do("tap \"Confirm Booking\"");
+
+        // The card page answers unpaid: back on the summary, and nothing is booked.
+        Assert.Contains("web: ", app.Do("tap \"PAY WITH CARD\""));
+        Assert.Contains("(PAY WITH CARD)", app.Do("tap web"));
+        Assert.Empty((await ann.GetFromJsonAsync<JsonArray>("/api/bookings"))!);
+
+        // Paid (by the test): the booking is made and listed.
+        var payment = (await app.Server.GetFromJsonAsync<JsonArray>("/test/payments"))!.Last()!;
+        (await app.Server.PostAsync($"/test/payments/{payment["Token"]}/paid", null)).EnsureSuccessStatusCode();
+        app.Do("tap \"PAY WITH CARD\"");
+        var list = app.Do("tap web");
+        Assert.Contains("== My Bookings (//Bookings_MyBookings)", list);
+        Assert.Contains("09:00", list);
+    }
+
+    [Fact]
+    public async Task G5_legacy_booking_with_a_ticket_to_buy_goes_to_checkout()
+    {
+        await using var app = await StartAsync(seed =>
+        {
+            seed["BookingConfiguration"]!["FaresDuringFlow"] = false;
+            seed["BookingConfiguration"]!["TicketsDuringFlow"] = true;
+        }, new Dictionary<string, string> { ["settings"] = "[\"FEATURE_BOOKINGS\", \"FEATURE_TICKETS\", \"OPTION_DISABLE_PROFILE_IMAGE\"]" });
+        var ann = await AnnAsync(app);
+        app.Do("go Authentication_Login");
+        LogIn(app);
+        app.Do("go Bookings_CreateLegacyBooking");
+        app.Do("tap \"Select Service\"");
+        app.Do("tap Flex");
+        app.Do("tap \"Travelling from\"");
+        app.Do("tap \"Bus Station\"");
+        app.Do("tap \"Travelling to\"");
+        app.Do("tap \"General Hospital\"");
+        app.Do($"pick OutboundDate {Day}");
+        Assert.Contains("Bus Station → General Hospital", app.Do("tap Search"));
+        Assert.Contains("(Please select a ticket)", app.Do("tap 09:00"));
+        Assert.Contains("(Next)", app.Do("tap \"Add ticket\""));
+        Assert.Contains("Northvale Day - Adult", app.Do("tap Next"));
+        Assert.Contains("Checkout", app.Do("tap \"Make Payment\""));
+        var booking = (await ann.GetFromJsonAsync<JsonArray>("/api/bookings"))!.Single()!;
+        Assert.Equal(Tomorrow.AddHours(9), (DateTime)booking["Pickup"]!["Time"]!);
+    }
+
+    [Fact]
+    public async Task G6_redeemed_booking_needs_no_payment()
+    {
+        await using var app = await StartAsync(seed => seed["Prepaid"]![0]!["Passengers"] = new JsonObject { ["adult"] = 1 });
+        var ann = await AnnAsync(app);
+        app.Do("go Authentication_Login");
+        LogIn(app);
+        Departures(app, "Bookings_CreateBooking?redeem=true", "enter \"Redeem code\" PP1001", "pick PurchaseDate 2025-01-15");
+        app.Do("tap 09:00");
+        Passenger(app);
+        Assert.Contains("£0.00", app.Do("tap proceed"));
+        Assert.Contains("== My Bookings (//Bookings_MyBookings)", app.Do("tap \"Confirm Booking\""));
+        var booking = (await ann.GetFromJsonAsync<JsonArray>("/api/bookings"))!.Single()!;
+        Assert.Equal("PP1001", (string)booking["FareDetails"]!["TransactionRef"]!);
+    }
+
+    [Fact]
+    public async Task G7_trip_is_rated_from_a_push_but_not_without_a_rating()
+    {
+        await using var app = await StartAsync();
+        var (_, id) = await BookedAsync(app);
+        // The trip has started.
+        (await app.Server.PostAsync($"/test/clock?minutes={(int)(Tomorrow.AddHours(9.5) - DateTime.Now).TotalMinutes}", null)).EnsureSuccessStatusCode();
+        var popup = app.Do($"push title=\"Rate your trip\" body=\"How was it?\" actionView=rateBooking bookingId={id}");
+        Assert.Contains($"Booking {id}", popup);
+        Assert.Contains("(Submit, disabled)", popup);
+        app.Do("enter Rating 4");
+        Assert.Contains("Rating Submitted!", app.Do("tap Submit"));
+    }
+}
