@@ -215,4 +215,82 @@ public class BookingJobsTests
         app.Do("enter Rating 4");
         Assert.Contains("Rating Submitted!", app.Do("tap Submit"));
     }
+
+    /// <summary>Ann, signed in, has searched tomorrow's departures from the town centre to the hospital.</summary>
+    static async Task<PhoneApp> SearchedAsync(Action<JsonObject>? change = null)
+    {
+        var app = await StartAsync(change);
+        await AnnAsync(app);
+        app.Do("go Authentication_Login");
+        LogIn(app);
+        Departures(app);
+        return app;
+    }
+
+    [Fact]
+    public async Task Session_countdown_runs_and_its_expiry_ends_the_booking()
+    {
+        await using (var app = await SearchedAsync())
+        {
+            app.Do("tap 09:00");
+            Thread.Sleep(1500);
+            Assert.Contains("14 minutes remaining", app.Do("show"));
+        }
+
+        await using (var app = await SearchedAsync(seed => seed["Settings"]!["SessionMinutes"] = 0))
+        {
+            app.Do("tap 09:00");
+            Thread.Sleep(1500);
+            Assert.Contains("Your booking session has expired.", app.Do("show"));
+            Assert.Contains("== My Bookings (//Bookings_MyBookings)", app.Do("tap OK"));
+        }
+    }
+
+    [Fact]
+    public async Task Full_departure_is_shown_and_cannot_be_chosen()
+    {
+        await using var app = await SearchedAsync(seed => seed["Regions"]![0]!["Services"]![2]!["Headways"]![0]!["Capacity"] = 0);
+        Assert.Contains("Fully Booked", app.Screen);
+        var after = app.Do("tap 09:00");
+        Assert.Contains("(//Home/Bookings_CreateBooking/Bookings_CreateBooking_Departures) ==", after);
+        Assert.DoesNotContain("remaining", after);
+    }
+
+    [Fact]
+    public async Task Passenger_fields_are_checked_before_the_session_is_saved()
+    {
+        await using var app = await SearchedAsync();
+        app.Do("tap 09:00");
+        app.Do("enter \"First name\" Ann");
+        Assert.Contains("snackbar: Last name is required.", app.Do("tap proceed"));
+        app.Do("enter \"Last name\" Lee");
+        var refused = Passenger(app, "ann.example.com");
+        Assert.Contains("snackbar: Invalid email format.", refused);
+        Assert.Contains("Bookings_CreateBooking_CartPassengers) ==", refused);
+        Assert.Contains("Bookings_CreateBooking_CartAddOns) ==", Passenger(app));
+    }
+
+    [Fact]
+    public async Task Departures_sort_by_departure_arrival_journey_time_and_price()
+    {
+        await using var app = await StartAsync();
+        static BusStopDepartureBookingItemModel Departure(string id, int departs, int arrives, float price) => new()
+        {
+            Id = id,
+            Pickup = new() { Timings = new() { DepartureTime = Tomorrow.AddMinutes(departs) } },
+            DropOff = new() { Timings = new() { ArrivalTime = Tomorrow.AddMinutes(arrives) } },
+            Fares = new() { Total = new() { Amount = price } }
+        };
+        var departures = PelriTiaApp.serviceProvider.GetRequiredService<DeparturesViewModel>();
+        departures.Departures = [Departure("A", 540, 590, 4), Departure("B", 550, 580, 5), Departure("C", 560, 600, 3)];
+        string Order(BookingSortOptionEntity by)
+        {
+            departures.SortByCommand.Execute(by);
+            return string.Concat(departures.OrderedDepartures.Select(x => x.Id));
+        }
+        Assert.Equal("ABC", Order(BookingSortOptionEntity.DepartureTime));
+        Assert.Equal("BAC", Order(BookingSortOptionEntity.ArrivalTime));
+        Assert.Equal("BCA", Order(BookingSortOptionEntity.TripDuration));
+        Assert.Equal("CAB", Order(BookingSortOptionEntity.Price));
+    }
 }
