@@ -44,13 +44,23 @@ sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
 
 	public bool IsOnThread => Thread.CurrentThread == thread;
 
+	/// <summary>Once the app has closed (Stop), work posted by its leftover timers is dropped.</summary>
 	public void Post(Action work)
 	{
 		// A stopped phone takes no more work, e.g. from a timer the app left running.
 		if (queue.IsAddingCompleted)
 			return;
 		Interlocked.Increment(ref pending);
-		queue.Add(work);
+		if (!queue.IsAddingCompleted)
+		{
+			try
+			{
+				queue.Add(work);
+				return;
+			}
+			catch (InvalidOperationException) { }
+		}
+		Interlocked.Decrement(ref pending);
 	}
 
 	public void Stop() => queue.CompleteAdding();
