@@ -47,9 +47,6 @@ sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
 	/// <summary>Once the app has closed (Stop), work posted by its leftover timers is dropped.</summary>
 	public void Post(Action work)
 	{
-		// A stopped phone takes no more work, e.g. from a timer the app left running.
-		if (queue.IsAddingCompleted)
-			return;
 		Interlocked.Increment(ref pending);
 		if (!queue.IsAddingCompleted)
 		{
