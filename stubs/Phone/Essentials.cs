@@ -42,9 +42,7 @@ static class Essentials
 		Set(typeof(HapticFeedback), "SetDefault", new PhoneHaptics());
 		Set(typeof(MediaPicker), "SetDefault", new PhoneMediaPicker(options.PhotoFile));
 		EssentialsBodies.Install(new StoredValues(Path.Combine(dataFolder, "permissions.json")));
-#pragma warning disable CS0612, CS0618 // what Android's MAUI registers for FontSize="Small" and Device.GetNamedSize
-		DependencyService.Register<Microsoft.Maui.Controls.Internals.IFontNamedSizeService, PhoneFontSizes>();
-#pragma warning restore CS0612, CS0618
+		Microsoft.Maui.Controls.DependencyService.RegisterSingleton<Microsoft.Maui.Controls.Internals.IFontNamedSizeService>(new PhoneFontSizes());
 	}
 
 	static void Set(Type type, string setter, object? implementation) =>
@@ -319,25 +317,19 @@ static class EssentialsBodies
 	}
 }
 
-/// <summary>Android's default text sizes, in sp: a label's default is the small size, an entry's or editor's the medium one, a button's 14.</summary>
-#pragma warning disable CS0612, CS0618
+/// <summary>The text sizes (sp) of the phone's named text appearances, for Device.GetNamedSize.</summary>
 class PhoneFontSizes : Microsoft.Maui.Controls.Internals.IFontNamedSizeService
 {
-	public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+	public double GetNamedSize(Microsoft.Maui.Controls.NamedSize size, Type targetElementType, bool useOldSizes) => size switch
 	{
-		NamedSize.Default when typeof(Label).IsAssignableFrom(targetElementType) => 14,
-		NamedSize.Default when typeof(Button).IsAssignableFrom(targetElementType) => 14,
-		NamedSize.Default or NamedSize.Medium => 18,
-		NamedSize.Micro => 10,
-		NamedSize.Small or NamedSize.Header => 14,
-		NamedSize.Large => 22,
-		NamedSize.Body or NamedSize.Subtitle => 16,
-		NamedSize.Caption => 12,
-		NamedSize.Title => 24,
-		_ => throw new ArgumentOutOfRangeException(nameof(size)),
+		Microsoft.Maui.Controls.NamedSize.Micro => 10,
+		Microsoft.Maui.Controls.NamedSize.Caption => 12,
+		Microsoft.Maui.Controls.NamedSize.Medium => 18,
+		Microsoft.Maui.Controls.NamedSize.Large => 22,
+		Microsoft.Maui.Controls.NamedSize.Title => 24,
+		_ => 14
 	};
 }
-#pragma warning restore CS0612, CS0618
 
 /// <summary>The gallery and the camera give the photo file named by option; without one the user backs out (null).</summary>
 class PhoneMediaPicker(string? photoFile) : IMediaPicker

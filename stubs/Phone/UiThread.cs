@@ -44,18 +44,20 @@ sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
 
 	public bool IsOnThread => Thread.CurrentThread == thread;
 
-	/// <summary>Once the looper has stopped, work that arrives late (a reply to a request of the closed app) is dropped.</summary>
+	/// <summary>Once the app has closed (Stop), work posted by its leftover timers is dropped.</summary>
 	public void Post(Action work)
 	{
 		Interlocked.Increment(ref pending);
-		try
+		if (!queue.IsAddingCompleted)
 		{
-			queue.Add(work);
+			try
+			{
+				queue.Add(work);
+				return;
+			}
+			catch (InvalidOperationException) { }
 		}
-		catch (InvalidOperationException) when (queue.IsAddingCompleted)
-		{
-			Interlocked.Decrement(ref pending);
-		}
+		Interlocked.Decrement(ref pending);
 	}
 
 	public void Stop() => queue.CompleteAdding();
