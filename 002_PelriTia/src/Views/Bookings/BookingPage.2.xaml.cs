@@ -46,7 +46,9 @@ public partial class BookingPage : ContentPage
         var scrollView = new ScrollView();
         var bookingContainer = new VerticalStackLayout();
         bookingContainer.SetBinding(VisualElement.IsVisibleProperty, new Binding("Booking", converter: GetResource<IValueConverter>("IsNotNullObjectConverter")));
-        bookingContainer.Children.Add(new BookingStatusTemplate());
+        var status = new BookingStatusTemplate();
+        status.SetBinding(BindingContextProperty, new Binding("Booking"));
+        bookingContainer.Children.Add(status);
 
         var details = new VerticalStackLayout { Margin = new Thickness(20), Spacing = 20 };
 
