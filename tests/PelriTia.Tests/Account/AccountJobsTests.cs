@@ -11,6 +11,7 @@ using PelriTia.Views.Account;
 using PelriTia.Views.Region;
 using PelriTia.Views.Registration;
 using Phone;
+using SkiaSharp;
 using Xunit;
 
 namespace PelriTia.Tests.Account;
@@ -218,6 +219,24 @@ public class AccountJobsTests
         var readOnly = app.Do("tap Your Details");
         Assert.Contains("Account_YourDetailsReadonly", readOnly);
         Assert.Contains("+447700900123", readOnly);
+    }
+
+    [Fact]
+    public async Task B9_profile_photo_resized_and_sent()
+    {
+        var photo = Path.Combine(Path.GetTempPath(), "pelritia-tests-photo.png");
+        using (var bitmap = new SKBitmap(1600, 1200))
+            File.WriteAllBytes(photo, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+        await using var app = await StartAsync(new PhoneOptions { PhotoFile = photo });
+        await SignInAsync(app);
+        app.Do("tap Your Details");
+        app.Do("tap Change photo");
+        app.Do("tap Choose photo");
+        Assert.Contains("> toast: Your details have been saved.", app.Do("tap Upload"));
+        var image = (string)(await ServerSideAsync(app))["Image"]!;
+        Assert.Contains($"image: {image}", app.Screen);
+        using var sent = SKBitmap.Decode(await app.Server.GetByteArrayAsync(image));
+        Assert.Equal((1000, 750), (sent.Width, sent.Height));
     }
 
     [Fact]
