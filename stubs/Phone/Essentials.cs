@@ -277,12 +277,20 @@ static class EssentialsBodies
 		granted = grants;
 		if (Patches.GetPatchedMethods().Any())
 			return;
-		var permission = typeof(Permissions.BasePlatformPermission);
-		Patch(permission, nameof(Permissions.BasePermission.CheckStatusAsync), nameof(CheckStatus));
-		Patch(permission, nameof(Permissions.BasePermission.RequestAsync), nameof(Request));
-		Patch(permission, nameof(Permissions.BasePermission.EnsureDeclared), nameof(Declared));
-		Patch(permission, nameof(Permissions.BasePermission.ShouldShowRationale), nameof(NoRationale));
-		Patch(typeof(FileBase), "PlatformOpenReadAsync", nameof(OpenRead));
+		try
+		{
+			var permission = typeof(Permissions.BasePlatformPermission);
+			Patch(permission, nameof(Permissions.BasePermission.CheckStatusAsync), nameof(CheckStatus));
+			Patch(permission, nameof(Permissions.BasePermission.RequestAsync), nameof(Request));
+			Patch(permission, nameof(Permissions.BasePermission.EnsureDeclared), nameof(Declared));
+			Patch(permission, nameof(Permissions.BasePermission.ShouldShowRationale), nameof(NoRationale));
+			Patch(typeof(FileBase), "PlatformOpenReadAsync", nameof(OpenRead));
+		}
+		catch (Exception e)
+		{
+			// Where the runtime can't be patched, permissions and picked files throw as plain net10.0 has them.
+			Console.Error.WriteLine($"phone: Essentials bodies not installed: {e.Message}");
+		}
 	}
 
 	static void Patch(Type type, string method, string body) =>
