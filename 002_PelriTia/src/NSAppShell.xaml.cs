@@ -12,6 +12,28 @@ namespace PelriTia
 			InitializeComponent ();
 			vm.AppType = PelriTia.Views.AppType.NS;
 			BindingContext = vm;
+			vm.navigationService.PrimaryActionMenu.CollectionChanged += (s, e) => ShowPrimaryActionMenu(vm.navigationService.PrimaryActionMenu);
+		}
+
+		readonly List<ToolbarItem> primaryActions = new();
+		Page primaryActionsPage;
+
+		/// <summary>
+		/// The page's primary actions (NavigationService.SetActionMenuItems) are shown in the toolbar of
+		/// the page that asked for them, and taken off again when the menu is reset.
+		/// </summary>
+		void ShowPrimaryActionMenu(IEnumerable<MenuItem> items)
+		{
+			foreach (var item in primaryActions)
+				primaryActionsPage?.ToolbarItems.Remove(item);
+			primaryActions.Clear();
+			primaryActionsPage = base.CurrentPage;
+			foreach (var item in items)
+			{
+				var action = new ToolbarItem { Text = item.Text, IconImageSource = item.IconImageSource, Command = item.Command, CommandParameter = item.CommandParameter, Order = ToolbarItemOrder.Secondary };
+				primaryActions.Add(action);
+				primaryActionsPage?.ToolbarItems.Add(action);
+			}
 		}
 
 		/// <summary>
