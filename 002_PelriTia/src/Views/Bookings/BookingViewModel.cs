@@ -15,7 +15,7 @@ namespace PelriTia.Views.Bookings;
 
 public partial class BookingViewModel : BaseViewModel, IQueryAttributable
 {
-    public int Id;
+    private int Id;
     private IBookingService? bookingService;
 
     [ObservableProperty]
