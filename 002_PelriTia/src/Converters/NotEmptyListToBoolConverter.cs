@@ -1,13 +1,11 @@
-using System.Globalization;
+using CommunityToolkit.Maui.Converters;
 
 namespace PelriTia.Converters;
 
 /// <summary>
-/// True for a list with at least one item; null gives false.
+/// True for a list with at least one item; null gives false. The toolkit's converter, under the
+/// name the views look up.
 /// </summary>
-public class NotEmptyListToBoolConverter : IValueConverter
+public class NotEmptyListToBoolConverter : IsListNotNullOrEmptyConverter
 {
-    public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value is System.Collections.IEnumerable list && list.GetEnumerator().MoveNext();
-
-    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
 }

@@ -1,4 +1,5 @@
 using Microsoft.Maui.Controls;
+using CommunityToolkit.Maui.Converters;
 using PelriTia.Converters;
 using PelriTia.Views._Templates;
 
@@ -38,7 +39,7 @@ namespace PelriTia.Views.Home
             #region News bind
             NewsCarrousel.SetBinding(IsVisibleProperty,
                 static (HomeViewModel src) => src.NewsFeed,
-                converter: new IsNotNullObjectConverter());
+                converter: new IsNotNullConverter());
 
             NewsCarrousel.SetBinding(NewsFeed.CommandProperty,
                 static (HomeViewModel src) => src.GoToUrlCommand);
