@@ -44,22 +44,18 @@ public partial class JourneyItem : ObservableObject
     bool? there;
 
     /// <summary>
-    /// The bus's minutes from its timetable, null without a live time.
+    /// The stop list shows where the bus is, not its live time, so hasLiveTime and minutes are not
+    /// kept.
     /// </summary>
-    [ObservableProperty]
-    int? liveMinutes;
-
     public void UpdateLiveState(bool hasGone, bool isCurrent, bool hasLiveTime, int minutes)
     {
         BeenThere = hasGone;
         There = isCurrent;
-        LiveMinutes = hasLiveTime ? minutes : null;
     }
 
     public void ResetThereStatus()
     {
         BeenThere = null;
         There = null;
-        LiveMinutes = null;
     }
 }
