@@ -11,10 +11,10 @@ namespace PelriTia.Services;
 
 /// <summary>
 /// The back-end calls, over two named Flurl clients: "API" on the config's url_nsapi and "GOOGLE"
-/// on url_google (the same server when unset). Both URLs are read at each call, so a company
-/// change takes effect at once. User calls carry the stored bearer token; TokenHandler refreshes
-/// it on a 401. A failed call throws a FlurlHttpException whose message is the response body and
-/// whose inner exception is the original failure.
+/// on url_google. Both URLs are read at each call, so a company change takes effect at once. User
+/// calls carry the stored bearer token; TokenHandler refreshes it on a 401. A failed call throws a
+/// FlurlHttpException whose message is the response body and whose inner exception is the original
+/// failure.
 /// </summary>
 public class APIService : IAPIService
 {
@@ -82,16 +82,11 @@ public class APIService : IAPIService
             return body == null ? await request.SendAsync(verb) : await request.SendJsonAsync(verb, body);
         });
 
-    private Task<T> Google<T>(string path, object query)
-    {
-        var baseUrl = _configurationService.GetString(url_google);
-        if (string.IsNullOrEmpty(baseUrl))
-            baseUrl = _configurationService.GetString(IFirebaseConfigService.url_nsapi);
-        return Call(() => _flurlClientCache.Get("GOOGLE").Request(Url.Combine(baseUrl, path))
+    private Task<T> Google<T>(string path, object query) =>
+        Call(() => _flurlClientCache.Get("GOOGLE").Request(Url.Combine(_configurationService.GetString(url_google), path))
             .SetQueryParams(query)
             .SetQueryParam("key", _configurationService.GetString(IFirebaseConfigService.google_API_key))
             .GetJsonAsync<T>());
-    }
 
     // Account
 
