@@ -15,8 +15,6 @@ namespace Android.Content
         public const string AlarmService = "alarm";
         public const string NotificationService = "notification";
 
-        public Context ApplicationContext => Application.Context;
-
         /// <summary>The package name is the one the phone gives the app (AppInfo).</summary>
         public string PackageName => AppInfo.Current.PackageName;
 
@@ -55,7 +53,7 @@ namespace Android.Content
         public void SendBroadcast(Intent intent)
         {
             var type = intent.Component ?? throw new InvalidOperationException($"No receiver for {intent.Action}");
-            ((BroadcastReceiver)Activator.CreateInstance(type)!).OnReceive(ApplicationContext, intent);
+            ((BroadcastReceiver)Activator.CreateInstance(type)!).OnReceive(Application.Context, intent);
         }
     }
 

@@ -40,97 +40,63 @@ namespace Firebase
 
 namespace Firebase.Analytics
 {
-    /// <summary>Keeps every event logged and the user properties set.</summary>
+    /// <summary>Events and user properties go to the trace listeners, as Android.Util.Log's lines do.</summary>
     public sealed class FirebaseAnalytics
     {
-        readonly List<(string Name, IReadOnlyDictionary<string, object?>? Parameters)> events = new();
-        readonly Dictionary<string, string> userProperties = new();
-
         public static FirebaseAnalytics GetInstance(Context? context) => FirebaseApp.Instance.Get(() => new FirebaseAnalytics());
 
-        public IReadOnlyList<(string Name, IReadOnlyDictionary<string, object?>? Parameters)> Events
-        {
-            get { lock (events) return events.ToArray(); }
-        }
+        public void LogEvent(string name, Bundle? parameters) =>
+            System.Diagnostics.Trace.WriteLine($"Analytics: {name} {string.Join(", ", parameters?.Values.Select(p => $"{p.Key}={p.Value}") ?? [])}");
 
-        public IReadOnlyDictionary<string, string> UserProperties
-        {
-            get { lock (userProperties) return new Dictionary<string, string>(userProperties); }
-        }
-
-        public void LogEvent(string name, Bundle? parameters)
-        {
-            lock (events)
-                events.Add((name, parameters is null ? null : new Dictionary<string, object?>(parameters.Values)));
-        }
-
-        /// <summary>A null value clears the property.</summary>
-        public void SetUserProperty(string name, string? value)
-        {
-            lock (userProperties)
-            {
-                if (value is null)
-                    userProperties.Remove(name);
-                else
-                    userProperties[name] = value;
-            }
-        }
+        public void SetUserProperty(string name, string? value) => System.Diagnostics.Trace.WriteLine($"Analytics: user property {name}={value}");
     }
 }
 
 namespace Firebase.Crashlytics
 {
-    /// <summary>Keeps the log lines, custom keys and recorded exceptions; while collection is off, reports wait until sent.</summary>
+    /// <summary>Log lines, custom keys and reports go to the trace listeners; while collection is off, reports wait until sent.</summary>
     public sealed class FirebaseCrashlytics
     {
-        readonly object gate = new();
-        readonly List<string> logs = new();
-        readonly List<Java.Lang.Throwable> reports = new(), unsent = new();
-        readonly Dictionary<string, object> customKeys = new();
+        readonly List<Java.Lang.Throwable> unsent = new();
         bool collectionEnabled = true;
 
         public static FirebaseCrashlytics Instance => FirebaseApp.Instance.Get(() => new FirebaseCrashlytics());
 
-        public IReadOnlyList<string> Logs { get { lock (gate) return logs.ToArray(); } }
-        public IReadOnlyList<Java.Lang.Throwable> Reports { get { lock (gate) return reports.ToArray(); } }
-        public IReadOnlyDictionary<string, object> CustomKeys { get { lock (gate) return new Dictionary<string, object>(customKeys); } }
-
         public void SetCrashlyticsCollectionEnabled(bool enabled)
         {
-            lock (gate)
+            lock (unsent)
                 collectionEnabled = enabled;
         }
 
         public void SendUnsentReports()
         {
-            lock (gate)
+            lock (unsent)
             {
-                reports.AddRange(unsent);
+                unsent.ForEach(Report);
                 unsent.Clear();
             }
         }
 
-        public void Log(string message)
-        {
-            lock (gate)
-                logs.Add(message);
-        }
+        public void Log(string message) => System.Diagnostics.Trace.WriteLine($"Crashlytics: {message}");
 
         public void RecordException(Java.Lang.Throwable throwable)
         {
-            lock (gate)
-                (collectionEnabled ? reports : unsent).Add(throwable);
+            lock (unsent)
+            {
+                if (collectionEnabled)
+                    Report(throwable);
+                else
+                    unsent.Add(throwable);
+            }
         }
 
         public void SetCustomKey(string key, string value) => SetKey(key, value);
         public void SetCustomKey(string key, int value) => SetKey(key, value);
         public void SetCustomKey(string key, bool value) => SetKey(key, value);
 
-        void SetKey(string key, object value)
-        {
-            lock (gate)
-                customKeys[key] = value;
-        }
+        static void SetKey(string key, object value) => System.Diagnostics.Trace.WriteLine($"Crashlytics: key {key}={value}");
+
+        static void Report(Java.Lang.Throwable throwable) => System.Diagnostics.Trace.WriteLine($"Crashlytics: report {throwable}");
     }
 }
 

@@ -100,62 +100,42 @@ namespace Android.App
         Max = 5,
     }
 
-    public sealed class NotificationChannel(string id, string? name, NotificationImportance importance)
+    /// <summary>The phone's status bar shows every channel alike.</summary>
+    public sealed class NotificationChannel
     {
-        public string Id { get; } = id;
-        public string? Name { get; } = name;
-        public NotificationImportance Importance { get; } = importance;
+        public NotificationChannel(string id, string? name, NotificationImportance importance) { }
+
         public string? Description { get; set; }
     }
 
+    /// <summary>What the phone's status bar shows: the title and text; icons and timing aside.</summary>
     public sealed class Notification
     {
-        internal Notification(string channelId, string? title, string? text, int smallIcon, Bitmap? largeIcon, bool autoCancel, bool showWhen, PendingIntent? contentIntent)
+        internal Notification(string? title, string? text, PendingIntent? contentIntent)
         {
-            ChannelId = channelId;
             Title = title;
             Text = text;
-            SmallIcon = smallIcon;
-            LargeIcon = largeIcon;
-            AutoCancel = autoCancel;
-            ShowWhen = showWhen;
             ContentIntent = contentIntent;
         }
 
-        public string ChannelId { get; }
         public string? Title { get; }
         public string? Text { get; }
-        public int SmallIcon { get; }
-        public Bitmap? LargeIcon { get; }
-        public bool AutoCancel { get; }
-        public bool ShowWhen { get; }
 
         /// <summary>Sent when the user taps the notification.</summary>
         public PendingIntent? ContentIntent { get; }
     }
 
-    /// <summary>The status bar: keeps the channels and every notification posted, in order, for the phone to show.</summary>
+    /// <summary>The status bar: keeps every notification posted, in order, for the phone to show.</summary>
     public sealed class NotificationManager
     {
-        readonly Dictionary<string, NotificationChannel> channels = new();
         readonly List<(int Id, Notification Notification)> posted = new();
-
-        public IReadOnlyCollection<NotificationChannel> Channels
-        {
-            get { lock (channels) return channels.Values.ToArray(); }
-        }
 
         public IReadOnlyList<(int Id, Notification Notification)> Posted
         {
             get { lock (posted) return posted.ToArray(); }
         }
 
-        /// <summary>A channel that already exists keeps its settings.</summary>
-        public void CreateNotificationChannel(NotificationChannel channel)
-        {
-            lock (channels)
-                channels.TryAdd(channel.Id, channel);
-        }
+        public void CreateNotificationChannel(NotificationChannel channel) { }
 
         public void Notify(int id, Notification notification)
         {
@@ -171,24 +151,20 @@ namespace AndroidX.Core.App
     {
         public sealed class Builder
         {
-            readonly string channelId;
             string? title, text;
-            int smallIcon;
-            Bitmap? largeIcon;
-            bool autoCancel, showWhen = true;
             PendingIntent? contentIntent;
 
-            public Builder(Context context, string channelId) => this.channelId = channelId;
+            public Builder(Context context, string channelId) { }
 
             public Builder SetContentTitle(string? title) { this.title = title; return this; }
             public Builder SetContentText(string? text) { this.text = text; return this; }
-            public Builder SetSmallIcon(int icon) { smallIcon = icon; return this; }
-            public Builder SetLargeIcon(Bitmap? icon) { largeIcon = icon; return this; }
-            public Builder SetAutoCancel(bool autoCancel) { this.autoCancel = autoCancel; return this; }
-            public Builder SetShowWhen(bool show) { showWhen = show; return this; }
+            public Builder SetSmallIcon(int icon) => this;
+            public Builder SetLargeIcon(Bitmap? icon) => this;
+            public Builder SetAutoCancel(bool autoCancel) => this;
+            public Builder SetShowWhen(bool show) => this;
             public Builder SetContentIntent(PendingIntent? intent) { contentIntent = intent; return this; }
 
-            public Notification Build() => new(channelId, title, text, smallIcon, largeIcon, autoCancel, showWhen, contentIntent);
+            public Notification Build() => new(title, text, contentIntent);
         }
     }
 }

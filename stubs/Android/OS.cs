@@ -108,28 +108,17 @@ namespace Android.Nfc
 
     public sealed class Tag { }
 
-    /// <summary>The phone's NFC controller: in reader mode it stops acting as a payment card.</summary>
+    /// <summary>The phone's NFC controller; no tag ever comes near it, so reader mode finds nothing.</summary>
     public sealed class NfcAdapter
     {
         static readonly NfcAdapter Adapter = new();
 
-        /// <summary>The activity that holds reader mode, or null when the phone can pay by tap.</summary>
-        public Activity? ReaderModeActivity { get; private set; }
-
         public static NfcAdapter? GetDefaultAdapter(Context? context) => Adapter;
 
         public void EnableReaderMode(Activity? activity, IReaderCallback? callback, NfcReaderFlags flags, Android.OS.Bundle? extras)
-        {
-            ArgumentNullException.ThrowIfNull(activity);
-            ReaderModeActivity = activity;
-        }
+            => ArgumentNullException.ThrowIfNull(activity);
 
-        public void DisableReaderMode(Activity? activity)
-        {
-            ArgumentNullException.ThrowIfNull(activity);
-            if (ReaderModeActivity == activity)
-                ReaderModeActivity = null;
-        }
+        public void DisableReaderMode(Activity? activity) => ArgumentNullException.ThrowIfNull(activity);
 
         public interface IReaderCallback
         {

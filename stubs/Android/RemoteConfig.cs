@@ -101,24 +101,16 @@ namespace Firebase.RemoteConfig
 
     public sealed class FirebaseRemoteConfigSettings
     {
-        FirebaseRemoteConfigSettings(long fetchTimeoutInSeconds, long minimumFetchIntervalInSeconds)
-        {
-            FetchTimeoutInSeconds = fetchTimeoutInSeconds;
-            MinimumFetchIntervalInSeconds = minimumFetchIntervalInSeconds;
-        }
+        FirebaseRemoteConfigSettings(long minimumFetchIntervalInSeconds) => MinimumFetchIntervalInSeconds = minimumFetchIntervalInSeconds;
 
-        public long FetchTimeoutInSeconds { get; }
         public long MinimumFetchIntervalInSeconds { get; }
 
         public sealed class Builder
         {
-            long fetchTimeout = 60, minimumFetchInterval = 12 * 60 * 60;
+            long minimumFetchInterval = 12 * 60 * 60;
 
-            public Builder SetFetchTimeoutInSeconds(long duration)
-            {
-                fetchTimeout = duration;
-                return this;
-            }
+            /// <summary>A fetch takes the values at once, so it never times out.</summary>
+            public Builder SetFetchTimeoutInSeconds(long duration) => this;
 
             public Builder SetMinimumFetchIntervalInSeconds(long duration)
             {
@@ -126,7 +118,7 @@ namespace Firebase.RemoteConfig
                 return this;
             }
 
-            public FirebaseRemoteConfigSettings Build() => new(fetchTimeout, minimumFetchInterval);
+            public FirebaseRemoteConfigSettings Build() => new(minimumFetchInterval);
         }
     }
 }

@@ -54,15 +54,9 @@ public class IsListNotNullOrEmptyConverter : BaseConverter
 		=> value is IEnumerable list && list.GetEnumerator().MoveNext();
 }
 
-/// <summary>TrueObject when the value is a non-empty string, else FalseObject.</summary>
 public class IsStringNotNullOrEmptyConverter : BaseConverter
 {
-	public object? TrueObject { get; set; } = true;
-
-	public object? FalseObject { get; set; } = false;
-
-	private protected override object? ConvertFrom(object? value, object? parameter)
-		=> string.IsNullOrEmpty(value as string) ? FalseObject : TrueObject;
+	private protected override object? ConvertFrom(object? value, object? parameter) => !string.IsNullOrEmpty(value as string);
 }
 
 /// <summary>Compares the value, as x, with a number: the parameter is x==n, x!=n, x&gt;n, x&lt;n, x&gt;=n or x&lt;=n.</summary>

@@ -8,20 +8,12 @@ public class Pin : Element
 
     public Location Location { get; set; }
 
-    public event EventHandler<PinClickedEventArgs> MarkerClicked;
-
-    /// <summary>What the platform map calls when the pin is tapped.</summary>
-    public bool SendMarkerClick()
-    {
-        var args = new PinClickedEventArgs();
-        MarkerClicked?.Invoke(this, args);
-        return args.HideInfoWindow;
-    }
+    /// <summary>Raised by a tap on the pin; the phone draws no map, so no pin is ever tapped.</summary>
+    public event EventHandler<PinClickedEventArgs> MarkerClicked { add { } remove { } }
 }
 
 public class PinClickedEventArgs : EventArgs
 {
-    public bool HideInfoWindow { get; set; }
 }
 
 public abstract class MapElement : Element

@@ -21,13 +21,8 @@ public class SKConfettiSystem
     public double Lifetime { get; set; }
 }
 
+/// <summary>How the pieces are thrown; without a screen none are drawn.</summary>
 public class SKConfettiEmitter
 {
-    SKConfettiEmitter(int particleCount) => ParticleCount = particleCount;
-
-    /// <summary>How many pieces are thrown.</summary>
-    public int ParticleCount { get; }
-
-    /// <summary>Throws all the pieces at once.</summary>
-    public static SKConfettiEmitter Burst(int particles) => new(particles);
+    public static SKConfettiEmitter Burst(int particles) => new();
 }
