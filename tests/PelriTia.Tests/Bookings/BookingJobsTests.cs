@@ -66,10 +66,11 @@ public class BookingJobsTests
         return (ann, (int)made!["Objects"]![0]!["Id"]!);
     }
 
-    /// <summary>The zone form for tomorrow, with <paramref name="more"/> entries, searched.</summary>
-    static string Departures(PhoneApp app, string route = "Bookings_CreateBooking", params string[] more)
+    /// <summary>The zone form for tomorrow (opened at <paramref name="route"/> unless null), with <paramref name="more"/> entries, searched.</summary>
+    static string Departures(PhoneApp app, string? route = "Bookings_CreateBooking", params string[] more)
     {
-        app.Do($"go {route}");
+        if (route != null)
+            app.Do($"go {route}");
         app.Do("tap \"Travelling from\"");
         app.Do("tap \"Town Centre\"");
         app.Do("tap \"Travelling to\"");
@@ -193,7 +194,9 @@ public class BookingJobsTests
         var ann = await AnnAsync(app);
         app.Do("go Authentication_Login");
         LogIn(app);
-        Departures(app, "Bookings_CreateBooking?redeem=true", "enter \"Redeem code\" PP1001", "pick PurchaseDate 2025-01-15");
+        app.Do("go Bookings_MyBookings");
+        Assert.Contains("Redeem Booking", app.Do("tap \"Redeem Booking\""));
+        Departures(app, null, "enter \"Redeem code\" PP1001", "pick PurchaseDate 2025-01-15");
         app.Do("tap 09:00");
         Passenger(app);
         Assert.Contains("£0.00", app.Do("tap proceed"));

@@ -15,9 +15,8 @@ public class CreateBookingViewModel(IServiceProvider serviceProvider, IBookingSe
 
 	public void ApplyQueryAttributes(IDictionary<string, object> query)
 	{
-		// A bool from the app's own navigation, or "true" from a route's query string.
 		if (query.TryGetValue("redeem", out var redeem))
-			Form.IsRedeem = Convert.ToBoolean(redeem);
+			Form.IsRedeem = (bool)redeem;
 
 		// Home's "Where to?" opens the page with the origin picker already showing.
 		if (query.TryGetValue("open", out var open) && (string)open == "OriginPopup")
