@@ -1,4 +1,3 @@
-using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -33,19 +32,14 @@ public class AccountJobsTests
     }
 
     /// <summary>Zoe has an account on the server (made on another device).</summary>
-    static async Task RegisterAsync(PhoneApp app, string firstName = "Zoe", string lastName = "Quinn") =>
-        (await app.Server.PostAsJsonAsync("/api/account/register",
-            new { Username = Email, Password, Terms = true, FirstName = firstName, LastName = lastName, client_id = "test" })).EnsureSuccessStatusCode();
+    static Task RegisterAsync(PhoneApp app, string firstName = "Zoe", string lastName = "Quinn") => app.RegisterAsync(Email, Password, firstName, lastName);
 
     /// <summary>Account, Sign in, her e-mail and the password, terms ticked, Next.</summary>
     static string LogIn(PhoneApp app, string password)
     {
         app.Do("go ///Main");
         app.Do("tap Sign in");
-        app.Do($"enter \"Email address\" {Email}");
-        app.Do($"enter Password {password}");
-        app.Do("tap switch");
-        return app.Do("tap Next");
+        return app.LogIn(Email, password);
     }
 
     static async Task SignInAsync(PhoneApp app)
@@ -57,9 +51,7 @@ public class AccountJobsTests
     /// <summary>What the server holds for Zoe, read with her own sign-in.</summary>
     static async Task<JsonObject> ServerSideAsync(PhoneApp app, string path = "/api/account/me", string password = Password)
     {
-        var login = await (await app.Server.PostAsJsonAsync("/api/account/login", new { Username = Email, Password = password, client_id = "test" })).Content.ReadFromJsonAsync<JsonObject>();
-        var client = app.Server;
-        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)login!["access_token"]);
+        var client = await app.SignedInClientAsync(Email, password);
         return (await client.GetFromJsonAsync<JsonObject>(path))!;
     }
 
@@ -167,10 +159,7 @@ public class AccountJobsTests
         Assert.Contains("Your new passwords need to match", app.Do("enter \"Confirm password\" newpass2"));
         Assert.DoesNotContain("need to match", app.Do("enter \"Confirm password\" newpass1"));
         Assert.Contains("Authentication_Login", app.Do("tap RESET"));
-        app.Do($"enter \"Email address\" {Email}");
-        app.Do("enter Password newpass1");
-        app.Do("tap switch");
-        app.Do("tap Next");
+        app.LogIn(Email, "newpass1");
         Assert.Contains("Sign out", app.Do("go ///Main"));
     }
 

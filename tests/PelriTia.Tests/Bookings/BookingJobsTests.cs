@@ -1,4 +1,3 @@
-using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using Microsoft.Extensions.DependencyInjection;
@@ -36,22 +35,12 @@ public class BookingJobsTests
     /// <summary>Ann's account on the server, and her own calls to it.</summary>
     static async Task<HttpClient> AnnAsync(PhoneApp app)
     {
-        (await app.Server.PostAsJsonAsync("/api/account/register",
-            new { Username = Email, Password, Terms = true, FirstName = "Ann", LastName = "Lee", client_id = "test" })).EnsureSuccessStatusCode();
-        var login = await (await app.Server.PostAsJsonAsync("/api/account/login", new { Username = Email, Password, client_id = "test" })).Content.ReadFromJsonAsync<JsonObject>();
-        var client = app.Server;
-        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)login!["access_token"]);
-        return client;
+        await app.RegisterAsync(Email, Password, "Ann", "Lee");
+        return await app.SignedInClientAsync(Email, Password);
     }
 
     /// <summary>The login page, as the app opens it.</summary>
-    static string LogIn(PhoneApp app)
-    {
-        app.Do($"enter \"Email address\" {Email}");
-        app.Do($"enter Password {Password}");
-        app.Do("tap switch");
-        return app.Do("tap Next");
-    }
+    static string LogIn(PhoneApp app) => app.LogIn(Email, Password);
 
     /// <summary>Ann, signed in on the phone, holds a Flex booking from the bus station to the hospital tomorrow at 09:00.</summary>
     static async Task<(HttpClient ann, int id)> BookedAsync(PhoneApp app)

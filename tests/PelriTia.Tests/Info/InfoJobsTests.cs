@@ -1,4 +1,3 @@
-using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using Microsoft.Extensions.DependencyInjection;
@@ -27,24 +26,14 @@ public class InfoJobsTests
     /// <summary>Ann has an account on the server (it sends her a welcome notification) and signs in on the phone.</summary>
     static async Task SignInAsync(PhoneApp app)
     {
-        (await app.Server.PostAsJsonAsync("/api/account/register",
-            new { Username = Email, Password, Terms = true, FirstName = "Ann", LastName = "Lee", client_id = "test" })).EnsureSuccessStatusCode();
+        await app.RegisterAsync(Email, Password, "Ann", "Lee");
         app.Do("go ///Main");
         app.Do("tap Sign in");
-        app.Do($"enter \"Email address\" {Email}");
-        app.Do($"enter Password {Password}");
-        app.Do("tap switch");
-        Assert.Contains("Sign out", app.Do("tap Next"));
+        Assert.Contains("Sign out", app.LogIn(Email, Password));
     }
 
     /// <summary>Ann's own calls to the server, as another device of hers would make them.</summary>
-    static async Task<HttpClient> AnnAsync(PhoneApp app)
-    {
-        var login = await (await app.Server.PostAsJsonAsync("/api/account/login", new { Username = Email, Password, client_id = "test" })).Content.ReadFromJsonAsync<JsonObject>();
-        var client = app.Server;
-        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)login!["access_token"]);
-        return client;
-    }
+    static Task<HttpClient> AnnAsync(PhoneApp app) => app.SignedInClientAsync(Email, Password);
 
     [Fact]
     public async Task H1_service_updates_and_one_update()

@@ -1,4 +1,7 @@
 // The shared harness: the stand-in server in-process on a free loopback port, and the app started against it through the phone's start.
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
 using Firebase.RemoteConfig;
 using Microsoft.AspNetCore.Builder;
 using Phone;
@@ -64,6 +67,29 @@ public sealed class PhoneApp : IAsyncDisposable
 
 	/// <summary>One phone command (show, tap, enter, pick, go, back, flyout, link, push, token); returns the screen.</summary>
 	public string Do(string command) => Screen = Phone.Command(command);
+
+	/// <summary>An account made on the server, as on another device.</summary>
+	public async Task RegisterAsync(string email, string password, string firstName, string lastName) =>
+		(await Server.PostAsJsonAsync("/api/account/register",
+			new { Username = email, Password = password, Terms = true, FirstName = firstName, LastName = lastName, client_id = "test" })).EnsureSuccessStatusCode();
+
+	/// <summary>The user's own calls to the server, as another device of theirs would make them.</summary>
+	public async Task<HttpClient> SignedInClientAsync(string email, string password)
+	{
+		var login = await (await Server.PostAsJsonAsync("/api/account/login", new { Username = email, Password = password, client_id = "test" })).Content.ReadFromJsonAsync<JsonObject>();
+		var client = Server;
+		client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)login!["access_token"]);
+		return client;
+	}
+
+	/// <summary>The login page as the app opens it: the e-mail, the password, terms ticked, Next; returns the screen.</summary>
+	public string LogIn(string email, string password)
+	{
+		Do($"enter \"Email address\" {email}");
+		Do($"enter Password {password}");
+		Do("tap switch");
+		return Do("tap Next");
+	}
 
 	public async ValueTask DisposeAsync()
 	{

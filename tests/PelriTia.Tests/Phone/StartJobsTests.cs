@@ -1,4 +1,3 @@
-using System.Net.Http.Json;
 using Microsoft.Extensions.DependencyInjection;
 using PelriTia.Services;
 using Xunit;
@@ -15,11 +14,10 @@ public class StartJobsTests
     static async Task<PhoneApp> SignedInAsync()
     {
         var app = await PhoneApp.StartAsync();
-        (await app.Server.PostAsJsonAsync("/api/account/register",
-            new { Username = Email, Password, Terms = true, FirstName = "Sam", LastName = "Roe", client_id = "test" })).EnsureSuccessStatusCode();
-        foreach (var step in new[] { "tap Northvale", "go ///Main", "tap Sign in", $"enter \"Email address\" {Email}", $"enter Password {Password}", "tap switch" })
+        await app.RegisterAsync(Email, Password, "Sam", "Roe");
+        foreach (var step in new[] { "tap Northvale", "go ///Main", "tap Sign in" })
             app.Do(step);
-        Assert.Contains("Sign out", app.Do("tap Next"));
+        Assert.Contains("Sign out", app.LogIn(Email, Password));
         return app;
     }
 

@@ -1,4 +1,3 @@
-using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using PelriTia.Models;
@@ -20,26 +19,16 @@ public class TicketsJobsTests
     {
         var app = await PhoneApp.StartAsync();
         app.Do("tap Northvale");
-        (await app.Server.PostAsJsonAsync("/api/account/register",
-            new { Username = Email, Password, Terms = true, FirstName = "Ann", LastName = "Lee", client_id = "test" })).EnsureSuccessStatusCode();
+        await app.RegisterAsync(Email, Password, "Ann", "Lee");
         (await (await AnnAsync(app)).PutAsJsonAsync("/api/account/me", new { Image = Convert.ToBase64String([0x89, 0x50, 0x4E, 0x47]) })).EnsureSuccessStatusCode();
         app.Do("go ///Main");
         app.Do("tap Sign in");
-        app.Do($"enter \"Email address\" {Email}");
-        app.Do($"enter Password {Password}");
-        app.Do("tap switch");
-        Assert.Contains("Sign out", app.Do("tap Next"));
+        Assert.Contains("Sign out", app.LogIn(Email, Password));
         return app;
     }
 
     /// <summary>Ann's own calls to the server, as another device of hers would make them.</summary>
-    static async Task<HttpClient> AnnAsync(PhoneApp app)
-    {
-        var login = await (await app.Server.PostAsJsonAsync("/api/account/login", new { Username = Email, Password, client_id = "test" })).Content.ReadFromJsonAsync<JsonObject>();
-        var client = app.Server;
-        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)login!["access_token"]);
-        return client;
-    }
+    static Task<HttpClient> AnnAsync(PhoneApp app) => app.SignedInClientAsync(Email, Password);
 
     /// <summary>Runs a command of the shown page's view model, as a gesture the phone has no word for would.</summary>
     static async Task<string> RunAsync<T>(PhoneApp app, Func<T, Task> command)

@@ -1,4 +1,3 @@
-using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using MibeNo;
@@ -164,13 +163,11 @@ public class TimetablesJobsTests
     /// <summary>Bo has an account on the server and signs in on the phone; returns his own calls to the server.</summary>
     static async Task<HttpClient> SignInAsync(PhoneApp app)
     {
-        var bo = app.Server;
-        var account = await bo.PostAsJsonAsync("/api/account/register", new { Username = Email, Password, Terms = true, FirstName = "Bo", LastName = "Li", client_id = "test" });
-        var token = (string)(await account.EnsureSuccessStatusCode().Content.ReadFromJsonAsync<JsonObject>())!["access_token"];
-        bo.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
-        foreach (var step in new[] { "go ///Main", "tap Sign in", $"enter \"Email address\" {Email}", $"enter Password {Password}", "tap switch", "tap Next" })
-            app.Do(step);
-        return bo;
+        await app.RegisterAsync(Email, Password, "Bo", "Li");
+        app.Do("go ///Main");
+        app.Do("tap Sign in");
+        app.LogIn(Email, Password);
+        return await app.SignedInClientAsync(Email, Password);
     }
 }
 
