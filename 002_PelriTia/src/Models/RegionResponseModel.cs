@@ -22,6 +22,7 @@ public class RegionModel
 		this.Id = r.Id;
 		this.Type = r.Type;
 		this.Name = r.Name;
+		this.Description = r.Description;
 		this.Country = r.Country;
 		this.PrimaryColor = r.PrimaryColor;
 		this.Image = r.Image.Replace("https://assets.transitpass.example/CDN/", "https://cdn.transitpass.example/");
@@ -38,6 +39,7 @@ public class RegionModel
 		this.HasBookableService = r.HasBookableService == true;
 		this.TwitterHandle = r.TwitterHandle;
 		this.Location = r.Location;
+		this.RunBy = r.RunBy;
 	}
 	public int Id { get; set; }
 	public string Name { get; set; }

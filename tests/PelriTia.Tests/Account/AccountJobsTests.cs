@@ -335,8 +335,9 @@ public class AccountFormRulesTests
     [Theory]
     [InlineData("north VALE", true)]
     [InlineData("airport", true)]
+    [InlineData("TOWN", true)]
     [InlineData("southmere", false)]
-    public void Region_search_ignores_case_and_spaces_and_looks_at_destinations(string term, bool found)
+    public void Region_search_ignores_case_and_spaces_and_looks_at_the_description_and_destinations(string term, bool found)
     {
         var region = new RegionItemViewModel(new RegionModel { Image = "", ImageFeatured = "", ImageMasthead = "", DisplayName = "Northvale", Description = "Town", Destinations = [new MibeNo.DestinationModel { Name = "Airport" }] });
         Assert.Equal(found, RegionViewModel.Search(region, term));
