@@ -20,14 +20,15 @@ namespace PelriTia
 
 		/// <summary>
 		/// The page's primary actions (NavigationService.SetActionMenuItems) are shown in the toolbar of
-		/// the page that asked for them, and taken off again when the menu is reset.
+		/// the page that asked for them, the shown section's root page (not a page pushed over it), and
+		/// taken off again when the menu is reset.
 		/// </summary>
 		void ShowPrimaryActionMenu(IEnumerable<MenuItem> items)
 		{
 			foreach (var item in primaryActions)
 				primaryActionsPage?.ToolbarItems.Remove(item);
 			primaryActions.Clear();
-			primaryActionsPage = base.CurrentPage;
+			primaryActionsPage = (CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.Page;
 			foreach (var item in items)
 			{
 				var action = new ToolbarItem { Text = item.Text, IconImageSource = item.IconImageSource, Command = item.Command, CommandParameter = item.CommandParameter, Order = ToolbarItemOrder.Secondary };

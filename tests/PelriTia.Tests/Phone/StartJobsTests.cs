@@ -104,6 +104,8 @@ public class StartJobsTests
     {
         await using var app = await PhoneApp.StartAsync(new Dictionary<string, string> { ["settings"] = """["FEATURE_MULTI_COMPANY"]""" });
         Assert.Contains("(//Home/Company_Choose) ==", app.Screen);
+        // Home's actions stay on Home, not on the page pushed over it.
+        Assert.DoesNotContain("toolbar:", app.Screen);
         Assert.Contains("(//Home/Company_Choose) ==", app.Do("back"));
     }
 }
