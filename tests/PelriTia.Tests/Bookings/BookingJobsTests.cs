@@ -92,12 +92,13 @@ public class BookingJobsTests
     }
 
     [Fact]
-    public async Task G2_booking_is_cancelled()
+    public async Task G2_booking_is_added_to_the_wallet_and_cancelled()
     {
         await using var app = await StartAsync();
         var (ann, id) = await BookedAsync(app);
         app.Do("go ///Bookings_MyBookings");
         app.Do($"tap \"REF : {id}\"");
+        Assert.Contains($"> browser: {app.ServerUrl}/portal/wallet/booking/{id}/google/?emailaddress={Email}", app.Do("tap Add to wallet"));
         Assert.Contains("snackbar: Your booking has been cancelled.", app.Do("tap Cancel"));
         var booking = await ann.GetFromJsonAsync<JsonObject>($"/api/bookings/{id}");
         Assert.Equal("Cancelled", (string)booking!["Status"]!);
@@ -115,6 +116,23 @@ public class BookingJobsTests
         var moved = app.Do("tap 11:00");
         Assert.Contains("snackbar: Your booking has been moved to 11:00", moved);
         Assert.Contains($"{Tomorrow:MMMM d, yyyy} 11:00", moved);
+    }
+
+    [Fact]
+    public async Task Where_to_on_home_opens_the_booking_form_at_its_origin_picker()
+    {
+        await using var app = await StartAsync();
+        await AnnAsync(app);
+        app.Do("go Authentication_Login");
+        LogIn(app);
+        app.Do("go ///Bookings_MyBookings");
+        app.Do("go ///Home");
+        var picker = app.Do("tap \"Where to?\"");
+        Assert.Contains("(//Bookings_MyBookings/Bookings_CreateBooking/", picker);
+        Assert.Contains("-- popup --", picker);
+        var form = app.Do("tap \"Town Centre\"");
+        Assert.DoesNotContain("-- popup --", form);
+        Assert.Contains("Town Centre", form);
     }
 
     [Fact]

@@ -242,6 +242,16 @@ public partial class BookingPage : ContentPage
         BindableLayout.SetItemTemplate(stops, new DataTemplate(CreateStopItem));
         details.Children.Add(stops);
 
+        // Wallet
+        var walletButton = new Button
+        {
+            Text = "Add to wallet",
+            StyleClass = new List<string> { "Text" }
+        };
+        walletButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("BindingContext.CanShowWallet", source: this));
+        walletButton.SetBinding(Button.CommandProperty, new Binding("BindingContext.AddToWalletCommand", source: this));
+        details.Children.Add(walletButton);
+
         // Cancel
         var cancelContainer = new Grid { IsVisible = false };
         var cancelConfirmedTrigger = new DataTrigger(typeof(Grid))
