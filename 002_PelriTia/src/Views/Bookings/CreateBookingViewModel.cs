@@ -12,15 +12,18 @@ namespace PelriTia.Views.Bookings;
 public class CreateBookingViewModel(IServiceProvider serviceProvider, IBookingService _bookingService) : BaseFareChartFormViewModel(serviceProvider, _bookingService), IQueryAttributable
 {
 	IBookingService bookingService = _bookingService;
+	bool openOriginPopup;
 
 	public void ApplyQueryAttributes(IDictionary<string, object> query)
 	{
 		if (query.TryGetValue("redeem", out var redeem))
 			Form.IsRedeem = (bool)redeem;
 
-		// Home's "Where to?" opens the page with the origin picker already showing.
-		if (query.TryGetValue("open", out var open) && (string)open == "OriginPopup")
-			OpenPopupOriginZoneCommand.Execute(null);
+		// Home's "Where to?" opens the page with the origin picker showing, once the page has
+		// appeared and the zones are loaded. The key is taken out of the query, so the shell
+		// doesn't apply it again when the picker closes.
+		openOriginPopup = query.TryGetValue("open", out var open) && (string)open == "OriginPopup";
+		query.Remove("open");
 	}
 
 	internal override async Task ProceedCommandAsync()
@@ -60,5 +63,10 @@ public class CreateBookingViewModel(IServiceProvider serviceProvider, IBookingSe
 	{
 		await GetFareZones();
 		await GetPassengerOptions();
+		if (openOriginPopup)
+		{
+			openOriginPopup = false;
+			OpenPopupOriginZoneCommand.Execute(null);
+		}
 	}
 }
