@@ -272,6 +272,7 @@ public class TicketsJobsTests
 
         var order = app.Do("tap Community Pass");
         Assert.Contains("(//MyTickets/Orders/Order)", order);
+        Assert.Contains("You paid £0.00", order);
         Assert.Contains("(//MyTickets)", app.Do("tap View In My Tickets"));
     }
 }
