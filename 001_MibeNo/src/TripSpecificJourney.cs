@@ -33,9 +33,11 @@ public partial class TripSpecificJourney : TripJourney
             var timingQuantity = item.TimingInfo.Timing;
             var waitTimeUnit = item.TimingInfo.WaitTimeUnit;
             var waitQuantity = item.TimingInfo.WaitTime;
+            // The times are set on this trip's copy: the route's own items are shared by every trip.
+            var copy = new JourneyItem(item);
             // Arrival is the start time plus all wait and travel time of earlier stops, so the
             // first stop arrives exactly at the departure time.
-            item.ArrivalTime = departureTime.AddSeconds(totalWaitTime);
+            copy.ArrivalTime = departureTime.AddSeconds(totalWaitTime);
             if (waitTimeUnit == TimingValue.Hours)
                 totalWaitTime += (waitQuantity * 60 * 60);
             else if (waitTimeUnit == TimingValue.Minutes)
@@ -44,7 +46,7 @@ public partial class TripSpecificJourney : TripJourney
                 totalWaitTime += waitQuantity;
             // Departure adds this stop's own wait; e.g. 2 Minutes waiting after 300 seconds gives
             // arrival +300s, departure +420s.
-            item.DepartureTime = departureTime.AddSeconds(totalWaitTime);
+            copy.DepartureTime = departureTime.AddSeconds(totalWaitTime);
             
             if (timingUnit == TimingValue.Hours)
                 totalWaitTime += (timingQuantity * 60 * 60);
@@ -52,7 +54,7 @@ public partial class TripSpecificJourney : TripJourney
                 totalWaitTime += (timingQuantity * 60);
             else
                 totalWaitTime += timingQuantity;
-            Items.Add(new JourneyItem(item));
+            Items.Add(copy);
         }
 
         // GHO stops are skipped, so start and end mark the first and last other stops; First

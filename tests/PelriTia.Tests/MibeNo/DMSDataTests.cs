@@ -135,10 +135,13 @@ public class DMSDataTests
     [Fact]
     public void TripTimesAddRunAndWaitTimesAndAGhostStopNeverEndsATrip()
     {
-        var items = Two().GetJourneysAsync(T(8), T(8))[0].Departure.Journey.Items;
+        var dms = Two();
+        var items = dms.GetJourneysAsync(T(8), T(8))[0].Departure.Journey.Items;
         Assert.Equal("A,B,C", string.Join(",", items.Select(i => i.Stop.Id)));
         Assert.Equal(new[] { T(8), T(8, 5), T(8, 8) }, items.Select(i => i.ArrivalTime));
         Assert.Equal(T(8, 6), items[1].DepartureTime);
         Assert.True(items[0].IsStart && items[1].IsEnd && !items[2].IsEnd);
+        // The times are the trip's own: the route's stops, listed when no bus is chosen, have none.
+        Assert.All(dms.GetService("12").Journeys[0].Items, i => Assert.Equal(DateTime.MinValue, i.DepartureTime));
     }
 }
