@@ -418,6 +418,10 @@ public partial class MapService : ObservableObject, IMapService
         if (SelectedVehicleRef != value)
         {
             SelectedVehicleRef = value;
+            // Another bus is on another journey: the last tracked journey and its stop are
+            // forgotten, so the new bus is neither compared with them nor left unmarked.
+            _lastTripJourneyCode = null;
+            _lastTripIndex = 0;
             MarkDirty(nameof(CurrentRoutes));
             MarkDirty(nameof(CurrentRoute));
             MarkDirty(nameof(CurrentDeparture));

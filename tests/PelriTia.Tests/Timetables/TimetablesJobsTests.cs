@@ -102,6 +102,20 @@ public class TimetablesJobsTests
     }
 
     [Fact]
+    public async Task A_live_bus_tapped_on_a_stops_departures_is_shown_also_after_another_was_tracked()
+    {
+        await using var app = await StartAsync(atNoon: true);
+        OpenX1(app);
+        app.Do("tap University");
+        app.Do("tap Bus On Time");
+        Awaiting(app, screen => screen.Contains("Bus here"));
+        app.Do("go ///Home");
+        app.Do("go BusStopDeparturesAll?AtcoCode=NV0002");
+        app.Do("tap Bus On Time");
+        Awaiting(app, screen => screen.Contains("\nFlex\n") && screen.Contains("(Vehicle details)") && screen.Contains("Bus here"));
+    }
+
+    [Fact]
     public async Task C5_home_shows_bookings_tickets_news_and_favourites()
     {
         await using var app = await StartAsync();

@@ -137,12 +137,14 @@ public partial class BusStopDeparturesViewModel : BaseViewModel, IQueryAttributa
     internal override async Task OnAppearing()
     {
         IsShown = true;
+        MapService.StartVehicleTracking();
         _ = GetCommandAsync();
     }
 
     internal override async Task OnDisappearing()
     {
         IsShown = false;
+        MapService.StopVehicleTracking();
         Countdown.Reset();
     }
 }
