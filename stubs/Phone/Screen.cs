@@ -53,7 +53,8 @@ sealed class Screen
 	{
 		Label label => label.FormattedText is { } formatted ? string.Concat(formatted.Spans.Select(s => s.Text)) : label.Text,
 		Button button => Tappable(Name(button.Text, button.AutomationId) ?? Source(button.ImageSource), button),
-		ImageButton button => Tappable(Name(button.AutomationId, Source(button.Source)), button),
+		// An icon button without an AutomationId is named by its icon, else by its style class (e.g. Close, whose style sets no image).
+		ImageButton button => Tappable(Name(button.AutomationId, Source(button.Source) ?? button.StyleClass?.FirstOrDefault()), button),
 		Entry entry => $"[{entry.Placeholder}: {(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}]",
 		Editor editor => $"[{editor.Placeholder}: {editor.Text}]",
 		SearchBar search => $"[{search.Placeholder}: {search.Text}]",
@@ -63,24 +64,28 @@ sealed class Screen
 		Picker picker => $"<{Name(picker.Title, picker.AutomationId)}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "")}>",
 		DatePicker date => $"<{Name(date.AutomationId, "date")}: {date.Date?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}>",
 		TimePicker time => $"<{Name(time.AutomationId, "time")}: {time.Time?.ToString(@"hh\:mm", CultureInfo.InvariantCulture)}>",
-		Image image when Source(image.Source) is { } source => $"image: {source}",
+		Image image when Source(image.Source) is { } source && (image.Source is not FontImageSource || image.GestureRecognizers.Count > 0) => $"image: {source}",
 		WebView web => $"web: {(web.Source as UrlWebViewSource)?.Url ?? (web.Source is HtmlWebViewSource ? "html" : "")}",
 		_ => null,
 	};
 
 	static string? Name(string? first, string? second) => string.IsNullOrEmpty(first) ? second : first;
 
-	/// <summary>A button shows its name, or nothing when it has none to tap it by (an icon).</summary>
+	/// <summary>A button shows its name, or nothing when it has none to tap it by.</summary>
 	static string? Tappable(string? name, VisualElement button) => string.IsNullOrEmpty(name) ? null : $"({name}{(button.IsEnabled ? "" : ", disabled")})";
 
-	/// <summary>Font icons draw no text worth reading, so they are left out.</summary>
+	/// <summary>A picture by its file or address; a font icon by the key the app's resources give its glyph (e.g. trash), drawn only where it takes a tap.</summary>
 	static string? Source(ImageSource? source) => source switch
 	{
 		FileImageSource file => file.File,
 		UriImageSource uri => uri.Uri?.ToString(),
 		StreamImageSource => "stream",
+		FontImageSource { Glyph: { } glyph } when Application.Current is { } app => ((IEnumerable<KeyValuePair<string, object>>)MergedResources.GetValue(app.Resources)!).FirstOrDefault(r => glyph.Equals(r.Value)).Key,
 		_ => null,
 	};
+
+	/// <summary>The app's resources with those of its merged dictionaries; MAUI keeps this list internal.</summary>
+	static readonly PropertyInfo MergedResources = typeof(ResourceDictionary).GetProperty("MergedResources", BindingFlags.Instance | BindingFlags.NonPublic)!;
 
 	/// <summary>
 	/// As a collection on a screen does: each item drawn through its template (or the template its
