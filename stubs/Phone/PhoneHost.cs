@@ -342,7 +342,7 @@ public sealed class PhoneHost : IDisposable
 			"link" => Link(Rest(1)),
 			"push" => Push(words.Skip(1).Select(w => w.Split('=', 2)).ToDictionary(p => p[0], p => p.ElementAtOrDefault(1) ?? "")),
 			"token" => Token(Rest(1)),
-			_ => $"? {line}\ncommands: show, tap TEXT, enter FIELD TEXT, pick FIELD VALUE, go ROUTE, back, flyout, link URL, push key=value ..., token NEW, quit\n",
+			_ => $"? {line}\ncommands: show, tap TEXT, enter FIELD TEXT, pick FIELD VALUE (TEXT#N, FIELD#N: the Nth match), go ROUTE, back, flyout, link URL, push key=value ..., token NEW, quit\n",
 		};
 	}
 

@@ -139,12 +139,18 @@ sealed class Screen
 		return cache[item] = view;
 	}
 
-	/// <summary>The first line that is <paramref name="text"/> (or whose AutomationId is), else the first that holds it.</summary>
+	/// <summary>
+	/// The first line that is <paramref name="text"/> (or whose AutomationId is), else the first that
+	/// holds it; "TEXT#N" takes the Nth such line, for repeated elements.
+	/// </summary>
 	public static Line? Find(IEnumerable<Line> lines, string text, Func<Line, bool>? which = null)
 	{
+		var nth = 1;
+		if (text.LastIndexOf('#') is var hash and > 0 && int.TryParse(text[(hash + 1)..], out var n) && n > 0)
+			(text, nth) = (text[..hash], n);
 		var candidates = lines.Where(l => which?.Invoke(l) ?? true).ToList();
-		return candidates.FirstOrDefault(l => Plain(l).Equals(text, StringComparison.OrdinalIgnoreCase) || text.Equals(l.Element.AutomationId, StringComparison.OrdinalIgnoreCase))
-			?? candidates.FirstOrDefault(l => l.Text.Contains(text, StringComparison.OrdinalIgnoreCase) || (l.Element.AutomationId?.Contains(text, StringComparison.OrdinalIgnoreCase) ?? false));
+		return candidates.Where(l => Plain(l).Equals(text, StringComparison.OrdinalIgnoreCase) || text.Equals(l.Element.AutomationId, StringComparison.OrdinalIgnoreCase)).ElementAtOrDefault(nth - 1)
+			?? candidates.Where(l => l.Text.Contains(text, StringComparison.OrdinalIgnoreCase) || (l.Element.AutomationId?.Contains(text, StringComparison.OrdinalIgnoreCase) ?? false)).ElementAtOrDefault(nth - 1);
 	}
 
 	/// <summary>The element's own words, without the marks the screen draws around them.</summary>
