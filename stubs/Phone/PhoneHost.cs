@@ -250,6 +250,39 @@ public sealed class PhoneHost : IDisposable
 		return label == null ? null : lines.Skip(lines.IndexOf(label)).FirstOrDefault(isField)?.Element;
 	}
 
+	/// <summary>Pulls down the shown page's RefreshView, as a finger does: it starts refreshing, which runs its command.</summary>
+	public string Refresh() => Touch(() =>
+	{
+		if (Shell is not { } shell)
+			return "the app is closed";
+		if (TopLines(shell).Select(l => Holder<RefreshView>(l.Element)).FirstOrDefault(r => r != null) is not { } refresh)
+			return "nothing to pull";
+		if (!refresh.IsEnabled)
+			return "the refresh is disabled";
+		refresh.IsRefreshing = true;
+		return null;
+	});
+
+	/// <summary>Scrolls the shown page's collection to its end, as a finger does: one that loads more near its end (RemainingItemsThreshold) is told so.</summary>
+	public string Scroll() => Touch(() =>
+	{
+		if (Shell is not { } shell)
+			return "the app is closed";
+		if (TopLines(shell).Select(l => l.Items).FirstOrDefault(i => i != null) is not { } items)
+			return "nothing to scroll";
+		if (items.RemainingItemsThreshold >= 0 && items.ItemsSource?.Cast<object>().Any() == true)
+			items.SendRemainingItemsThresholdReached();
+		return null;
+	});
+
+	/// <summary>The nearest element of type <typeparamref name="T"/> that holds <paramref name="element"/>, or itself.</summary>
+	static T? Holder<T>(Element? element) where T : Element
+	{
+		while (element != null && element is not T)
+			element = element.Parent;
+		return element as T;
+	}
+
 	public string Go(string route) => TouchAsync(async () =>
 	{
 		await Shell!.GoToAsync(route);
@@ -325,7 +358,7 @@ public sealed class PhoneHost : IDisposable
 		return Show();
 	}
 
-	/// <summary>One command line: show, tap TEXT, enter FIELD TEXT, pick FIELD VALUE, go ROUTE, back, flyout, link URL, push key=value ..., token NEW.</summary>
+	/// <summary>One command line: show, tap TEXT, enter FIELD TEXT, pick FIELD VALUE, refresh, scroll, go ROUTE, back, flyout, link URL, push key=value ..., token NEW.</summary>
 	public string Command(string line)
 	{
 		var words = Words(line);
@@ -336,13 +369,15 @@ public sealed class PhoneHost : IDisposable
 			"tap" => Tap(Rest(1)),
 			"enter" when words.Count > 1 => Enter(words[1], Rest(2)),
 			"pick" when words.Count > 2 => Pick(words[1], Rest(2)),
+			"refresh" => Refresh(),
+			"scroll" => Scroll(),
 			"go" => Go(Rest(1)),
 			"back" => Back(),
 			"flyout" => Flyout(),
 			"link" => Link(Rest(1)),
 			"push" => Push(words.Skip(1).Select(w => w.Split('=', 2)).ToDictionary(p => p[0], p => p.ElementAtOrDefault(1) ?? "")),
 			"token" => Token(Rest(1)),
-			_ => $"? {line}\ncommands: show, tap TEXT, enter FIELD TEXT, pick FIELD VALUE (TEXT#N, FIELD#N: the Nth match), go ROUTE, back, flyout, link URL, push key=value ..., token NEW, quit\n",
+			_ => $"? {line}\ncommands: show, tap TEXT, enter FIELD TEXT, pick FIELD VALUE (TEXT#N, FIELD#N: the Nth match), refresh, scroll, go ROUTE, back, flyout, link URL, push key=value ..., token NEW, quit\n",
 		};
 	}
 

@@ -3,7 +3,6 @@ using System.Text.Json.Nodes;
 using PelriTia.Models;
 using PelriTia.Tests.Phone;
 using PelriTia.Views.Payment;
-using PelriTia.Views.Tickets;
 using Xunit;
 
 namespace PelriTia.Tests.Tickets;
@@ -153,7 +152,7 @@ public class TicketsJobsTests
         Activate(app);
         await app.Server.PostAsync("/test/clock?minutes=61", null);
         app.Do("go ///MyTickets");
-        await RunAsync<MyTicketsViewModel>(app, vm => vm.GetTickets_Command.ExecuteAsync(null));
+        app.Do("refresh");
         app.Do("tap switch");
         app.Do("tap Buy again");
         app.Do("tap Proceed to Checkout");
@@ -174,7 +173,7 @@ public class TicketsJobsTests
         var expired = app.Do("tap switch");
         Assert.Contains("== Expired", expired);
         Assert.DoesNotContain("Community Pass", expired);
-        Assert.DoesNotContain("Community Pass", await RunAsync<MyTicketsViewModel>(app, vm => vm.GetTickets_Command.ExecuteAsync(null)));
+        Assert.DoesNotContain("Community Pass", app.Do("refresh"));
         Assert.Contains("Community Pass", app.Do("tap switch"));
     }
 
@@ -196,14 +195,14 @@ public class TicketsJobsTests
         await using var app = await SignedInAsync();
         var code = ClaimFreePass(app).Split("Ticket ID : ")[1][..10];
         await app.Server.PostAsync($"/test/tickets/{code}/pause", null);
-        Assert.Contains("Your ticket is paused", await RunAsync<MyTicketsViewModel>(app, vm => vm.GetTickets_Command.ExecuteAsync(null)));
+        Assert.Contains("Your ticket is paused", app.Do("refresh"));
         app.Do("tap Resume");
         Assert.Contains("Activate Ticket", app.Do("tap Yes"));
 
         Activate(app);
         await app.Server.PostAsync("/test/clock?minutes=61", null);
         app.Do("go ///MyTickets");
-        await RunAsync<MyTicketsViewModel>(app, vm => vm.GetTickets_Command.ExecuteAsync(null));
+        app.Do("refresh");
         Assert.Contains("Community Pass", app.Do("tap switch"));
         var cart = app.Do("tap Buy again");
         Assert.Contains("/Cart)", cart);

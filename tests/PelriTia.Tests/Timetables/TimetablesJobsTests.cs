@@ -154,10 +154,8 @@ public class TimetablesJobsTests
         var before = app.Do("go BusStopDeparturesAll?AtcoCode=NV0002");
         Assert.Contains("12:21", before);
         (await app.Server.PostAsync("/test/clock?minutes=60", null)).EnsureSuccessStatusCode();
-        var departures = (BusStopDeparturesViewModel)Shell.Current.CurrentPage.BindingContext;
-        await MainThread.InvokeOnMainThreadAsync(() => departures.GetCommand.ExecuteAsync(null));
-        Assert.DoesNotContain("12:21", app.Do("show"));
-        Assert.False(departures.NeedsFrefreshing);
+        Assert.DoesNotContain("12:21", app.Do("refresh"));
+        Assert.False(((BusStopDeparturesViewModel)Shell.Current.CurrentPage.BindingContext).NeedsFrefreshing);
     }
 
     /// <summary>Bo has an account on the server and signs in on the phone; returns his own calls to the server.</summary>
