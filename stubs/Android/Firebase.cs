@@ -40,15 +40,21 @@ namespace Firebase
 
 namespace Firebase.Analytics
 {
-    /// <summary>Events and user properties go to the trace listeners, as Android.Util.Log's lines do.</summary>
+    /// <summary>Events and user properties go to the trace listeners, as Android.Util.Log's lines do; user properties are kept for Remote Config's conditions.</summary>
     public sealed class FirebaseAnalytics
     {
+        internal ConcurrentDictionary<string, string?> UserProperties { get; } = new();
+
         public static FirebaseAnalytics GetInstance(Context? context) => FirebaseApp.Instance.Get(() => new FirebaseAnalytics());
 
         public void LogEvent(string name, Bundle? parameters) =>
             System.Diagnostics.Trace.WriteLine($"Analytics: {name} {string.Join(", ", parameters?.Values.Select(p => $"{p.Key}={p.Value}") ?? [])}");
 
-        public void SetUserProperty(string name, string? value) => System.Diagnostics.Trace.WriteLine($"Analytics: user property {name}={value}");
+        public void SetUserProperty(string name, string? value)
+        {
+            UserProperties[name] = value;
+            System.Diagnostics.Trace.WriteLine($"Analytics: user property {name}={value}");
+        }
     }
 }
 

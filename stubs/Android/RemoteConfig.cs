@@ -1,6 +1,7 @@
 // Stands in for Xamarin.Firebase.Config (Firebase Remote Config).
 using System.Collections.Concurrent;
 using System.Globalization;
+using System.Text.RegularExpressions;
 
 namespace Firebase.RemoteConfig
 {
@@ -15,7 +16,10 @@ namespace Firebase.RemoteConfig
         Dictionary<string, string>? fetched;
         FirebaseRemoteConfigSettings settings = new FirebaseRemoteConfigSettings.Builder().Build();
 
-        /// <summary>For the phone or a test: the values published on the Firebase console, that a fetch takes.</summary>
+        /// <summary>
+        /// For the phone or a test: the values published on the Firebase console, that a fetch takes. A key
+        /// "[property=value]key" is a value published under a condition: it wins while the analytics user property has that value.
+        /// </summary>
         public static ConcurrentDictionary<string, string> RemoteValues { get; } = new();
 
         public static FirebaseRemoteConfig Instance => FirebaseApp.Instance.Get(() => new FirebaseRemoteConfig());
@@ -45,7 +49,11 @@ namespace Firebase.RemoteConfig
             {
                 if (fetched == null || now - Info.FetchTimeMillis >= settings.MinimumFetchIntervalInSeconds * 1000)
                 {
-                    fetched = new Dictionary<string, string>(RemoteValues);
+                    var userProperties = Firebase.Analytics.FirebaseAnalytics.GetInstance(null).UserProperties;
+                    fetched = RemoteValues.Where(p => !p.Key.StartsWith('[')).ToDictionary();
+                    foreach (var (key, value) in RemoteValues)
+                        if (Regex.Match(key, @"^\[(.+?)=(.*?)\](.+)$") is { Success: true } condition && userProperties.GetValueOrDefault(condition.Groups[1].Value) == condition.Groups[2].Value)
+                            fetched[condition.Groups[3].Value] = value;
                     Info.FetchTimeMillis = now;
                 }
             }

@@ -21,8 +21,10 @@ for (var i = 0; i + 1 < args.Length; i += 2)
 			options.PhotoFile = args[i + 1];
 			break;
 		case "--remote":
-			var pair = args[i + 1].Split('=', 2);
-			FirebaseRemoteConfig.RemoteValues[pair[0]] = pair[1];
+			// key=value, or [property=value]key=value for a value published under a user property's condition.
+			var remote = args[i + 1];
+			var at = remote.IndexOf('=', remote.StartsWith('[') ? remote.IndexOf(']') : 0);
+			FirebaseRemoteConfig.RemoteValues[remote[..at]] = remote[(at + 1)..];
 			break;
 	}
 }

@@ -2,6 +2,7 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using Firebase.RemoteConfig;
 using Microsoft.Extensions.DependencyInjection;
 using PelriTia.Models;
 using PelriTia.Services;
@@ -65,7 +66,9 @@ public class AccountJobsTests
         Assert.Contains("Company_Choose", app.Screen);
         // The published config is Northvale Buses' (company NVB): Southmere Coaches' is not there to switch to.
         Assert.Contains("> snackbar: Could not change company, please try again", app.Do("tap Southmere Coaches"));
-        Assert.DoesNotContain("Company_Choose", app.Do("tap Northvale Buses"));
+        // Southmere Coaches' values are published, under the condition that the user property company is SMC.
+        FirebaseRemoteConfig.RemoteValues["[company=SMC]company"] = "SMC";
+        Assert.DoesNotContain("Company_Choose", app.Do("tap Southmere Coaches"));
         app.Restart(multi);
         Assert.Contains("Company_Regions", app.Screen);
     }
