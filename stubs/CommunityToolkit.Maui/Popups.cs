@@ -120,12 +120,20 @@ namespace CommunityToolkit.Maui
 			return await popupPage.Closed;
 		}
 
+		/// <summary>
+		/// Closes the top popup wherever it stands: pages pushed over it since it opened are lifted off
+		/// and put back, through the window's page (the popup's own navigation ends with the popup).
+		/// </summary>
 		static async Task CloseAsync(INavigation navigation, object? result)
 		{
-			if (navigation.ModalStack.LastOrDefault() is not PopupPage popupPage)
+			if (navigation.ModalStack.OfType<PopupPage>().LastOrDefault() is not { Window.Page.Navigation: var windowNavigation } popupPage)
 				throw new InvalidOperationException("No popup is open.");
 			popupPage.Result = result;
-			await navigation.PopModalAsync(false);
+			var above = windowNavigation.ModalStack.SkipWhile(p => p != popupPage).Skip(1).ToList();
+			for (var i = 0; i <= above.Count; i++)
+				await windowNavigation.PopModalAsync(false);
+			foreach (var page in above)
+				await windowNavigation.PushModalAsync(page, false);
 		}
 	}
 
