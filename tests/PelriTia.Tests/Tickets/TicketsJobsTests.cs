@@ -125,6 +125,7 @@ public class TicketsJobsTests
         var applied = app.Do("tap APPLY");
         Assert.Contains("£12.15", applied);
         Assert.Contains("£13.50", app.Do("tap REMOVE PROMOCODE"));
+        Assert.DoesNotContain("Adult", app.Do("tap trash"));
     }
 
     [Fact]
