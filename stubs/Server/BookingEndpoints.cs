@@ -120,7 +120,8 @@ public static class BookingEndpoints
             var inbound = x.InboundDepartureId == null ? null : Offer(s, x.InboundDepartureId);
             CheckSeats(s, outbound);
             if (inbound != null) CheckSeats(s, inbound);
-            u.Session = new BookingSession { Outbound = outbound, Inbound = inbound, Expiry = s.Now.AddMinutes(s.Seed.Settings.SessionMinutes), Fields = Fields(s, outbound) };
+            u.Session = new BookingSession { Outbound = outbound, Inbound = inbound, Expiry = s.Now.AddMinutes(s.Seed.Settings.SessionMinutes), Fields = Fields(s, outbound),
+                LegFields = new[] { outbound, inbound }.Where(o => o != null).ToDictionary(o => o.Id, o => new JsonArray(s.Seed.LegAddOns.Select(a => (JsonNode)AddOn(s, a)).ToArray())) };
             return SessionJson(s, u.Session);
         });
         b.MapGet("/session", (HttpContext c) => SessionJson(s, Session(s, c.Me())));
@@ -394,27 +395,39 @@ public static class BookingEndpoints
                 });
             }
         foreach (var a in s.Seed.AddOns)
-            fields.Add(new JsonObject
-            {
-                ["Name"] = a.Name, ["Id"] = a.Id, ["Required"] = false,
-                ["Options"] = new JsonArray(new JsonObject
-                {
-                    ["Id"] = a.Id, ["Name"] = a.Description, ["Description"] = a.Description, ["FieldType"] = "text", ["IdRequired"] = false,
-                    ["Cost"] = JsonSerializer(s.Price(a.Cost)), ["Value"] = false, ["Min"] = null, ["Max"] = null, ["Fields"] = null
-                })
-            });
+            fields.Add(AddOn(s, a));
         return fields;
     }
 
+    /// <summary>An add-on as a field with one yes/no option and its cost.</summary>
+    static JsonObject AddOn(State s, AddOnSeed a) => new()
+    {
+        ["Name"] = a.Name, ["Id"] = a.Id, ["Required"] = false,
+        ["Options"] = new JsonArray(new JsonObject
+        {
+            ["Id"] = a.Id, ["Name"] = a.Description, ["Description"] = a.Description, ["FieldType"] = "text", ["IdRequired"] = false,
+            ["Cost"] = JsonSerializer(s.Price(a.Cost)), ["Value"] = false, ["Min"] = null, ["Max"] = null, ["Fields"] = null
+        })
+    };
+
     static JsonNode JsonSerializer(object o) => System.Text.Json.JsonSerializer.SerializeToNode(o, State.Json);
 
-    /// <summary>Takes the values the app filled in (option values and their sub-field values) into the session's fields.</summary>
+    /// <summary>Takes the values the app filled in into the session's fields and into each leg's (the booking's outbound and inbound legs).</summary>
     static BookingSession Update(State s, User u, JsonObject cart)
     {
         var session = Session(s, u);
-        foreach (var f in cart?["Fields"]?.AsArray() ?? [])
+        Take(session.Fields, cart?["Fields"]);
+        foreach (var leg in new[] { "Outbound", "Inbound" }.SelectMany(d => cart?["Booking"]?[d]?["Legs"]?.AsArray() ?? []))
+            Take(session.LegFields.GetValueOrDefault((string)leg["Id"]), leg["Fields"]);
+        return session;
+    }
+
+    /// <summary>Option values and their sub-field values, matched by id.</summary>
+    static void Take(JsonArray fields, JsonNode values)
+    {
+        foreach (var f in values?.AsArray() ?? [])
         {
-            var mine = session.Fields.FirstOrDefault(m => (string)m["Id"] == (string)f["Id"]);
+            var mine = fields?.FirstOrDefault(m => (string)m["Id"] == (string)f["Id"]);
             foreach (var o in f["Options"]?.AsArray() ?? [])
             {
                 var option = mine?["Options"].AsArray().FirstOrDefault(m => (string)m["Id"] == (string)o["Id"]);
@@ -425,15 +438,18 @@ public static class BookingEndpoints
                         target["Value"] = sf["Value"]?.DeepClone();
             }
         }
-        return session;
     }
 
     static bool Chosen(JsonNode value) => value?.ToString() is "true" or "True" || (int.TryParse(value?.ToString(), out var n) && n > 0);
 
+    static IEnumerable<AddOnSeed> Picked(IEnumerable<AddOnSeed> addOns, JsonArray fields) =>
+        addOns.Where(a => Chosen(fields.FirstOrDefault(f => (string)f["Id"] == a.Id)?["Options"]?[0]?["Value"]));
+
     static (decimal outbound, decimal inbound, decimal extras, decimal discount, decimal total) Totals(State s, BookingSession x)
     {
-        decimal Leg(TripOffer o) => o == null ? 0 : s.Seed.PassengerTypes.Where(p => o.Passengers.ContainsKey(p.Id)).Sum(p => o.Fare(p, s) * o.Passengers[p.Id]);
-        var extras = s.Seed.AddOns.Where(a => Chosen(x.Fields.FirstOrDefault(f => (string)f["Id"] == a.Id)?["Options"]?[0]?["Value"])).Sum(a => a.Cost);
+        decimal Leg(TripOffer o) => o == null ? 0 : s.Seed.PassengerTypes.Where(p => o.Passengers.ContainsKey(p.Id)).Sum(p => o.Fare(p, s) * o.Passengers[p.Id])
+            + Picked(s.Seed.LegAddOns, x.LegFields[o.Id]).Sum(a => a.Cost);
+        var extras = Picked(s.Seed.AddOns, x.Fields).Sum(a => a.Cost);
         var sub = Leg(x.Outbound) + Leg(x.Inbound) + extras;
         var discount = Math.Round(sub * (s.Seed.PromoCodes.Find(p => p.Code == x.PromoCode)?.Percent ?? 0) / 100, 2);
         return (Leg(x.Outbound), Leg(x.Inbound), extras, discount, sub - discount);
@@ -445,12 +461,13 @@ public static class BookingEndpoints
         object Pricing(string name, TripOffer o) => o == null ? null : new
         {
             Name = name,
-            Items = s.Seed.PassengerTypes.Where(p => o.Passengers.ContainsKey(p.Id)).Select(p => new { p.Name, Total = s.Price(o.Fare(p, s) * o.Passengers[p.Id]), Quantity = o.Passengers[p.Id] }),
+            Items = s.Seed.PassengerTypes.Where(p => o.Passengers.ContainsKey(p.Id)).Select(p => new { p.Name, Total = s.Price(o.Fare(p, s) * o.Passengers[p.Id]), Quantity = o.Passengers[p.Id] })
+                .Concat(Picked(s.Seed.LegAddOns, x.LegFields[o.Id]).Select(a => new { Name = a.Description, Total = s.Price(a.Cost), Quantity = 1 })),
             Total = s.Price(name == "Outbound" ? t.outbound : t.inbound)
         };
         object Leg(TripOffer o) => o == null ? null : new
         {
-            Legs = new[] { new { o.Id, Details = BookingJson(s, new Booking { Trip = o, Status = "Pending", PassengerDetails = Passengers(s, x) }), Fields = new object[0] } }
+            Legs = new[] { new { o.Id, Details = BookingJson(s, new Booking { Trip = o, Status = "Pending", PassengerDetails = Passengers(s, x) }), Fields = x.LegFields[o.Id] } }
         };
         return new
         {
@@ -460,8 +477,7 @@ public static class BookingEndpoints
             Pricing = new
             {
                 Name = "Total",
-                Items = s.Seed.AddOns.Where(a => Chosen(x.Fields.FirstOrDefault(f => (string)f["Id"] == a.Id)?["Options"]?[0]?["Value"]))
-                    .Select(a => new { Name = a.Description, Total = s.Price(a.Cost), Quantity = 1 }),
+                Items = Picked(s.Seed.AddOns, x.Fields).Select(a => new { Name = a.Description, Total = s.Price(a.Cost), Quantity = 1 }),
                 Outbound = Pricing("Outbound", x.Outbound), Inbound = Pricing("Inbound", x.Inbound),
                 SubTotal = s.Price(t.total + t.discount),
                 Discount = new { PromoCode = x.PromoCode, Items = x.PromoCode == null ? [] : new[] { new { CodeApplied = x.PromoCode, Total = s.Price(t.discount) } }, Total = s.Price(t.discount) },
@@ -496,8 +512,7 @@ public static class BookingEndpoints
             var b = new Booking
             {
                 Id = s.NextId(), UserId = u.Id, Trip = o, PassengerDetails = Passengers(s, x), LinkedBookingId = made.FirstOrDefault()?.Id,
-                Fields = s.Seed.AddOns.Where(a => Chosen(x.Fields.FirstOrDefault(f => (string)f["Id"] == a.Id)?["Options"]?[0]?["Value"]))
-                    .Select(a => (object)new { a.Id, Quantity = 1, a.Cost, Total = a.Cost, s.Seed.Settings.Currency, Type = a.Name, Name = a.Description, Value = "true" }).ToList()
+                Fields = Products(s, s.Seed.LegAddOns, x.LegFields[o.Id]), AllLegFields = Products(s, s.Seed.AddOns, x.Fields)
             };
             var ticket = TicketEndpoints.Issue(s, u.Id, bookingTicket, bookingTicket.Fares[0], null);
             var trip = new TicketTrip { Id = s.NextId(), ActivatedOn = s.Now, Start = o.PickupTime.AddMinutes(-15), Expiry = o.DropoffTime.AddMinutes(30) };
@@ -512,6 +527,10 @@ public static class BookingEndpoints
         u.Session = null;
         return made;
     }
+
+    /// <summary>The add-ons chosen in the fields, as a booking lists them.</summary>
+    static List<object> Products(State s, IEnumerable<AddOnSeed> addOns, JsonArray fields) => Picked(addOns, fields)
+        .Select(a => (object)new { a.Id, Quantity = 1, a.Cost, Total = a.Cost, s.Seed.Settings.Currency, Type = a.Name, Name = a.Description, Value = "true" }).ToList();
 
     public static object BookingJson(State s, Booking b)
     {
@@ -548,7 +567,7 @@ public static class BookingEndpoints
                 PickupZoneId = o.PickupZone, DropOffZoneId = o.DropoffZone, Seats = (int?)Seats(s, o.Passengers), b.UniqueCode, Provider = "Server",
                 o.TransactionRef, o.TripConfiguration
             },
-            b.PassengerDetails, CurrentLegFields = b.Fields, AllLegFields = new object[0],
+            b.PassengerDetails, CurrentLegFields = b.Fields, b.AllLegFields,
             Tickets = b.TicketId == null ? [] : new[] { new { Id = b.TicketId.Value, ActivatedTicketId = b.TripId } },
             b.LinkedBookingId, b.Message
         };

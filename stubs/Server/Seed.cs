@@ -12,6 +12,8 @@ public class Seed
     public List<PassengerTypeSeed> PassengerTypes { get; set; }
     public JsonObject BookingConfiguration { get; set; }
     public List<AddOnSeed> AddOns { get; set; }
+    /// <summary>Add-ons offered on each leg of a booking (the trip add-ons page); AddOns are the booking's own.</summary>
+    public List<AddOnSeed> LegAddOns { get; set; }
     public List<PrepaidSeed> Prepaid { get; set; }
     public List<TicketSeed> Tickets { get; set; }
     public List<TagSeed> Tags { get; set; }

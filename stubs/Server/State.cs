@@ -267,6 +267,8 @@ public class BookingSession
     public TripOffer Inbound { get; set; }
     public DateTime Expiry { get; set; }
     public JsonArray Fields { get; set; }
+    /// <summary>Each leg's own fields (its trip add-ons), by the leg's offer id.</summary>
+    public Dictionary<string, JsonArray> LegFields { get; set; }
     public string PromoCode { get; set; }
     public Payment Payment { get; set; }
 }
@@ -279,6 +281,7 @@ public class Booking
     public string Status { get; set; } = "Confirmed";
     public List<JsonObject> PassengerDetails { get; set; } = [];
     public List<object> Fields { get; set; } = [];
+    public List<object> AllLegFields { get; set; } = [];
     public int? LinkedBookingId { get; set; }
     public int Edits { get; set; }
     public int? Rating { get; set; }

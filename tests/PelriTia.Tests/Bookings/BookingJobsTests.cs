@@ -126,12 +126,16 @@ public class BookingJobsTests
         Assert.Contains("You must be logged in to book.", app.Do("tap 09:00"));
         app.Do("tap Login");
         LogIn(app);
-        app.Do("tap 09:00");
+        Assert.Contains("+ £1.50", app.Do("tap 09:00"));
+        app.Do("tap \"Space for a bicycle\"");
+        app.Do("tap proceed");
         Assert.Contains("Text me before pickup", Passenger(app));
         app.Do("tap \"Text me\"");
-        Assert.Contains("£3.70", app.Do("tap proceed"));
+        var summary = app.Do("tap proceed");
+        Assert.Contains("Space for a bicycle x 1", summary);
+        Assert.Contains("£5.20", summary);
         app.Do("enter \"Promo code\" SAVE10");
-        Assert.Contains("£3.33", app.Do("tap Apply"));
+        Assert.Contains("£4.68", app.Do("tap Apply"));
         app.Do("tap \"Confirm Booking\"");
 
         // The card page answers unpaid: back on the summary, and nothing is booked.
@@ -187,6 +191,7 @@ public class BookingJobsTests
         Assert.Contains("Redeem Booking", app.Do("tap \"Redeem Booking\""));
         Departures(app, null, "enter \"Redeem code\" PP1001", "pick PurchaseDate 2025-01-15");
         app.Do("tap 09:00");
+        app.Do("tap proceed");
         Passenger(app);
         Assert.Contains("£0.00", app.Do("tap proceed"));
         Assert.Contains("== My Bookings (//Bookings_MyBookings)", app.Do("tap \"Confirm Booking\""));
@@ -253,6 +258,7 @@ public class BookingJobsTests
     {
         await using var app = await SearchedAsync();
         app.Do("tap 09:00");
+        app.Do("tap proceed");
         app.Do("enter \"First name\" Ann");
         Assert.Contains("snackbar: Last name is required.", app.Do("tap proceed"));
         app.Do("enter \"Last name\" Lee");
