@@ -193,7 +193,11 @@ public static class BookingEndpoints
                 var offer = NewOffer(s, match.run, match.i, match.j, new() { [s.Seed.PassengerTypes[0].Id] = Math.Max(o.Passengers, 1) });
                 CheckSeats(s, offer);
                 var booking = new Booking { Id = s.NextId(), UserId = u.Id, Trip = offer, LinkedBookingId = made.LastOrDefault()?.Id };
-                booking.PassengerDetails = [new JsonObject { ["FirstName"] = u.FirstName, ["LastName"] = u.LastName, ["Email"] = u.Email, ["PassengerTypeId"] = s.Seed.PassengerTypes[0].Id }];
+                // One detail per passenger; the app names none, so the first is the booker.
+                booking.PassengerDetails = [.. Enumerable.Range(0, offer.Passengers.Values.Sum()).Select(k => new JsonObject
+                {
+                    ["FirstName"] = k == 0 ? u.FirstName : null, ["LastName"] = k == 0 ? u.LastName : null, ["Email"] = k == 0 ? u.Email : null, ["PassengerTypeId"] = s.Seed.PassengerTypes[0].Id
+                })];
                 s.Bookings.Add(booking);
                 if (made.LastOrDefault() is Booking previous) previous.LinkedBookingId = booking.Id;
                 made.Add(booking);
