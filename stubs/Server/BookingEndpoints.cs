@@ -510,13 +510,16 @@ public static class BookingEndpoints
     {
         var x = u.Session ?? throw new ApiError("There is no booking in progress.");
         var bookingTicket = s.Seed.Tickets.Find(t => t.Booking);
+        var paid = Totals(s, x);
         var made = new List<Booking>();
         foreach (var o in new[] { x.Outbound, x.Inbound }.Where(o => o != null))
         {
             var b = new Booking
             {
                 Id = s.NextId(), UserId = u.Id, Trip = o, PassengerDetails = Passengers(s, x), LinkedBookingId = made.FirstOrDefault()?.Id,
-                Fields = Products(s, s.Seed.LegAddOns, x.LegFields[o.Id]), AllLegFields = Products(s, s.Seed.AddOns, x.Fields)
+                Fields = Products(s, s.Seed.LegAddOns, x.LegFields[o.Id]), AllLegFields = Products(s, s.Seed.AddOns, x.Fields),
+                // The outbound booking also carries the booking's own add-ons and the discount, so the prices add up to what was paid.
+                Price = o == x.Inbound ? paid.inbound : paid.total - paid.inbound
             };
             var ticket = TicketEndpoints.Issue(s, u.Id, bookingTicket, bookingTicket.Fares[0], null);
             var trip = new TicketTrip { Id = s.NextId(), ActivatedOn = s.Now, Start = o.PickupTime.AddMinutes(-15), Expiry = o.DropoffTime.AddMinutes(30) };

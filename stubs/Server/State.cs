@@ -282,6 +282,7 @@ public class Booking
     public List<JsonObject> PassengerDetails { get; set; } = [];
     public List<object> Fields { get; set; } = [];
     public List<object> AllLegFields { get; set; } = [];
+    public decimal Price { get; set; }
     public int? LinkedBookingId { get; set; }
     public int Edits { get; set; }
     public int? Rating { get; set; }

@@ -286,7 +286,7 @@ public static class TicketEndpoints
             Status = status switch { "Active" => "Activated", "Purchased" => "NotActivated", _ => status },
             Details = new
             {
-                Id = issuedId ? t.Id : t.Ticket.Id, t.Ticket.Name, Fare = t.Fare.Name, t.Fare.Price, StartDate = (DateTime?)t.Purchased, EndDate = (DateTime?)t.MustActivateBefore,
+                Id = issuedId ? t.Id : t.Ticket.Id, t.Ticket.Name, Fare = t.Fare.Name, Price = s.Bookings.Find(b => b.TicketId == t.Id)?.Price ?? t.Fare.Price, StartDate = (DateTime?)t.Purchased, EndDate = (DateTime?)t.MustActivateBefore,
                 PrimaryColour = t.Ticket.Colour, SecondaryColour = t.Ticket.ColourSecondary, ExternalCode = t.Ticket.ExternalTicketCode,
                 ValidTimes = t.ActivationsTotal, MaximumPassengers = t.Fare.MaximumPassengers ?? 1, t.Ticket.Terms, Description = t.Ticket.Content,
                 Image = new { Url = t.Ticket.Image, Base64 = (object)null }, t.Ticket.Category, t.Ticket.Theme, t.Ticket.Banner

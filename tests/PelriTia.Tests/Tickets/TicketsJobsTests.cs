@@ -257,6 +257,7 @@ public class TicketsJobsTests
         var eticket = app.Do("tap Open Ticket");
         Assert.Contains("(//Bookings_MyBookings/Booking/ETicket)", eticket);
         Assert.Contains("Booked trip", eticket);
+        Assert.Contains("3.5", eticket);
         Assert.Contains("Adult: Ann Lee", eticket);
         Assert.Contains("General Hospital", eticket);
     }
