@@ -233,6 +233,8 @@ public class TicketSeed
     public string Content { get; set; }
     public string Terms { get; set; }
     public string Image { get; set; }
+    /// <summary>The image itself (PNG, base64), as the back-end keeps an uploaded ticket image.</summary>
+    public string ImageData { get; set; }
     public string Category { get; set; }
     public string Colour { get; set; }
     public string ColourSecondary { get; set; }

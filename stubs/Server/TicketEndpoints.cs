@@ -289,9 +289,9 @@ public static class TicketEndpoints
                 Id = issuedId ? t.Id : t.Ticket.Id, t.Ticket.Name, Fare = t.Fare.Name, Price = s.Bookings.Find(b => b.TicketId == t.Id)?.Price ?? t.Fare.Price, StartDate = (DateTime?)t.Purchased, EndDate = (DateTime?)t.MustActivateBefore,
                 PrimaryColour = t.Ticket.Colour, SecondaryColour = t.Ticket.ColourSecondary, ExternalCode = t.Ticket.ExternalTicketCode,
                 ValidTimes = t.ActivationsTotal, MaximumPassengers = t.Fare.MaximumPassengers ?? 1, t.Ticket.Terms, Description = t.Ticket.Content,
-                Image = new { Url = t.Ticket.Image, Base64 = (object)null }, t.Ticket.Category, t.Ticket.Theme, t.Ticket.Banner
+                Image = new { Url = t.Ticket.Image, Base64 = t.Ticket.ImageData == null ? null : new { Uri = t.Ticket.ImageData } }, t.Ticket.Category, t.Ticket.Theme, t.Ticket.Banner
             },
-            User = owner == null ? null : new { owner.Id, owner.FirstName, owner.LastName, FullName = $"{owner.FirstName} {owner.LastName}".Trim(), Image = new { Url = owner.Image, Base64 = (object)null } }
+            User = owner == null ? null : new { owner.Id, owner.FirstName, owner.LastName, FullName = $"{owner.FirstName} {owner.LastName}".Trim(), Image = new { Url = owner.Image, Base64 = owner.ImageBytes == null ? null : new { Uri = Convert.ToBase64String(owner.ImageBytes) } } }
         };
     }
 

@@ -215,8 +215,9 @@ public class TicketsJobsTests
     {
         await using var app = await SignedInAsync();
         ClaimFreePass(app);
-        Activate(app);
-        Assert.Contains("Present To Reader", app.Do("tap stream"));
+        // Ann's photo, then the QR code.
+        Assert.Equal(2, Activate(app).Split("image: stream").Length - 1);
+        Assert.Contains("Present To Reader", await RunAsync<MTicketViewModel>(app, vm => { vm.ShowQRCommand.Execute(null); return Task.CompletedTask; }));
         app.Do("back");
         Assert.Contains("One per customer.", app.Do("tap T+C"));
     }
