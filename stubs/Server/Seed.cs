@@ -33,6 +33,7 @@ public class SeedSettings
     public string Symbol { get; set; }
     public int SessionMinutes { get; set; }
     public int BarcodeRefreshMinutes { get; set; }
+    public int OrdersPageSize { get; set; }
 }
 
 public class OperatorSeed

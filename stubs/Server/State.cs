@@ -19,6 +19,8 @@ public class State
     public TimeSpan ClockOffset { get; set; }
     public DateTime Now => DateTime.Now + ClockOffset;
     public int TokenLifetimeSeconds { get; }
+    /// <summary>The orders sent when the app asks for no limit (its first page).</summary>
+    public int OrdersPageSize { get; }
 
     public List<User> Users { get; } = [];
     public Dictionary<string, Grant> AccessTokens { get; } = [];
@@ -38,6 +40,7 @@ public class State
         var path = config["Seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json");
         Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), Json);
         TokenLifetimeSeconds = int.TryParse(config["TokenLifetimeSeconds"], out var s) ? s : Seed.Settings.TokenLifetimeSeconds;
+        OrdersPageSize = int.TryParse(config["OrdersPageSize"], out var n) ? n : Seed.Settings.OrdersPageSize;
         foreach (var r in Seed.Regions) r.Build(Seed);
     }
 

@@ -154,10 +154,11 @@ public static class TicketEndpoints
             var u = c.Me();
             var list = s.Orders.Where(o => o.UserId == u.Id && (o.Complete || s.Payments.Any(p => p.OrderId == o.Id && p.Status == "Open")))
                 .OrderByDescending(o => o.Date).ToList();
+            var take = limit ?? s.OrdersPageSize;
             return new
             {
-                Meta = new { Limit = limit ?? list.Count, Offset = offset ?? 0, Total = list.Count },
-                Objects = list.Skip(offset ?? 0).Take(limit ?? list.Count).Select(o => new
+                Meta = new { Limit = take, Offset = offset ?? 0, Total = list.Count },
+                Objects = list.Skip(offset ?? 0).Take(take).Select(o => new
                 {
                     o.Id, Amount = s.Price(o.Total), AmountVatPaid = s.Price(Math.Round(o.Total / 6, 2)), Discount = s.Price(o.Discount),
                     o.Complete, o.Date, Tickets = s.Issued.Where(t => o.Tickets.Contains(t.Id)).Select(t => MyTicketJson(s, u, t)),
