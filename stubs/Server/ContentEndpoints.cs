@@ -18,7 +18,9 @@ public static class ContentEndpoints
             Items = s.Seed.Regions.Select(r => new
             {
                 r.Id, r.Name, r.DisplayName, r.Description, r.Country, r.ImageMasthead, r.Image, r.ImageInverse, r.ImageFeatured,
-                RailStations = new object[0], Destinations = new object[0], HasPin = (bool?)r.HasPin, HasBookableService = (bool?)r.HasBookableService,
+                RailStations = new object[0], HasPin = (bool?)r.HasPin, HasBookableService = (bool?)r.HasBookableService,
+                // Its destinations are the places within a kilometre of one of its stops.
+                Destinations = s.Seed.Places.Where(p => r.Stops.Any(x => x.MetresTo(p.Latitude, p.Longitude) < 1000)).Select(p => new { p.Name, Description = p.Address }),
                 r.TwitterHandle, r.Type, r.PrimaryColor,
                 Location = new { Latitude = r.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture), Longitude = r.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture) },
                 RunBy = includeRunBy == true ? r.RunBy : null
