@@ -12,6 +12,8 @@ public class Seed
     public List<PassengerTypeSeed> PassengerTypes { get; set; }
     public JsonObject BookingConfiguration { get; set; }
     public List<AddOnSeed> AddOns { get; set; }
+    /// <summary>Add-ons offered on each leg of a booking (the trip add-ons page); AddOns are the booking's own.</summary>
+    public List<AddOnSeed> LegAddOns { get; set; }
     public List<PrepaidSeed> Prepaid { get; set; }
     public List<TicketSeed> Tickets { get; set; }
     public List<TagSeed> Tags { get; set; }
@@ -31,6 +33,7 @@ public class SeedSettings
     public string Symbol { get; set; }
     public int SessionMinutes { get; set; }
     public int BarcodeRefreshMinutes { get; set; }
+    public int OrdersPageSize { get; set; }
 }
 
 public class OperatorSeed
@@ -231,6 +234,8 @@ public class TicketSeed
     public string Content { get; set; }
     public string Terms { get; set; }
     public string Image { get; set; }
+    /// <summary>The image itself (PNG, base64), as the back-end keeps an uploaded ticket image.</summary>
+    public string ImageData { get; set; }
     public string Category { get; set; }
     public string Colour { get; set; }
     public string ColourSecondary { get; set; }

@@ -19,6 +19,8 @@ public class State
     public TimeSpan ClockOffset { get; set; }
     public DateTime Now => DateTime.Now + ClockOffset;
     public int TokenLifetimeSeconds { get; }
+    /// <summary>The orders sent when the app asks for no limit (its first page).</summary>
+    public int OrdersPageSize { get; }
 
     public List<User> Users { get; } = [];
     public Dictionary<string, Grant> AccessTokens { get; } = [];
@@ -38,6 +40,7 @@ public class State
         var path = config["Seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json");
         Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), Json);
         TokenLifetimeSeconds = int.TryParse(config["TokenLifetimeSeconds"], out var s) ? s : Seed.Settings.TokenLifetimeSeconds;
+        OrdersPageSize = int.TryParse(config["OrdersPageSize"], out var n) ? n : Seed.Settings.OrdersPageSize;
         foreach (var r in Seed.Regions) r.Build(Seed);
     }
 
@@ -267,6 +270,8 @@ public class BookingSession
     public TripOffer Inbound { get; set; }
     public DateTime Expiry { get; set; }
     public JsonArray Fields { get; set; }
+    /// <summary>Each leg's own fields (its trip add-ons), by the leg's offer id.</summary>
+    public Dictionary<string, JsonArray> LegFields { get; set; }
     public string PromoCode { get; set; }
     public Payment Payment { get; set; }
 }
@@ -279,6 +284,8 @@ public class Booking
     public string Status { get; set; } = "Confirmed";
     public List<JsonObject> PassengerDetails { get; set; } = [];
     public List<object> Fields { get; set; } = [];
+    public List<object> AllLegFields { get; set; } = [];
+    public decimal Price { get; set; }
     public int? LinkedBookingId { get; set; }
     public int Edits { get; set; }
     public int? Rating { get; set; }

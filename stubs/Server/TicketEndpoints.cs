@@ -154,10 +154,11 @@ public static class TicketEndpoints
             var u = c.Me();
             var list = s.Orders.Where(o => o.UserId == u.Id && (o.Complete || s.Payments.Any(p => p.OrderId == o.Id && p.Status == "Open")))
                 .OrderByDescending(o => o.Date).ToList();
+            var take = limit ?? s.OrdersPageSize;
             return new
             {
-                Meta = new { Limit = limit ?? list.Count, Offset = offset ?? 0, Total = list.Count },
-                Objects = list.Skip(offset ?? 0).Take(limit ?? list.Count).Select(o => new
+                Meta = new { Limit = take, Offset = offset ?? 0, Total = list.Count },
+                Objects = list.Skip(offset ?? 0).Take(take).Select(o => new
                 {
                     o.Id, Amount = s.Price(o.Total), AmountVatPaid = s.Price(Math.Round(o.Total / 6, 2)), Discount = s.Price(o.Discount),
                     o.Complete, o.Date, Tickets = s.Issued.Where(t => o.Tickets.Contains(t.Id)).Select(t => MyTicketJson(s, u, t)),
@@ -286,12 +287,12 @@ public static class TicketEndpoints
             Status = status switch { "Active" => "Activated", "Purchased" => "NotActivated", _ => status },
             Details = new
             {
-                Id = issuedId ? t.Id : t.Ticket.Id, t.Ticket.Name, Fare = t.Fare.Name, t.Fare.Price, StartDate = (DateTime?)t.Purchased, EndDate = (DateTime?)t.MustActivateBefore,
+                Id = issuedId ? t.Id : t.Ticket.Id, t.Ticket.Name, Fare = t.Fare.Name, Price = s.Bookings.Find(b => b.TicketId == t.Id)?.Price ?? t.Fare.Price, StartDate = (DateTime?)t.Purchased, EndDate = (DateTime?)t.MustActivateBefore,
                 PrimaryColour = t.Ticket.Colour, SecondaryColour = t.Ticket.ColourSecondary, ExternalCode = t.Ticket.ExternalTicketCode,
                 ValidTimes = t.ActivationsTotal, MaximumPassengers = t.Fare.MaximumPassengers ?? 1, t.Ticket.Terms, Description = t.Ticket.Content,
-                Image = new { Url = t.Ticket.Image, Base64 = (object)null }, t.Ticket.Category, t.Ticket.Theme, t.Ticket.Banner
+                Image = new { Url = t.Ticket.Image, Base64 = t.Ticket.ImageData == null ? null : new { Uri = t.Ticket.ImageData } }, t.Ticket.Category, t.Ticket.Theme, t.Ticket.Banner
             },
-            User = owner == null ? null : new { owner.Id, owner.FirstName, owner.LastName, FullName = $"{owner.FirstName} {owner.LastName}".Trim(), Image = new { Url = owner.Image, Base64 = (object)null } }
+            User = owner == null ? null : new { owner.Id, owner.FirstName, owner.LastName, FullName = $"{owner.FirstName} {owner.LastName}".Trim(), Image = new { Url = owner.Image, Base64 = owner.ImageBytes == null ? null : new { Uri = Convert.ToBase64String(owner.ImageBytes) } } }
         };
     }
 
