@@ -171,6 +171,25 @@ public class BookingJobsTests
     }
 
     [Fact]
+    public async Task A_return_booking_takes_the_trip_add_ons_of_each_leg_in_turn()
+    {
+        await using var app = await StartAsync();
+        await AnnAsync(app);
+        app.Do("go Authentication_Login");
+        LogIn(app);
+        Departures(app, more: ["tap Return", $"pick ReturnDate {Day}"]);
+        app.Do("tap 09:00");
+        app.Do("tap 17:15");
+        app.Do("tap \"Space for a bicycle\"");
+        Assert.Contains("Space for a bicycle\n[ ]", app.Do("tap proceed"));
+        app.Do("tap \"Large case\"");
+        app.Do("tap proceed");
+        Passenger(app);
+        var summary = app.Do("tap proceed");
+        Assert.True(summary.IndexOf("Space for a bicycle x 1") < summary.IndexOf("Inbound") && summary.IndexOf("Inbound") < summary.IndexOf("A large case or pushchair x 1"), summary);
+    }
+
+    [Fact]
     public async Task G5_legacy_booking_with_a_ticket_to_buy_goes_to_checkout()
     {
         await using var app = await StartAsync(seed =>

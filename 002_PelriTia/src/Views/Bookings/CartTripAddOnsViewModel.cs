@@ -37,10 +37,13 @@ public partial class CartTripAddOnsViewModel(IServiceProvider serviceProvider) :
 
 			if (Direction == DirectionEnum.Outbound && bookingService.Cart.Booking.Inbound != null)
 			{
-				await navigationService.GoToAsync("Bookings_CreateBooking_CartTripAddOns", new Dictionary<string, object>
+				// The shell doesn't go to the route it is on, so this page takes the inbound legs,
+				// drawn anew (views kept from the outbound's would keep their ticks).
+				Fields = null;
+				ApplyQueryAttributes(new Dictionary<string, object>
 				{
 					{ "Direction", DirectionEnum.Inbound }
-				}, true);
+				});
 			}
 			else
 			{
