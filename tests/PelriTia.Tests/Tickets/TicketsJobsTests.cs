@@ -13,10 +13,10 @@ public class TicketsJobsTests
 {
     const string Email = "ann@example.com", Password = "secret12";
 
-    /// <summary>A new phone in the Northvale region, with Ann signed in (her profile, photo included, is complete).</summary>
-    static async Task<PhoneApp> SignedInAsync()
+    /// <summary>A new phone in the Northvale region, with Ann signed in (her profile, photo included, is complete); <paramref name="serverArgs"/> are server settings.</summary>
+    static async Task<PhoneApp> SignedInAsync(params string[] serverArgs)
     {
-        var app = await PhoneApp.StartAsync();
+        var app = await PhoneApp.StartAsync(null, null, serverArgs);
         app.Do("tap Northvale");
         await app.RegisterAsync(Email, Password, "Ann", "Lee");
         (await (await AnnAsync(app)).PutAsJsonAsync("/api/account/me", new { Image = Convert.ToBase64String([0x89, 0x50, 0x4E, 0x47]) })).EnsureSuccessStatusCode();
@@ -217,7 +217,7 @@ public class TicketsJobsTests
         ClaimFreePass(app);
         // Ann's photo, then the QR code.
         Assert.Equal(2, Activate(app).Split("image: stream").Length - 1);
-        Assert.Contains("Present To Reader", await RunAsync<MTicketViewModel>(app, vm => { vm.ShowQRCommand.Execute(null); return Task.CompletedTask; }));
+        Assert.Contains("Present To Reader", app.Do("tap stream#2"));
         app.Do("back");
         Assert.Contains("One per customer.", app.Do("tap T+C"));
     }
@@ -264,13 +264,17 @@ public class TicketsJobsTests
     }
 
     [Fact]
-    public async Task F1_order_history_and_an_order()
+    public async Task F1_order_history_a_page_at_a_time_and_an_order()
     {
-        await using var app = await SignedInAsync();
+        await using var app = await SignedInAsync("--OrdersPageSize=1");
         ClaimFreePass(app);
+        var ann = await AnnAsync(app);
+        (await ann.PostAsJsonAsync("/api/cart/items", new { TicketFareId = 41, Quantity = 1 })).EnsureSuccessStatusCode();
+        (await ann.PostAsync("/api/cart/pay-free", null)).EnsureSuccessStatusCode();
         var orders = app.Do("go Orders");
-        Assert.Contains("Community Pass", orders);
+        Assert.Single(orders.Split("\n"), line => line.Contains("Community Pass"));
         Assert.Contains("£0.00", orders);
+        Assert.Equal(2, app.Do("scroll").Split("\n").Count(line => line.Contains("Community Pass")));
 
         var order = app.Do("tap Community Pass");
         Assert.Contains("(//MyTickets/Orders/Order)", order);
