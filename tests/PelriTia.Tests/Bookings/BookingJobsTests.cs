@@ -42,6 +42,15 @@ public class BookingJobsTests
     /// <summary>The login page, as the app opens it.</summary>
     static string LogIn(PhoneApp app) => app.LogIn(Email, Password);
 
+    /// <summary>Ann, with her account, signs in on the phone from the login page; returns her own calls to the server.</summary>
+    static async Task<HttpClient> SignInAsync(PhoneApp app)
+    {
+        var ann = await AnnAsync(app);
+        app.Do("go Authentication_Login");
+        LogIn(app);
+        return ann;
+    }
+
     /// <summary>Ann, signed in on the phone, holds a Flex booking from the bus station to the hospital tomorrow at 09:00.</summary>
     static async Task<(HttpClient ann, int id)> BookedAsync(PhoneApp app)
     {
@@ -122,9 +131,7 @@ public class BookingJobsTests
     public async Task Where_to_on_home_opens_the_booking_form_at_its_origin_picker()
     {
         await using var app = await StartAsync();
-        await AnnAsync(app);
-        app.Do("go Authentication_Login");
-        LogIn(app);
+        await SignInAsync(app);
         app.Do("go ///Bookings_MyBookings");
         app.Do("go ///Home");
         var picker = app.Do("tap \"Where to?\"");
@@ -174,9 +181,7 @@ public class BookingJobsTests
     public async Task A_return_booking_takes_the_trip_add_ons_of_each_leg_in_turn()
     {
         await using var app = await StartAsync();
-        await AnnAsync(app);
-        app.Do("go Authentication_Login");
-        LogIn(app);
+        await SignInAsync(app);
         Departures(app, more: ["tap Return", $"pick ReturnDate {Day}"]);
         app.Do("tap 09:00");
         app.Do("tap 17:15");
@@ -197,9 +202,7 @@ public class BookingJobsTests
             seed["BookingConfiguration"]!["FaresDuringFlow"] = false;
             seed["BookingConfiguration"]!["TicketsDuringFlow"] = true;
         }, new Dictionary<string, string> { ["settings"] = "[\"FEATURE_BOOKINGS\", \"FEATURE_TICKETS\", \"OPTION_DISABLE_PROFILE_IMAGE\"]" });
-        var ann = await AnnAsync(app);
-        app.Do("go Authentication_Login");
-        LogIn(app);
+        var ann = await SignInAsync(app);
         app.Do("go Bookings_CreateLegacyBooking");
         app.Do("tap \"Select Service\"");
         app.Do("tap Flex");
@@ -221,9 +224,7 @@ public class BookingJobsTests
     public async Task G6_redeemed_booking_needs_no_payment()
     {
         await using var app = await StartAsync(seed => seed["Prepaid"]![0]!["Passengers"] = new JsonObject { ["adult"] = 1 });
-        var ann = await AnnAsync(app);
-        app.Do("go Authentication_Login");
-        LogIn(app);
+        var ann = await SignInAsync(app);
         app.Do("go Bookings_MyBookings");
         Assert.Contains("Redeem Booking", app.Do("tap \"Redeem Booking\""));
         Departures(app, null, "enter \"Redeem code\" PP1001", "pick PurchaseDate 2025-01-15");
@@ -254,9 +255,7 @@ public class BookingJobsTests
     static async Task<PhoneApp> SearchedAsync(Action<JsonObject>? change = null)
     {
         var app = await StartAsync(change);
-        await AnnAsync(app);
-        app.Do("go Authentication_Login");
-        LogIn(app);
+        await SignInAsync(app);
         Departures(app);
         return app;
     }
