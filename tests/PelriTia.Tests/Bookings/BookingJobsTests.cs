@@ -128,7 +128,7 @@ public class BookingJobsTests
     }
 
     [Fact]
-    public async Task Where_to_on_home_opens_the_booking_form_at_its_origin_picker()
+    public async Task Where_to_on_home_opens_the_booking_form_at_its_origin_picker_each_time()
     {
         await using var app = await StartAsync();
         await SignInAsync(app);
@@ -140,6 +140,10 @@ public class BookingJobsTests
         var form = app.Do("tap \"Town Centre\"");
         Assert.DoesNotContain("-- popup --", form);
         Assert.Contains("Town Centre", form);
+        // Home again from the flyout: the shell shows the same form, still in its section.
+        app.Do("flyout");
+        app.Do("tap Home");
+        Assert.Contains("-- popup --", app.Do("tap \"Where to?\""));
     }
 
     [Fact]

@@ -12,7 +12,7 @@ namespace PelriTia.Views.Bookings;
 public class CreateBookingViewModel(IServiceProvider serviceProvider, IBookingService _bookingService) : BaseFareChartFormViewModel(serviceProvider, _bookingService), IQueryAttributable
 {
 	IBookingService bookingService = _bookingService;
-	bool openOriginPopup;
+	bool openOriginPopup, shown;
 
 	public void ApplyQueryAttributes(IDictionary<string, object> query)
 	{
@@ -24,6 +24,13 @@ public class CreateBookingViewModel(IServiceProvider serviceProvider, IBookingSe
 		// doesn't apply it again when the picker closes.
 		openOriginPopup = query.TryGetValue("open", out var open) && (string)open == "OriginPopup";
 		query.Remove("open");
+		// The shell shows this page again without its Appearing when it left the page's section
+		// for another item, so a page still shown opens the picker here.
+		if (shown && openOriginPopup)
+		{
+			openOriginPopup = false;
+			OpenPopupOriginZoneCommand.Execute(null);
+		}
 	}
 
 	internal override async Task ProceedCommandAsync()
@@ -61,6 +68,7 @@ public class CreateBookingViewModel(IServiceProvider serviceProvider, IBookingSe
 
 	internal override async Task OnAppearing()
 	{
+		shown = true;
 		await GetFareZones();
 		await GetPassengerOptions();
 		if (openOriginPopup)
@@ -68,5 +76,11 @@ public class CreateBookingViewModel(IServiceProvider serviceProvider, IBookingSe
 			openOriginPopup = false;
 			OpenPopupOriginZoneCommand.Execute(null);
 		}
+	}
+
+	internal override async Task OnDisappearing()
+	{
+		shown = false;
+		await base.OnDisappearing();
 	}
 }
