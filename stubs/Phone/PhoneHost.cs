@@ -165,7 +165,7 @@ public sealed class PhoneHost : IDisposable
 
 	public string Show() => Touch(() => null);
 
-	/// <summary>The first visible element whose text or AutomationId holds <paramref name="text"/>: an alert's button, a flyout entry, a toolbar item, or an element of the top popup or page.</summary>
+	/// <summary>The first visible element whose text or AutomationId holds <paramref name="text"/>: an alert's button, an element of the top popup, a flyout entry, a toolbar item, or an element of the page.</summary>
 	public string Tap(string text) => Touch(() =>
 	{
 		lock (alerts)
@@ -179,7 +179,8 @@ public sealed class PhoneHost : IDisposable
 		}
 		if (Shell is not { } shell)
 			return "the app is closed";
-		if (shell.FlyoutIsPresented)
+		// A popup is a dialog over everything, the open flyout too, and takes the touches.
+		if (shell.FlyoutIsPresented && !Popups(shell).Any())
 		{
 			if (Screen.Find(FlyoutLines(shell), text) is not { } entry)
 				return $"nothing to tap at '{text}'";
@@ -289,7 +290,7 @@ public sealed class PhoneHost : IDisposable
 		return null;
 	});
 
-	/// <summary>Closes the flyout, an alert or the top popup; else Android's back button.</summary>
+	/// <summary>Closes an alert, the top popup or the flyout; else Android's back button.</summary>
 	public string Back() => TouchAsync(async () =>
 	{
 		lock (alerts)
@@ -300,7 +301,7 @@ public sealed class PhoneHost : IDisposable
 				return null;
 			}
 		}
-		if (Shell is { FlyoutIsPresented: true } shell)
+		if (Shell is { FlyoutIsPresented: true } shell && !Popups(shell).Any())
 			shell.FlyoutIsPresented = false;
 		else if (Shell?.Navigation.ModalStack.Count > 0)
 			await Shell.Navigation.PopModalAsync();
@@ -431,8 +432,8 @@ public sealed class PhoneHost : IDisposable
 	}
 
 	/// <summary>
-	/// The screen: open alerts, then the flyout when it is open, else the popups (top first) over the
-	/// page (its title and location, toolbar and elements); then what happened since the last command.
+	/// The screen: open alerts, then the popups (top first) over the flyout when it is open, else over
+	/// the page (its title and location, toolbar and elements); then what happened since the last command.
 	/// </summary>
 	string Print() => ui.Run(() =>
 	{
@@ -442,11 +443,6 @@ public sealed class PhoneHost : IDisposable
 				text.AppendLine($"** {alert.Title}: {alert.Message} " + string.Join(" ", new[] { alert.Accept, alert.Cancel }.Where(b => b != null).Select(b => $"({b})")));
 		if (Shell is not { } shell)
 			text.AppendLine("(the app is closed)");
-		else if (shell.FlyoutIsPresented)
-		{
-			text.AppendLine("== flyout ==");
-			Append(text, FlyoutLines(shell));
-		}
 		else
 		{
 			foreach (var popup in Popups(shell).Reverse())
@@ -454,7 +450,12 @@ public sealed class PhoneHost : IDisposable
 				text.AppendLine("-- popup --");
 				Append(text, screen.Draw(popup));
 			}
-			if (UnderPopups(shell) is { } page)
+			if (shell.FlyoutIsPresented)
+			{
+				text.AppendLine("== flyout ==");
+				Append(text, FlyoutLines(shell));
+			}
+			else if (UnderPopups(shell) is { } page)
 			{
 				text.AppendLine($"== {page.Title} ({shell.CurrentState?.Location}) ==");
 				if (page.ToolbarItems.Count > 0)
