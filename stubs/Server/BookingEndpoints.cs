@@ -449,11 +449,14 @@ public static class BookingEndpoints
     static IEnumerable<AddOnSeed> Picked(IEnumerable<AddOnSeed> addOns, JsonArray fields) =>
         addOns.Where(a => Chosen(fields.FirstOrDefault(f => (string)f["Id"] == a.Id)?["Options"]?[0]?["Value"]));
 
+    /// <summary>The passengers in the booking: a booking add-on is charged once for each.</summary>
+    static int Travellers(BookingSession x) => x.Outbound.Passengers.Values.Sum();
+
     static (decimal outbound, decimal inbound, decimal extras, decimal discount, decimal total) Totals(State s, BookingSession x)
     {
         decimal Leg(TripOffer o) => o == null ? 0 : s.Seed.PassengerTypes.Where(p => o.Passengers.ContainsKey(p.Id)).Sum(p => o.Fare(p, s) * o.Passengers[p.Id])
             + Picked(s.Seed.LegAddOns, x.LegFields[o.Id]).Sum(a => a.Cost);
-        var extras = Picked(s.Seed.AddOns, x.Fields).Sum(a => a.Cost);
+        var extras = Picked(s.Seed.AddOns, x.Fields).Sum(a => a.Cost * Travellers(x));
         var sub = Leg(x.Outbound) + Leg(x.Inbound) + extras;
         var discount = Math.Round(sub * (s.Seed.PromoCodes.Find(p => p.Code == x.PromoCode)?.Percent ?? 0) / 100, 2);
         return (Leg(x.Outbound), Leg(x.Inbound), extras, discount, sub - discount);
@@ -481,7 +484,7 @@ public static class BookingEndpoints
             Pricing = new
             {
                 Name = "Total",
-                Items = Picked(s.Seed.AddOns, x.Fields).Select(a => new { Name = a.Description, Total = s.Price(a.Cost), Quantity = 1 }),
+                Items = Picked(s.Seed.AddOns, x.Fields).Select(a => new { Name = a.Description, Total = s.Price(a.Cost * Travellers(x)), Quantity = Travellers(x) }),
                 Outbound = Pricing("Outbound", x.Outbound), Inbound = Pricing("Inbound", x.Inbound),
                 SubTotal = s.Price(t.total + t.discount),
                 Discount = new { PromoCode = x.PromoCode, Items = x.PromoCode == null ? [] : new[] { new { CodeApplied = x.PromoCode, Total = s.Price(t.discount) } }, Total = s.Price(t.discount) },
@@ -517,7 +520,7 @@ public static class BookingEndpoints
             var b = new Booking
             {
                 Id = s.NextId(), UserId = u.Id, Trip = o, PassengerDetails = Passengers(s, x), LinkedBookingId = made.FirstOrDefault()?.Id,
-                Fields = Products(s, s.Seed.LegAddOns, x.LegFields[o.Id]), AllLegFields = Products(s, s.Seed.AddOns, x.Fields),
+                Fields = Products(s, s.Seed.LegAddOns, x.LegFields[o.Id]), AllLegFields = Products(s, s.Seed.AddOns, x.Fields, Travellers(x)),
                 // The outbound booking also carries the booking's own add-ons and the discount, so the prices add up to what was paid.
                 Price = o == x.Inbound ? paid.inbound : paid.total - paid.inbound
             };
@@ -536,8 +539,8 @@ public static class BookingEndpoints
     }
 
     /// <summary>The add-ons chosen in the fields, as a booking lists them.</summary>
-    static List<object> Products(State s, IEnumerable<AddOnSeed> addOns, JsonArray fields) => Picked(addOns, fields)
-        .Select(a => (object)new { a.Id, Quantity = 1, a.Cost, Total = a.Cost, s.Seed.Settings.Currency, Type = a.Name, Name = a.Description, Value = "true" }).ToList();
+    static List<object> Products(State s, IEnumerable<AddOnSeed> addOns, JsonArray fields, int quantity = 1) => Picked(addOns, fields)
+        .Select(a => (object)new { a.Id, Quantity = quantity, a.Cost, Total = a.Cost * quantity, s.Seed.Settings.Currency, Type = a.Name, Name = a.Description, Value = "true" }).ToList();
 
     public static object BookingJson(State s, Booking b)
     {

@@ -195,6 +195,30 @@ public class BookingJobsTests
     }
 
     [Fact]
+    public async Task A_booking_add_on_is_charged_for_each_passenger_on_the_summary_and_the_booking()
+    {
+        await using var app = await StartAsync();
+        await SignInAsync(app);
+        Departures(app, more: ["tap \"1 Adult\"", "tap Add Adult", "tap Done"]);
+        app.Do("tap 09:00");
+        app.Do("tap proceed");
+        app.Do("enter \"First name\"#2 Leo");
+        app.Do("enter \"Last name\"#2 Lee");
+        Passenger(app);
+        app.Do("tap \"Text me\"");
+        var summary = app.Do("tap proceed");
+        Assert.Contains("Text me before pickup x 2\n£0.40", summary);
+        Assert.Contains("£7.40", summary);
+        app.Do("tap \"Confirm Booking\"");
+        var payment = (await app.Server.GetFromJsonAsync<JsonArray>("/test/payments"))!.Single()!;
+        Assert.Equal(7.4m, (decimal)payment["Amount"]!);
+        (await app.Server.PostAsync($"/test/payments/{payment["Token"]}/paid", null)).EnsureSuccessStatusCode();
+        app.Do("tap \"PAY WITH CARD\"");
+        app.Do("tap web");
+        Assert.Contains("Text me before pickup x 2\n0.40", app.Do("tap \"REF :\""));
+    }
+
+    [Fact]
     public async Task G5_legacy_booking_with_a_ticket_to_buy_goes_to_checkout()
     {
         await using var app = await StartAsync(seed =>
