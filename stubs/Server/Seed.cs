@@ -245,6 +245,9 @@ public class TicketSeed
     public bool Booking { get; set; }
     public int ValidMinutes { get; set; }
     public int ValidLength { get; set; }
+    /// <summary>The validity window (StartDate, EndDate) in days from the server's today; none when null.</summary>
+    public int? StartDays { get; set; }
+    public int? EndDays { get; set; }
     public int Activations { get; set; }
     public int? MaximumAvailable { get; set; }
     public string ExternalTicketCode { get; set; }

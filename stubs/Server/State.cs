@@ -211,6 +211,8 @@ public class Issued
     public int? OrderId { get; set; }
     public DateTime Purchased { get; set; }
     public DateTime MustActivateBefore { get; set; }
+    /// <summary>The start of the ticket's validity window, when it was bought before that.</summary>
+    public DateTime? ActivationAfter { get; set; }
     public int ActivationsTotal { get; set; }
     public List<TicketTrip> Trips { get; } = [];
     public bool Paused { get; set; }

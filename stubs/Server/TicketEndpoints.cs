@@ -225,6 +225,9 @@ public static class TicketEndpoints
         };
     }
 
+    /// <summary>A day of a ticket's validity window, counted from the server's today.</summary>
+    static DateTime? Day(State s, int? days) => days == null ? null : s.Now.Date.AddDays(days.Value);
+
     public static object FareJson(State s, FareSeed f) => new { f.Id, f.Name, f.Type, Price = s.Price(f.Price), f.ValidScans, f.MaximumAvailable, f.MaximumPassengers };
 
     public static object TicketJson(State s, TicketSeed t, User u) => new
@@ -233,7 +236,7 @@ public static class TicketEndpoints
         Fares = t.Fares.Select(f => FareJson(s, f)),
         FaresList = string.Join(", ", t.Fares.Select(f => $"{f.Name} {s.Seed.Settings.Symbol}{f.Price:0.00}")),
         CanPurchase = (bool?)CanBuy(u, t), t.MaximumAvailable, Active = (bool?)true, ValidMinutes = (int?)t.ValidMinutes, ValidLength = (int?)t.ValidLength,
-        t.ExternalTicketCode, Activations = (int?)t.Activations, StartDate = (DateTime?)null, EndDate = (DateTime?)null,
+        t.ExternalTicketCode, Activations = (int?)t.Activations, StartDate = Day(s, t.StartDays), EndDate = Day(s, t.EndDays),
         Tags = s.Seed.Tags.Where(x => t.Tags.Contains(x.Id)),
         Regions = s.Seed.Regions.Where(r => t.Regions.Contains(r.Id)).Select(r => new { r.Id, Name = r.DisplayName }),
         t.ValidRoutes
@@ -258,7 +261,7 @@ public static class TicketEndpoints
                 t.Ticket.Id, t.Ticket.Name, t.Ticket.Content, t.Ticket.Terms, t.Ticket.Image, t.Ticket.Category, t.Ticket.Colour, t.Ticket.ColourSecondary, t.Ticket.ValidRoutes,
                 Fare = new { t.Fare.Id, t.Fare.Name, t.Fare.Type, Price = s.Price(t.Fare.Price) }
             },
-            t.Id, Activated = t.Trips.Count > 0, ActivatedDate = t.Trips.LastOrDefault()?.ActivatedOn, ActivationAfterDate = (DateTime?)null,
+            t.Id, Activated = t.Trips.Count > 0, ActivatedDate = t.Trips.LastOrDefault()?.ActivatedOn, ActivationAfterDate = t.ActivationAfter,
             TicketCode = t.UniqueCode, PurchasedDate = t.Purchased,
             Activations = new { Total = t.ActivationsTotal, ActivatedCount = t.Trips.Count, ActivationsRemaining = t.ActivationsTotal - t.Trips.Count },
             IsTraveller = t.OwnerId == me.Id, Traveller = owner == null ? null : s.UserJson(owner), Paused = (bool?)t.Paused,
@@ -281,7 +284,7 @@ public static class TicketEndpoints
         return new
         {
             Barcode = new { Raw = raw, Base64 = new { Uri = png, Extension = "png", FullUri = "data:image/png;base64," + png } },
-            ActivatedDate = trip?.ActivatedOn ?? default, ExpiryDate = expiry, RefreshDate = refresh, ActivationAfterDate = (DateTime?)null,
+            ActivatedDate = trip?.ActivatedOn ?? default, ExpiryDate = expiry, RefreshDate = refresh, ActivationAfterDate = t.ActivationAfter,
             t.UniqueCode, UsedCount = t.Trips.Count, Paid = (bool?)true,
             Activations = new { Remaining = t.ActivationsTotal - t.Trips.Count, Total = t.ActivationsTotal },
             Status = status switch { "Active" => "Activated", "Purchased" => "NotActivated", _ => status },
@@ -362,7 +365,8 @@ public static class TicketEndpoints
         var issued = new Issued
         {
             Id = s.NextId(), UniqueCode = State.Code(5), OwnerId = ownerId, Ticket = t, Fare = f, OrderId = orderId,
-            Purchased = s.Now, MustActivateBefore = s.Now.AddDays(t.ValidLength), ActivationsTotal = t.Activations
+            Purchased = s.Now, MustActivateBefore = s.Now.AddDays(t.ValidLength), ActivationsTotal = t.Activations,
+            ActivationAfter = Day(s, t.StartDays) is DateTime start && start > s.Now ? start : null
         };
         s.Issued.Add(issued);
         return issued;

@@ -191,6 +191,24 @@ public class TicketsJobsTests
     }
 
     [Fact]
+    public async Task A_ticket_valid_from_next_week_shows_its_dates_and_cannot_be_activated_until_then()
+    {
+        await using var app = await SignedInAsync();
+        var start = DateTime.Today.AddDays(7);
+        app.Do("go ///BuyTickets");
+        Assert.Contains($"Valid between:\n{start:dd/MM/yyyy}\nand", app.Do("tap \"View Fares#2\""));
+        app.Do("tap Adult");
+        app.Do("tap Proceed to Checkout");
+        app.Do("tap PAY WITH CARD");
+        var payment = (await app.Server.GetFromJsonAsync<JsonArray>("/test/payments"))!.Single()!;
+        (await app.Server.PostAsync($"/test/payments/{payment["Token"]}/paid", null)).EnsureSuccessStatusCode();
+        var mine = app.Do("tap web");
+        Assert.Contains("Northvale 10 Journeys", mine);
+        Assert.Contains($"Ticket cannot be activated until {start:d}", mine);
+        Assert.DoesNotContain("Activate Ticket", mine);
+    }
+
+    [Fact]
     public async Task E8_resume_a_paused_ticket_and_buy_an_expired_one_again()
     {
         await using var app = await SignedInAsync();
