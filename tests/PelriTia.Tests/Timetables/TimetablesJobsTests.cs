@@ -120,7 +120,7 @@ public class TimetablesJobsTests
     {
         await using var app = await StartAsync();
         var bo = await SignInAsync(app);
-        var flex = await app.Server.GetFromJsonAsync<JsonObject>("/api/bookings/times?lineId=150&pickupAtcocode=NV0001&dropoffAtcocode=NV0003");
+        var flex = await app.Server.GetFromJsonAsync<JsonObject>($"/api/bookings/times?lineId=150&pickupAtcocode=NV0001&dropoffAtcocode=NV0003&date={DateTime.Today.AddDays(1):yyyy-MM-dd}");
         var trip = flex!["Items"]![0]!;
         (await bo.PostAsJsonAsync("/api/bookings", new
         {
