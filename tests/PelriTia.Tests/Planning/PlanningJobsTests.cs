@@ -44,9 +44,8 @@ public class PlanningJobsTests
     {
         await using var app = await StartAsync();
         var form = app.Do("go ///JourneyPlanner");
-        Assert.Contains($"<date: {DateTime.Today:yyyy-MM-dd}>", form);
-        var now = TimeSpan.Parse(Regex.Match(form, @"<time: (\d\d:\d\d)>").Groups[1].Value, CultureInfo.InvariantCulture);
-        Assert.InRange(DateTime.Now.TimeOfDay - now, TimeSpan.Zero, TimeSpan.FromMinutes(2));
+        var now = DateTime.ParseExact(Regex.Match(form, @"<date: (\S+)>").Groups[1].Value + Regex.Match(form, @"<time: (\d\d:\d\d)>").Groups[1].Value, "yyyy-MM-ddHH:mm", CultureInfo.InvariantCulture);
+        Assert.InRange(DateTime.Now - now, TimeSpan.Zero, TimeSpan.FromMinutes(2));
         Choose(app, "Travelling from", "cinema", "Northvale Cinema");
         var refused = app.Do("tap Search for routes");
         Assert.Contains("> snackbar: The Destination field is required.", refused);

@@ -194,7 +194,10 @@ public class TicketsJobsTests
     public async Task A_ticket_valid_from_next_week_shows_its_dates_and_cannot_be_activated_until_then()
     {
         await using var app = await SignedInAsync();
-        var start = DateTime.Today.AddDays(7);
+        // The server's clock at noon of the test's own day, so that next week is the same day for both across midnight.
+        var now = DateTime.Now;
+        (await app.Server.PostAsync($"/test/clock?minutes={(int)(now.Date.AddHours(12) - now).TotalMinutes}", null)).EnsureSuccessStatusCode();
+        var start = now.Date.AddDays(7);
         app.Do("go ///BuyTickets");
         Assert.Contains($"Valid between:\n{start:dd/MM/yyyy}\nand", app.Do("tap \"View Fares#2\""));
         app.Do("tap Adult");

@@ -18,7 +18,8 @@ public class TimetablesJobsTests
     static async Task<PhoneApp> StartAsync(bool atNoon = false)
     {
         var app = await PhoneApp.StartAsync();
-        var noon = (int)(DateTime.Today.AddHours(12).AddMinutes(10) - DateTime.Now).TotalMinutes;
+        var now = DateTime.Now;
+        var noon = (int)(now.Date.AddHours(12).AddMinutes(10) - now).TotalMinutes;
         if (atNoon)
             (await app.Server.PostAsync($"/test/clock?minutes={noon}", null)).EnsureSuccessStatusCode();
         app.Do("tap Northvale");
