@@ -133,11 +133,11 @@ public sealed class PhoneHost : IDisposable
 		var clock = Stopwatch.StartNew();
 		do
 		{
-			var quietSince = clock.Elapsed;
-			while (clock.Elapsed < Patience && clock.Elapsed - quietSince < Quiet)
+			// Quiet is counted in looks 10 ms apart, not in time, so a pause of the whole process (a long GC, a busy machine) is not taken for quiet.
+			var looks = 0;
+			while (clock.Elapsed < Patience && looks * 10 < Quiet.TotalMilliseconds)
 			{
-				if (ui.IsBusy || Network.IsBusy || ThreadPool.PendingWorkItemCount > 0)
-					quietSince = clock.Elapsed;
+				looks = ui.IsBusy || Network.IsBusy || ThreadPool.PendingWorkItemCount > 0 ? 0 : looks + 1;
 				Thread.Sleep(10);
 			}
 		}
