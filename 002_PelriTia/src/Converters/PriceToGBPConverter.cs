@@ -20,7 +20,7 @@ public class PriceToGBPConverter : IMarkupExtension, IValueConverter
     {
         if (value == null)
         {
-            return false;
+            return string.Empty;
         }
         if (value is double doubleVal)
         {
