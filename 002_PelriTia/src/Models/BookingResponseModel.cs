@@ -78,7 +78,7 @@ namespace PelriTia.Models
         /// Null when AllLegFields is null. Otherwise all-leg fields come first, then current-leg
         /// fields.
         /// </summary>
-        public List<CartFieldsObject>? AllFields => AllLegFields?.Concat(CurrentLegFields)?.ToList();
+        public List<CartFieldsObject>? AllFields => AllLegFields?.Concat(CurrentLegFields ?? Enumerable.Empty<CartFieldsObject>())?.ToList();
 
         public List<BookingTicketStandardResponseModel> Tickets { get; set; }
         public int? LinkedBookingId { get; set; }
@@ -92,14 +92,14 @@ namespace PelriTia.Models
                 // empty.
                 if (FareDetails == null) return null;
 
-                var passengerTypeLookup = FareDetails.Fares
+                var passengerTypeLookup = FareDetails.Fares?
                     .Select(x => x.Passenger)
                     .ToList();
 
                 return PassengerDetails?
                     .GroupBy(x =>
                     {
-                        var match = passengerTypeLookup.Find(f => f.Id == x.PassengerTypeId);
+                        var match = passengerTypeLookup?.Find(f => f.Id == x.PassengerTypeId);
                         return match?.Name;
                     })
                     .Select(g => new PassengerGroup
