@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using PelriTia.Helpers;
 using System.Linq;
+using System.Globalization;
 using SkiaSharp;
 using CommunityToolkit.Maui.Views;
 
@@ -167,10 +168,10 @@ namespace PelriTia.Models
         /// </summary>
         public WaypointItemModel(string latitude, string longitude)
         {
-            // TryParse uses the current culture, so on a device whose decimal separator is a
-            // comma, "53.8" may not parse.
-            double.TryParse(latitude, out var lat);
-            double.TryParse(longitude, out var lng);
+            // TryParse uses the invariant culture, so "53.8" parses the same whatever the
+            // device's decimal separator.
+            double.TryParse(latitude, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var lat);
+            double.TryParse(longitude, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var lng);
             this.Latitude = lat;
             this.Longitude = lng;
         }
