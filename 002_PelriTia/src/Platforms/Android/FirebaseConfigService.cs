@@ -1,5 +1,6 @@
 namespace PelriTia.Platforms.Android;
 
+using global::Android.Gms.Extensions;
 using CommunityToolkit.Mvvm.Messaging;
 using Firebase.RemoteConfig;
 using Microsoft.Extensions.Configuration;
@@ -16,8 +17,8 @@ public class FirebaseConfigService : ConfigShared, IFirebaseConfigService
         FirebaseRemoteConfigSettings configSettings = new FirebaseRemoteConfigSettings.Builder().SetFetchTimeoutInSeconds(30).Build();
 
         FirebaseRemoteConfig instance = FirebaseRemoteConfig.Instance;
-        instance.SetConfigSettingsAsync(configSettings);
-        instance.SetDefaultsAsync(settings);
+        await instance.SetConfigSettingsAsync(configSettings);
+        await instance.SetDefaultsAsync(settings);
 
         // Listeners are told once defaults are set, so settings can be read before the network
         // fetch finishes.
@@ -33,7 +34,7 @@ public class FirebaseConfigService : ConfigShared, IFirebaseConfigService
             await remoteConfig.FetchAsync();
             // Fetched values are applied only after a successful fetch; a failure leaves the
             // current values and sends no update.
-            remoteConfig.Activate();
+            await remoteConfig.Activate();
             // FetchTimeMillis counts from the Unix epoch, so 1000 becomes 00:00:01 on 1 January
             // 1970.
             StoreMetaInfo(DateTime.UnixEpoch.AddMilliseconds(remoteConfig.Info.FetchTimeMillis));
@@ -54,7 +55,7 @@ public class FirebaseConfigService : ConfigShared, IFirebaseConfigService
             .SetMinimumFetchIntervalInSeconds(0)
             .Build();
 
-        remoteConfig.SetConfigSettingsAsync(configSettings);
+        await remoteConfig.SetConfigSettingsAsync(configSettings);
 
         await Fetch(remoteConfig);
     }
