@@ -37,9 +37,9 @@ namespace PelriTia.Platforms.Android
             var messageBody = message.GetNotification();
             var messageData = message.Data;
 
-            global::Android.Util.Log.Debug(TAG, "Notification Message Body: " + messageBody.Body);
+            global::Android.Util.Log.Debug(TAG, "Notification Message Body: " + messageBody?.Body);
             // Every push uses id 0, so each new push replaces the previous one in the tray.
-            NotificationService.SendLocalNotification(0, messageBody.Title, messageBody.Body, messageData);
+            NotificationService.SendLocalNotification(0, messageBody?.Title, messageBody?.Body, messageData);
 
             base.OnMessageReceived(message);
         }
