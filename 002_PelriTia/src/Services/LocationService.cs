@@ -39,13 +39,13 @@ namespace PelriTia.Services
     public static class GeolocationExtensions
     {
         /// <summary>
-        /// Formats as "latitude,longitude" using the current culture, so null stays null for
+        /// Formats as "latitude,longitude" using the invariant culture, so null stays null for
         /// callers.
         /// </summary>
         public static string? ToLatLngString(this Location? l)
         {
             if (l == null) { return null; }
-            else { return $"{l.Latitude},{l.Longitude}"; }
+            else { return FormattableString.Invariant($"{l.Latitude},{l.Longitude}"); }
         }
     }
 }
