@@ -234,9 +234,9 @@ public partial class MapService : ObservableObject, IMapService
     {
         get
         {
-            // The dictionary is built on every read. Two vehicles with the same Ref make
-            // ToDictionary throw.
-            if (SelectedVehicleRef != null && _lastVehicles.ToDictionary(x => x.Vehicle.Ref).TryGetValue(SelectedVehicleRef, out var vehicle))
+            // The vehicle list is searched on every read, and the first vehicle with the selected
+            // Ref is used.
+            if (SelectedVehicleRef != null && _lastVehicles.FirstOrDefault(x => x.Vehicle.Ref == SelectedVehicleRef) is { } vehicle)
             {
                 return vehicle;
             }
@@ -312,9 +312,9 @@ public partial class MapService : ObservableObject, IMapService
     #region Setters
     public void SetNearbyStops(List<StopItem> value)
     {
-        // The update is skipped when the old and new lists have the same count, even if their
-        // contents differ. Setting null twice is also skipped.
-        if ((value != null || NearbyStops == null) && NearbyStops?.Count == value?.Count)
+        // The update is skipped when the old and new lists hold the same stops in the same order.
+        // Setting null twice is also skipped.
+        if (value == null ? NearbyStops == null : NearbyStops != null && NearbyStops.SequenceEqual(value))
         {
             return;
         }
@@ -334,7 +334,7 @@ public partial class MapService : ObservableObject, IMapService
             if (value != null)
             {
                 // get the service description
-                MainThread.BeginInvokeOnMainThread(async () =>
+                await MainThread.InvokeOnMainThreadAsync(async () =>
                 {
                     Processing = true;
                     var blah = await _dataManagementService.GetServiceAndRoutes(value ?? new());
@@ -503,7 +503,10 @@ public partial class MapService : ObservableObject, IMapService
     private readonly HashSet<string> _dirtyProperties = new();
     public void MarkDirty(string propertyName)
     {
-        _dirtyProperties.Add(propertyName);
+        lock (_dirtyProperties)
+        {
+            _dirtyProperties.Add(propertyName);
+        }
         // Each call restarts a 500 ms wait, so a burst of MarkDirty calls raises one batch of
         // change events about 500 ms after the last call, not one event per call.
         Debounce(() => ProcessDirtyProperties(), 500);
@@ -514,11 +517,16 @@ public partial class MapService : ObservableObject, IMapService
         // Property names collect in a set, so a property marked several times in one burst is
         // raised only once. CanGoBack is raised on every flush because it depends on several
         // selections.
-        foreach (var prop in _dirtyProperties)
+        string[] props;
+        lock (_dirtyProperties)
+        {
+            props = _dirtyProperties.ToArray();
+            _dirtyProperties.Clear();
+        }
+        foreach (var prop in props)
         {
             OnPropertyChanged(prop);
         }
-        _dirtyProperties.Clear();
         OnPropertyChanged(nameof(CanGoBack));
     }
 
