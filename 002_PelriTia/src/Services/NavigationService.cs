@@ -477,9 +477,9 @@ public class NavigationService : INavigationService
         var shell = INavigationService.CurrentShell;
         if (shell != null && pages.Any())
         {
-            // List.ForEach with an async lambda does not wait, so these navigations start without
-            // waiting for each other, and the returned Task finishes before they do.
-            pages.ForEach(async p =>
+            // Each navigation is awaited in turn, so pages are pushed in list order and the
+            // returned Task finishes after the last one.
+            foreach (var p in pages)
             {
                 try
                 {
@@ -489,7 +489,7 @@ public class NavigationService : INavigationService
                 {
                     _crashService.RecordException(e);
                 }
-            });
+            }
         }
     }
 
