@@ -37,6 +37,7 @@ public class TokenHandler : DelegatingHandler
                 response.StatusCode == System.Net.HttpStatusCode.Unauthorized
                 && isAuth != null)
         {
+            var lockTaken = false;
             try
             {
                 // Explicitly lock
@@ -44,6 +45,7 @@ public class TokenHandler : DelegatingHandler
                 // Waits here even when another request is refreshing, so a second 401 may refresh
                 // again once the lock frees.
                 await _refreshLock.WaitAsync(cancellationToken);
+                lockTaken = true;
                 sw.Stop();
 
 
@@ -84,7 +86,10 @@ public class TokenHandler : DelegatingHandler
             finally
             {
                 // Released even when reauthentication runs, so waiting requests can proceed.
-                _refreshLock.Release();
+                if (lockTaken)
+                {
+                    _refreshLock.Release();
+                }
             }
         }
 
