@@ -439,7 +439,7 @@ public class Countries
     {
         Name = "Dominican Republic",
         Alpha2Code = "DO",
-        PhoneCode = "+1-809, 1-829, 1-849",
+        PhoneCode = "+1-809",
         LanguageCodes = "es-DO",
     },
     new Country()
@@ -1230,7 +1230,7 @@ public class Countries
     {
         Name = "Puerto Rico",
         Alpha2Code = "PR",
-        PhoneCode = "+1-787, 1-939",
+        PhoneCode = "+1-787",
         LanguageCodes = "en-PR,es-PR",
     },
     new Country()
