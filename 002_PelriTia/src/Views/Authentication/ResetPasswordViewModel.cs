@@ -26,8 +26,8 @@ public partial class ResetPasswordViewModel : AuthenticationViewModel, IQueryAtt
     {
         if (IsBusy)
             return;
-        // An empty password sends nothing and leaves the screen as it is.
-        if (!string.IsNullOrEmpty(Password))
+        // An empty password, or one that differs from its confirmation, sends nothing and leaves the screen as it is.
+        if (!string.IsNullOrEmpty(Password) && Password == ConfirmPassword)
         {
             IsBusy = true;
             try
