@@ -47,7 +47,7 @@ public partial class BaseMessagingViewModel : ObservableObject, IQueryAttributab
 	async Task ButtonClickedCommandAsync()
 	{
 		OnButtonClicked?.Invoke();
-		await OnClose?.Invoke(true);
+		if (OnClose is { } onClose) await onClose.Invoke(true);
 	}
 
 	public virtual void ApplyQueryAttributes(IDictionary<string, object> query)
