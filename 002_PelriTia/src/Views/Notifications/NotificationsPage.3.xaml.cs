@@ -80,6 +80,8 @@ public partial class NotificationsPage : ContentPage
 
             Content = new Grid
             {
+                RowDefinitions = Rows.Define( GridLength.Auto, GridLength.Auto, GridLength.Auto ),
+
                 ColumnDefinitions = Columns.Define( GridLength.Auto, GridLength.Star ),
 
                 Children =
