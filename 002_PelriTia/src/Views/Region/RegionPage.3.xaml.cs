@@ -7,7 +7,11 @@ namespace PelriTia.Views.Region;
 public partial class RegionPage : ContentPage
 {
     #region Properties
-    public double GridWidth { get; set; }
+    public double GridWidth
+    {
+        get => (double)GetValue(GridWidthProperty);
+        set => SetValue(GridWidthProperty, value);
+    }
 
     /// <summary>
     /// Registers GridWidth as bindable; two-way by default, so bindings write values back without
