@@ -332,6 +332,7 @@ public partial class ServiceViewModel : BaseViewModel, IQueryAttributable
             if (direction == null || String.IsNullOrEmpty(currentListHash.Replace("_", "")))
             {
                 Items.Clear();
+                _listHash = null;
                 return;
             }
 
