@@ -88,9 +88,13 @@ public partial class ServicesViewModel : BaseViewModel {
         _ = Task.Run(() => {
             ListenForDataUpdates();
 
-            // Items are wired for favourite changes only when the collection changes, not at this
-            // point.
+            // Items are wired for favourite changes at this point and again whenever the
+            // collection changes.
             Items.CollectionChanged += Items_CollectionChanged;
+            foreach (var item in Items) {
+                item.PropertyChanged -= RichServiceItem_PropertyChanged;
+                item.PropertyChanged += RichServiceItem_PropertyChanged;
+            }
             RecalculateGroupedItems();
         });
     }
