@@ -90,8 +90,8 @@ public partial class MTicketPage : ContentPage
     var dm = DeviceDisplay.MainDisplayInfo;
 
     h = dm.Height;
-    // The gauge is the display width less 50, e.g. a width of 1080 gives a request of 1030.
-    sklGauge.WidthRequest = dm.Width - 50;
+    // The gauge is the display width in device-independent units less 50, e.g. a width of 1080 at density 3 gives a request of 310.
+    sklGauge.WidthRequest = dm.Width / dm.Density - 50;
     return;
   }
 
