@@ -28,7 +28,7 @@ namespace PelriTia.Views._Templates
             BindableProperty.Create(nameof(DestinationLocality), typeof(string), typeof(BookingSummary), null, BindingMode.OneWay);
 
         public static readonly BindableProperty StopsProperty =
-            BindableProperty.Create(nameof(Stops), typeof(List<BookingLocation>), typeof(BookingSummary), null, BindingMode.OneWay);
+            BindableProperty.Create(nameof(Stops), typeof(List<BookingLocation>), typeof(BookingSummary), null, BindingMode.OneWay, propertyChanged: OnStopsChanged);
 
         private bool _ShowStops;
 
@@ -71,19 +71,22 @@ namespace PelriTia.Views._Templates
         public List<BookingLocation> Stops
         {
             get => (List<BookingLocation>)GetValue(StopsProperty);
-            set
+            set => SetValue(StopsProperty, value);
+        }
+
+        private static void OnStopsChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var summary = (BookingSummary)bindable;
+            var value = newValue as List<BookingLocation>;
+            // A list of exactly one stop opens the stop list. Any other list leaves ShowStops
+            // as it was, so a longer list never collapses a list that is already open.
+            if (value != null && value.Count() == 1)
             {
-                SetValue(StopsProperty, value);
-                // A list of exactly one stop opens the stop list. Any other list leaves ShowStops
-                // as it was, so a longer list never collapses a list that is already open.
-                if (value != null && value.Count() == 1)
-                {
-                    ShowStops = true;
-                }
-                // StopsCount has no bindable property behind it, so its label refreshes only
-                // through this notification.
-                OnPropertyChanged(nameof(StopsCount));
+                summary.ShowStops = true;
             }
+            // StopsCount has no bindable property behind it, so its label refreshes only
+            // through this notification.
+            summary.OnPropertyChanged(nameof(StopsCount));
         }
 
         public bool ShowStops
