@@ -15,6 +15,7 @@ using PelriTia.Services;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.ApplicationModel;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace PelriTia.Views.Region
 {
@@ -51,7 +52,7 @@ namespace PelriTia.Views.Region
                         // An item without a location is measured against a default Location;
                         // Latitude and Longitude are parsed as strings, so a bad value throws and
                         // is caught below.
-                        var userLocation = x.Location is null ? new Location() : new Location(double.Parse(x.Location?.Latitude), double.Parse(x.Location?.Longitude));
+                        var userLocation = x.Location is null ? new Location() : new Location(double.Parse(x.Location?.Latitude, CultureInfo.InvariantCulture), double.Parse(x.Location?.Longitude, CultureInfo.InvariantCulture));
                         return Location.CalculateDistance(UserLocation, userLocation, DistanceUnits.Kilometers);
                     }).ToList();
                 }
