@@ -1,3 +1,4 @@
+using System.Globalization;
 using MemoryPack;
 
 namespace MibeNo;
@@ -12,10 +13,10 @@ public partial class Location
     }
 
     /// <summary>
-    /// double.Parse uses the current culture, so "51,5" versus "51.5" depends on locale; malformed
+    /// double.Parse uses the invariant culture, so "51.5" parses the same on every device; malformed
     /// text throws FormatException.
     /// </summary>
-    public Location(string latitude, string longitude) : this(double.Parse(latitude), double.Parse(longitude))
+    public Location(string latitude, string longitude) : this(double.Parse(latitude, CultureInfo.InvariantCulture), double.Parse(longitude, CultureInfo.InvariantCulture))
     {
     }
 
