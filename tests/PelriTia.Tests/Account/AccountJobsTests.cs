@@ -160,6 +160,7 @@ public class AccountJobsTests
         app.Do($"link {mail["Link"]}");
         app.Do("enter Password newpass1");
         Assert.Contains("Your new passwords need to match", app.Do("enter \"Confirm password\" newpass2"));
+        Assert.DoesNotContain("Authentication_Login", app.Do("tap RESET"));
         Assert.DoesNotContain("need to match", app.Do("enter \"Confirm password\" newpass1"));
         Assert.Contains("Authentication_Login", app.Do("tap RESET"));
         app.LogIn(Email, "newpass1");
