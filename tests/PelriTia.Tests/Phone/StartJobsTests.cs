@@ -74,6 +74,7 @@ public class StartJobsTests
         Assert.Contains("(//Bookings_MyBookings/Booking/", app.Do("push actionView=booking id=1 subject=Booking message=Moved"));
         app.Do("back");
         Assert.Contains("Booking 7", app.Do("push actionView=rateBooking bookingId=7 title=\"Rate your trip\" body=Thanks"));
+        Assert.Contains("Booking 8", app.Do("push actionView=rateBooking bookingId=8"));
     }
 
     /// <summary>Signed out, the links to tickets and the cart are dropped.</summary>
