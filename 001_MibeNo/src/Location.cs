@@ -38,20 +38,20 @@ public partial class Location
     public string Approx(int decimalPlaces = 3)
     {
         return
-            $"{cs(Latitude, decimalPlaces)}," +
-            $"{cs(Longitude, decimalPlaces)}";
+            $"{TruncatedCoordinate(Latitude, decimalPlaces)}," +
+            $"{TruncatedCoordinate(Longitude, decimalPlaces)}";
     }
     /// <summary>
     /// Truncates toward zero rather than rounding: 51.50789 at 3 places gives 51507.89, truncated
     /// 51507, so "51.507"; -0.12789 gives "-0.127".
     /// </summary>
-    internal static string cs(double? coord, int places)
+    internal static string TruncatedCoordinate(double? coord, int places)
     {
         if (!coord.HasValue)
         {
             return "";
         }
-        var zeroZed = Math.Pow(10, places);
-        return (Math.Truncate(coord.Value * zeroZed) / zeroZed).ToString($"F{places}");
+        var scale = Math.Pow(10, places);
+        return (Math.Truncate(coord.Value * scale) / scale).ToString($"F{places}");
     }
 }

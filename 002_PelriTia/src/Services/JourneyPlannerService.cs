@@ -45,14 +45,14 @@ namespace PelriTia.Services
         public async Task<DirectionsRequestRespModel> RequestDirections(string origin, string destination, DateTime date, TimeSpan time, string departArrival, string transitRoutingPreference)
         {
             DirectionsRequestRespModel result = await _apiService.GoogleRequestDirectionsAsync(origin, destination, date, time, departArrival, transitRoutingPreference);
-            var tmp = AddLegDates(date, result);
+            var datedResult = AddLegDates(date, result);
             // An empty operator list means no filtering, so the routes are returned with only
             // their leg dates added.
             if (Operators != null && Operators.Count == 0)
             {
-                return tmp;
+                return datedResult;
             }
-            return (FilterOperators(Operators ?? new(), tmp));
+            return (FilterOperators(Operators ?? new(), datedResult));
         }
 
         private static DirectionsRequestRespModel AddLegDates(DateTime date, DirectionsRequestRespModel response)
@@ -66,10 +66,10 @@ namespace PelriTia.Services
                         // The departure time is read as Unix seconds and converted in UTC, so a
                         // departure at 00:30 local time can fall on the previous UTC date and be
                         // marked as a different day.
-                        var dt = DateTimeOffset.FromUnixTimeSeconds((Int64)leg.departure_time.value);
-                        var ldt = dt.DateTime;
-                        leg.departure_date = ldt.Date;
-                        leg.departure_date_is_different = ldt.Date != date.Date;
+                        var dt = DateTimeOffset.FromUnixTimeSeconds(leg.departure_time.value);
+                        var utcDeparture = dt.DateTime;
+                        leg.departure_date = utcDeparture.Date;
+                        leg.departure_date_is_different = utcDeparture.Date != date.Date;
                     }
                 }
             }

@@ -337,14 +337,14 @@ public partial class MapService : ObservableObject, IMapService
                 await MainThread.InvokeOnMainThreadAsync(async () =>
                 {
                     Processing = true;
-                    var blah = await _dataManagementService.GetServiceAndRoutes(value ?? new());
-                    if (blah == null)
+                    var service = await _dataManagementService.GetServiceAndRoutes(value ?? new());
+                    if (service == null)
                     {
                         CurrentService = null;
                         Processing = false;
                         return;
                     }
-                    RichServiceItem richService = new RichServiceItem(_serviceProvider, blah);
+                    RichServiceItem richService = new RichServiceItem(_serviceProvider, service);
                     
                     if (richService is { } result)
                     {
