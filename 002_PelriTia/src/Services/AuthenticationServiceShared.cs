@@ -235,9 +235,9 @@ public partial class AuthenticationServiceShared : ObservableObject, IAuthentica
 
     public async Task<bool> IsLoggedInAsync()
     {
-        var options = await SecureStorage.GetAsync("access_token");
+        var accessToken = await SecureStorage.GetAsync("access_token");
         // Also assigns the property, so merely checking can raise the change message.
-        return IsLoggedIn = !string.IsNullOrWhiteSpace(options);
+        return IsLoggedIn = !string.IsNullOrWhiteSpace(accessToken);
     }
 
     /// <summary>

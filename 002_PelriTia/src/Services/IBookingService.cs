@@ -54,7 +54,7 @@ public interface IBookingService : IFareChartService
     /// </summary>
     Task<CartSessionEntity> BookingSessionStartAsync();
     Task<CartSessionEntity> BookingSessionGetAsync();
-    Task<CartSessionEntity> BookingSessionApplyPromoCodeAsync(string privateCode);
+    Task<CartSessionEntity> BookingSessionApplyPromoCodeAsync(string promoCode);
     Task<CartSessionEntity> BookingSessionRemovePromoCodeAsync();
     /// <summary>
     /// Sends the held Cart.

@@ -519,9 +519,9 @@ public class NavigationService : INavigationService
         ListenToPaymentMessages();
         // The return links point at the portal paths "app/paymentSuccess" and
         // "app/paymentCancelled", which ManagePendingAppLinks matches in lower case.
-        var apiUrl = _configService.GetString("url_portal");
-        var cancelRoute = $"{apiUrl}/app/paymentCancelled";
-        var successRoute = $"{apiUrl}/app/paymentSuccess";
+        var portalUrl = _configService.GetString(IFirebaseConfigService.url_portal);
+        var cancelRoute = $"{portalUrl}/app/paymentCancelled";
+        var successRoute = $"{portalUrl}/app/paymentSuccess";
 
         // The return URLs are put in as they are, without escaping. The format assumes url has no
         // query string yet.

@@ -25,7 +25,7 @@ public class TokenHandler : DelegatingHandler
     protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
     {
         // Captured before sending; requests with no Authorization header are never retried.
-        var isAuth = request.Headers.Authorization;
+        var authorization = request.Headers.Authorization;
 
         await Task.Delay(1, cancellationToken);
         var response = await base.SendAsync(request, cancellationToken);
@@ -35,7 +35,7 @@ public class TokenHandler : DelegatingHandler
 
         if (authenticationService != null &&
                 response.StatusCode == System.Net.HttpStatusCode.Unauthorized
-                && isAuth != null)
+                && authorization != null)
         {
             var lockTaken = false;
             try
