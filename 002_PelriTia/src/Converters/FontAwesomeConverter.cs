@@ -42,7 +42,7 @@ public class FontAwesomeConverter : IMarkupExtension, IValueConverter
         var name = Regex.Replace(parts[1], @"((\b|-)[a-zA-Z])",
                     m => m.ToString().ToUpper()).Replace("-", "");
         // Default glyph used when no field matches the converted name.
-        var unicode = "\uf071";
+        var unicode = FontAwesomeIcons.ExclamationTriangle;
 
         if (typeof(FontAwesomeIcons).GetField(name) != null)
             unicode = (string)(typeof(FontAwesomeIcons).GetField(name)?.GetValue(null) ?? "");

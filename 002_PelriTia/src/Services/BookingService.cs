@@ -281,7 +281,7 @@ public class BookingService : FareChartService, IBookingService
         ListenToPaymentMessages();
         _navigationService.RedirectRouteAfterPaying = "///Bookings_MyBookings";
 
-        var base_url = _configurationService.GetString("url_portal");
+        var base_url = _configurationService.GetString(IFirebaseConfigService.url_portal);
         var cancelUrl = base_url + "/app/paymentCancelled";
         var successUrl = base_url + "/app/paymentSuccess";
 

@@ -101,6 +101,6 @@ public abstract class ConfigShared : ObservableObject
     /// </summary>
     internal static void StoreMetaInfo(DateTime fetchDate)
     {
-        StorageHelper.SetDateTimePreference("ConfigLastUpdated", fetchDate);
+        StorageHelper.SetDateTimePreference(StorageHelper.KEY_CONFIG_LAST_UPDATED, fetchDate);
     }
 }

@@ -44,10 +44,10 @@ public class FareChartService : ObservableObject, IFareChartService
         // converting.
         var extendedParameters = new Dictionary<string, object>()
         {
-            { "date", x.OutboundDate?.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'") },
+            { "date", x.OutboundDate?.ToString(StringHelper.ISO8601String) },
             { "pickupZone", x.OriginZone?.Id },
             { "dropoffZone", x.DestinationZone?.Id },
-            { "returnDate", x.ReturnDate?.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'")},
+            { "returnDate", x.ReturnDate?.ToString(StringHelper.ISO8601String)},
             { "tripConfiguration", x.TripConfiguration?.Value}
         };
 
@@ -72,7 +72,7 @@ public class FareChartService : ObservableObject, IFareChartService
     {
         var extendedParameters = new Dictionary<string, object>()
         {
-            { "date", x.OutboundDate?.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'") },
+            { "date", x.OutboundDate?.ToString(StringHelper.ISO8601String) },
             { "pickupZone", "null" },
             { "dropoffZone", "null" },
             { "pickupAtcocode", x.OriginAtcocode},
@@ -92,10 +92,10 @@ public class FareChartService : ObservableObject, IFareChartService
         var extendedParameters = new Dictionary<string, object>()
         {
             { "fareType", "onboard" },
-            { "date", x.OutboundDate?.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'") },
+            { "date", x.OutboundDate?.ToString(StringHelper.ISO8601String) },
             { "pickupZone", x.OriginZone?.Id },
             { "dropoffZone", x.DestinationZone?.Id },
-            { "returnDate", x.ReturnDate?.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'")},
+            { "returnDate", x.ReturnDate?.ToString(StringHelper.ISO8601String)},
         };
         var rp = extendedParameters.Concat(IFareChartService.PassengersToParameters(x.Passengers)).ToDictionary();
 

@@ -10,7 +10,7 @@ internal static class FlurlExtensions
     internal static IFlurlRequest WithBHAnalyticsLocation(this IFlurlRequest req, string location)
     {
         if(!string.IsNullOrEmpty(location))
-            req.Headers.Add("BHA-" + BHAnalyticsShared.Location, location);
+            req.Headers.Add(BHAnalyticsShared.DralenixHeaderPrefix + BHAnalyticsShared.Location, location);
         return req;
     }
 

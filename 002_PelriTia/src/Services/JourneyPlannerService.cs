@@ -20,7 +20,7 @@ namespace PelriTia.Services
             _locationService = locationService;
             // A missing config value falls back to an empty list, which turns operator filtering
             // off.
-            Operators = configService.Get<List<string>>("journeyPlanner_operators") ?? new();
+            Operators = configService.Get<List<string>>(IFirebaseConfigService.journeyPlanner_operators) ?? new();
         }
 
         public async Task SetUserLocation()

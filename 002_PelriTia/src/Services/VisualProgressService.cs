@@ -47,7 +47,7 @@ namespace PelriTia.Services
             {
                 // Throws if the config has no "environment" string, because ToLower is called on
                 // the result without a null check.
-                r.Environment = configService.GetString("environment").ToLower();
+                r.Environment = configService.GetString(IFirebaseConfigService.environment).ToLower();
 
             });
 

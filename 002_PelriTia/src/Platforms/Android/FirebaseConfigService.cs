@@ -89,7 +89,7 @@ public class FirebaseConfigService : ConfigShared, IFirebaseConfigService
     {
         // Setting names are matched against a JSON string list under "settings"; a missing list
         // means false.
-        var settingsList = Get<List<string>>("settings");
+        var settingsList = Get<List<string>>(IFirebaseConfigService.settings);
         return settingsList?.Contains(key.ToString()) ?? false;
     }
 }
