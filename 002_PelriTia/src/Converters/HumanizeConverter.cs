@@ -24,11 +24,9 @@ public class HumanizeConverter : IValueConverter
             {
                 // Treats the value as local time so it compares against DateTime.Now with no UTC
                 // shift.
-                var date2 = DateTime.SpecifyKind(date, DateTimeKind.Local);
+                var localDate = DateTime.SpecifyKind(date, DateTimeKind.Local);
 
-                DateTime? dateToUse = DateTime.Now;
-
-                return date2.Humanize(utcDate: null, dateToCompareAgainst: dateToUse);
+                return localDate.Humanize(utcDate: null, dateToCompareAgainst: DateTime.Now);
             }
             else
                 return value.ToString().Humanize();

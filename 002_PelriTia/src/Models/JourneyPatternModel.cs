@@ -65,25 +65,25 @@ namespace PelriTia.Models
             get
             {
                 // Falls back to Names when no pattern has a non-null locality.
-                var x = this.LocalitityList.Distinct();
-                if (x.Count() > 0)
+                var localities = this.LocalitityList.Distinct();
+                if (localities.Count() > 0)
                 {
-                    return string.Join(", ", x);
+                    return string.Join(", ", localities);
                 }
                 return Names;
             }
         }
         public List<string> NamesList { get
             {
-                var x = this.JourneyPatterns.Select(x => x.Name).ToList();
-                x.RemoveAll(x => x == null);
-                return x;
+                var names = this.JourneyPatterns.Select(x => x.Name).ToList();
+                names.RemoveAll(x => x == null);
+                return names;
             } }
         public List<string> LocalitityList { get
             {
-                var x = this.JourneyPatterns.Select(x => x.Locality).ToList();
-                x.RemoveAll(x => x == null);
-                return x;
+                var localities = this.JourneyPatterns.Select(x => x.Locality).ToList();
+                localities.RemoveAll(x => x == null);
+                return localities;
             } }
 
         public string LocalityOrNames { get; set; }
@@ -141,8 +141,8 @@ namespace PelriTia.Models
                 if(string.IsNullOrEmpty(this.Name))
                     return string.Empty;
 
-                var z = new List<string> { this.Locality, this.Name }.Where(x => !string.IsNullOrEmpty(x)).ToArray();
-                return string.Join(", ", z);
+                var parts = new List<string> { this.Locality, this.Name }.Where(x => !string.IsNullOrEmpty(x)).ToArray();
+                return string.Join(", ", parts);
             } 
         }
 

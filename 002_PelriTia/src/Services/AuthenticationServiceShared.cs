@@ -50,9 +50,8 @@ public partial class AuthenticationServiceShared : ObservableObject, IAuthentica
     /// </summary>
     private static async Task InvalidateToken()
     {
-        var ss = SecureStorage.Default;
-        var t = await SecureStorage.Default.GetAsync("access_token");
-        await ss.SetAsync("access_token", t + "x");
+        var accessToken = await SecureStorage.Default.GetAsync("access_token");
+        await SecureStorage.Default.SetAsync("access_token", accessToken + "x");
     }
 
     /// <summary>

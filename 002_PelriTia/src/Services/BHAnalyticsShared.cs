@@ -104,13 +104,13 @@ public class BHAnalyticsShared : IBHAnalyticsShared
         {
             // Generated on first access and kept in preferences, so it stays the same until
             // preferences are cleared.
-            var x = StorageHelper.GetPreference<string>(nameof(InstallID));
-            if (string.IsNullOrWhiteSpace(x))
+            var installId = StorageHelper.GetPreference<string>(nameof(InstallID));
+            if (string.IsNullOrWhiteSpace(installId))
             {
-                x = Guid.NewGuid().ToString();
-                StorageHelper.SetPreference<string>(nameof(InstallID), x);
+                installId = Guid.NewGuid().ToString();
+                StorageHelper.SetPreference<string>(nameof(InstallID), installId);
             }
-            return x;
+            return installId;
         }
     }
 }
