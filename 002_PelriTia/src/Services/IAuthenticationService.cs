@@ -34,7 +34,7 @@ namespace PelriTia.Services
         Task<JWT> Register(RegisterUserPassInputModel registerUserPass);
         Task<bool> ResetPasswordAsync(string token, string userId, string newPassword);
         /// <summary>
-        /// Checks whether a new sign-in is needed.
+        /// Signs out and asks the shell to send the user to sign in again.
         /// </summary>
         Task ShouldReAuthenticate();
         Task SignoutAsync();

@@ -49,7 +49,7 @@ public class TokenHandler : DelegatingHandler
                 sw.Stop();
 
 
-                // Check again, as other coroutines may have refreshed the token already
+                // _isRefreshing is always false here: it is set and cleared while the lock is held
                 if (!_isRefreshing)
                 { 
                     try
