@@ -1,7 +1,7 @@
 namespace PelriTia.Views.Notifications;
 
 /// <summary>
-/// The template loaders InitializeComponent (NotificationsPage.2) creates, one per template
+/// The template loaders InitializeComponent (NotificationsPage.Layout) creates, one per template
 /// selector slot, each handing on to the page's template builder for that kind.
 /// </summary>
 public partial class NotificationsPage : ContentPage
