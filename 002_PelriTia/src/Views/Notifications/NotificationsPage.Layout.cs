@@ -22,47 +22,47 @@ public partial class NotificationsPage : ContentPage
 		Resources = resources;
 
 		var busScanOnTemplate = new DataTemplate();
-		busScanOnTemplate.LoadTemplate = new kf { root = this, parentValues = new object[] { busScanOnTemplate, resources, this } }.LoadDataTemplate;
+		busScanOnTemplate.LoadTemplate = new BusScanOnTemplateLoader { root = this, parentValues = new object[] { busScanOnTemplate, resources, this } }.LoadDataTemplate;
 		resources.Add("BusScanOnTemplate", busScanOnTemplate);
 
 		var busScanOffTemplate = new DataTemplate();
-		busScanOffTemplate.LoadTemplate = new kg { root = this, parentValues = new object[] { busScanOffTemplate, resources, this } }.LoadDataTemplate;
+		busScanOffTemplate.LoadTemplate = new BusScanOffTemplateLoader { root = this, parentValues = new object[] { busScanOffTemplate, resources, this } }.LoadDataTemplate;
 		resources.Add("BusScanOffTemplate", busScanOffTemplate);
 
 		var bookingTemplate = new DataTemplate();
-		bookingTemplate.LoadTemplate = new kh { root = this, parentValues = new object[] { bookingTemplate, resources, this } }.LoadDataTemplate;
+		bookingTemplate.LoadTemplate = new BookingTemplateLoader { root = this, parentValues = new object[] { bookingTemplate, resources, this } }.LoadDataTemplate;
 		resources.Add("BookingTemplate", bookingTemplate);
 
 		var ticketTemplate = new DataTemplate();
-		ticketTemplate.LoadTemplate = new ki { root = this, parentValues = new object[] { ticketTemplate, resources, this } }.LoadDataTemplate;
+		ticketTemplate.LoadTemplate = new TicketTemplateLoader { root = this, parentValues = new object[] { ticketTemplate, resources, this } }.LoadDataTemplate;
 		resources.Add("TicketTemplate", ticketTemplate);
 
 		var genericContactTemplate = new DataTemplate();
-		genericContactTemplate.LoadTemplate = new kj { root = this, parentValues = new object[] { genericContactTemplate, resources, this } }.LoadDataTemplate;
+		genericContactTemplate.LoadTemplate = new GenericContactTemplateLoader { root = this, parentValues = new object[] { genericContactTemplate, resources, this } }.LoadDataTemplate;
 		resources.Add("GenericContactTemplate", genericContactTemplate);
 
 		var bookACoachContactTemplate = new DataTemplate();
-		bookACoachContactTemplate.LoadTemplate = new kk { root = this, parentValues = new object[] { bookACoachContactTemplate, resources, this } }.LoadDataTemplate;
+		bookACoachContactTemplate.LoadTemplate = new BookACoachContactTemplateLoader { root = this, parentValues = new object[] { bookACoachContactTemplate, resources, this } }.LoadDataTemplate;
 		resources.Add("BookACoachContactTemplate", bookACoachContactTemplate);
 
 		var serviceUpdateTemplate = new DataTemplate();
-		serviceUpdateTemplate.LoadTemplate = new kl { root = this, parentValues = new object[] { serviceUpdateTemplate, resources, this } }.LoadDataTemplate;
+		serviceUpdateTemplate.LoadTemplate = new ServiceUpdateTemplateLoader { root = this, parentValues = new object[] { serviceUpdateTemplate, resources, this } }.LoadDataTemplate;
 		resources.Add("ServiceUpdateTemplate", serviceUpdateTemplate);
 
 		var regionUpdateTemplate = new DataTemplate();
-		regionUpdateTemplate.LoadTemplate = new km { root = this, parentValues = new object[] { regionUpdateTemplate, resources, this } }.LoadDataTemplate;
+		regionUpdateTemplate.LoadTemplate = new RegionUpdateTemplateLoader { root = this, parentValues = new object[] { regionUpdateTemplate, resources, this } }.LoadDataTemplate;
 		resources.Add("RegionUpdateTemplate", regionUpdateTemplate);
 
 		var journeyStartedTemplate = new DataTemplate();
-		journeyStartedTemplate.LoadTemplate = new kn { root = this, parentValues = new object[] { journeyStartedTemplate, resources, this } }.LoadDataTemplate;
+		journeyStartedTemplate.LoadTemplate = new JourneyStartedTemplateLoader { root = this, parentValues = new object[] { journeyStartedTemplate, resources, this } }.LoadDataTemplate;
 		resources.Add("JourneyStartedTemplate", journeyStartedTemplate);
 
 		var generalTemplate = new DataTemplate();
-		generalTemplate.LoadTemplate = new ko { root = this, parentValues = new object[] { generalTemplate, resources, this } }.LoadDataTemplate;
+		generalTemplate.LoadTemplate = new GeneralTemplateLoader { root = this, parentValues = new object[] { generalTemplate, resources, this } }.LoadDataTemplate;
 		resources.Add("GeneralTemplate", generalTemplate);
 
 		var unknownTemplate = new DataTemplate();
-		unknownTemplate.LoadTemplate = new kp { root = this, parentValues = new object[] { unknownTemplate, resources, this } }.LoadDataTemplate;
+		unknownTemplate.LoadTemplate = new UnknownTemplateLoader { root = this, parentValues = new object[] { unknownTemplate, resources, this } }.LoadDataTemplate;
 		resources.Add("UnknownTemplate", unknownTemplate);
 
 		var templateSelector = new NotificationTemplateSelector
@@ -82,7 +82,7 @@ public partial class NotificationsPage : ContentPage
 		resources.Add("NotificationTemplateSelector", templateSelector);
 
 		var affectedServicesTemplate = new DataTemplate();
-		affectedServicesTemplate.LoadTemplate = new kq { root = this, parentValues = new object[] { affectedServicesTemplate, resources, this } }.LoadDataTemplate;
+		affectedServicesTemplate.LoadTemplate = new AffectedServicesTemplateLoader { root = this, parentValues = new object[] { affectedServicesTemplate, resources, this } }.LoadDataTemplate;
 		resources.Add("AffectedServicesTemplate", affectedServicesTemplate);
 
 		Title = "Recent notifications";

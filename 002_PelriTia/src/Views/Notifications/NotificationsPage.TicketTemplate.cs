@@ -7,7 +7,7 @@ using Microsoft.Maui.Graphics;
 
 namespace PelriTia.Views.Notifications {
     public partial class NotificationsPage : ContentPage {
-        private sealed partial class ki {
+        private sealed partial class TicketTemplateLoader {
             /// <summary>
             /// Builds one notification entry: a date line above a row of icon, two text lines and a
             /// spacer.

@@ -14,17 +14,17 @@ public partial class NotificationsPage : ContentPage
         internal object[] parentValues;
     }
 
-    private sealed class kf : TemplateLoader { internal object LoadDataTemplate() => root.CreateScannedOnTemplate().CreateContent(); }
-    private sealed class kg : TemplateLoader { internal object LoadDataTemplate() => root._dropOffTemplate.CreateContent(); }
-    private sealed class kh : TemplateLoader { internal object LoadDataTemplate() => root.CreateBookingNotificationTemplate().CreateContent(); }
-    private sealed partial class ki : TemplateLoader { }
-    private sealed class kj : TemplateLoader { internal object LoadDataTemplate() => new NotificationItemTemplate { root = root }.LoadDataTemplate(); }
-    private sealed class kk : TemplateLoader { internal object LoadDataTemplate() => root.CreateCoachBookingRequestedTemplate().CreateContent(); }
-    private sealed class kl : TemplateLoader { internal object LoadDataTemplate() => root.LoadServiceUpdateTemplate(); }
+    private sealed class BusScanOnTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => root.CreateScannedOnTemplate().CreateContent(); }
+    private sealed class BusScanOffTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => root._dropOffTemplate.CreateContent(); }
+    private sealed class BookingTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => root.CreateBookingNotificationTemplate().CreateContent(); }
+    private sealed partial class TicketTemplateLoader : TemplateLoader { }
+    private sealed class GenericContactTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => new ContactRequestTemplate { root = root }.LoadDataTemplate(); }
+    private sealed class BookACoachContactTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => root.CreateCoachBookingRequestedTemplate().CreateContent(); }
+    private sealed class ServiceUpdateTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => root.LoadServiceUpdateTemplate(); }
     // Region updates and unknown kinds have no template of their own: they show the general one.
-    private sealed class km : TemplateLoader { internal object LoadDataTemplate() => root.CreateNotificationTemplate().CreateContent(); }
-    private sealed class kn : TemplateLoader { internal object LoadDataTemplate() => new NotificationTemplate().LoadDataTemplate(); }
-    private sealed class ko : TemplateLoader { internal object LoadDataTemplate() => root.CreateNotificationTemplate().CreateContent(); }
-    private sealed class kp : TemplateLoader { internal object LoadDataTemplate() => root.CreateNotificationTemplate().CreateContent(); }
-    private sealed class kq : TemplateLoader { internal object LoadDataTemplate() => NotificationsPage.LoadDataTemplate(); }
+    private sealed class RegionUpdateTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => root.CreateNotificationTemplate().CreateContent(); }
+    private sealed class JourneyStartedTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => new JourneyStartedTemplate().LoadDataTemplate(); }
+    private sealed class GeneralTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => root.CreateNotificationTemplate().CreateContent(); }
+    private sealed class UnknownTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => root.CreateNotificationTemplate().CreateContent(); }
+    private sealed class AffectedServicesTemplateLoader : TemplateLoader { internal object LoadDataTemplate() => NotificationsPage.LoadAffectedServicesTemplate(); }
 }

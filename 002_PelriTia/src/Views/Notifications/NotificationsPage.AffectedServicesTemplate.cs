@@ -4,7 +4,7 @@ namespace PelriTia.Views.Notifications;
 
 public partial class NotificationsPage : ContentPage
 {
-    static object LoadDataTemplate()
+    static object LoadAffectedServicesTemplate()
     {
         var template = new ServiceNameTemplate();
         // Binds the template's name to the whole item, so each list entry is itself the service
