@@ -67,7 +67,7 @@ public partial class NotificationsPage : ContentPage
             rowLayout.Children.Add(iconImage);
             rowLayout.Children.Add(textLayout);
             // The title takes the width left after the 48 icon, the 75 spacer and two 15 gaps,
-            // which is 153 units.
+            // 153 units in all.
             rowLayout.Children.Add(spacer);
 
             // 组装布局树 (背景色、边距、间距)

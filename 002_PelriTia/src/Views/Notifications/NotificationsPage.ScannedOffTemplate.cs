@@ -41,26 +41,26 @@ public partial class NotificationsPage : ContentPage
 
 
             var subtitle = new Label { StyleClass = new List<string>(1) { "ListTitle" } };
-            var span = new Span();
-            span.SetBinding(Span.TextProperty, new Binding { Path = "Details.User.FirstName" });
-            var span2 = new Span { Text = " has scanned off at " };
-            var span3 = new Span();
-            span3.SetBinding(Span.TextProperty, new Binding { Path = "Details.Stop.Name" });
+            var userSpan = new Span();
+            userSpan.SetBinding(Span.TextProperty, new Binding { Path = "Details.User.FirstName" });
+            var scannedOffSpan = new Span { Text = " has scanned off at " };
+            var stopSpan = new Span();
+            stopSpan.SetBinding(Span.TextProperty, new Binding { Path = "Details.Stop.Name" });
 
             var formattedString = new FormattedString();
-            formattedString.Spans.Add(span);
-            formattedString.Spans.Add(span2);
-            formattedString.Spans.Add(span3);
+            formattedString.Spans.Add(userSpan);
+            formattedString.Spans.Add(scannedOffSpan);
+            formattedString.Spans.Add(stopSpan);
 
             subtitle.SetValue(Label.FormattedTextProperty, formattedString);
 
             subtitleLayout.Children.Add(subtitle);
             timeAndIcon.Children.Add(subtitleLayout);
 
-            // Reserves 75 units at the row's end so the subtitle never runs under an action
-            // button.
-            var actionButtonSpacer = new BoxView { BackgroundColor = Colors.Transparent, WidthRequest = 75 };
-            timeAndIcon.Children.Add(actionButtonSpacer);
+            // Reserves 75 units at the row's end so the subtitle stays clear of the right edge,
+            // where the date sits.
+            var spacer = new BoxView { BackgroundColor = Colors.Transparent, WidthRequest = 75 };
+            timeAndIcon.Children.Add(spacer);
             base_layout.Children.Add(timeAndIcon);
             return base_layout;
         });

@@ -12,7 +12,7 @@ public partial class NotificationsPage : ContentPage
 		// for this page instance even if sign-in changes later.
 		if (vm.authenticationService.IsLoggedIn)
         {
-			var StartAlertsButton = new ToolbarItem
+			var settingsButton = new ToolbarItem
 			{
 				Text = AppResources.SettingsAndInfo,
 				IconImageSource = new FontImageSource
@@ -25,7 +25,7 @@ public partial class NotificationsPage : ContentPage
 			};
 
 			// Tapping runs the view model's NotificationSettingsCommand.
-			ToolbarItems.Add(StartAlertsButton);
+			ToolbarItems.Add(settingsButton);
 		}
 	}
 }
