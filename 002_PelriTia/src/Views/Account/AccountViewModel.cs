@@ -145,8 +145,7 @@ public partial class AccountViewModel : BaseViewModel
             // the service holds rather than what was typed.
             await SetViewModelData();
 
-            var message = ErrorResources.YourDetailsSaved;
-            await Toast.Make(message, ToastDuration.Long, 14).Show();
+            await Toast.Make(ErrorResources.YourDetailsSaved, ToastDuration.Long, 14).Show();
         }
         catch (ValidationException ve)
         {      

@@ -41,10 +41,9 @@ public partial class DeleteAccountViewModel : BaseViewModel
 
             await dataManagementService.SupportRequestAsync(model);
 
-            var message = AppResources.AccountDeletionRequestSuccess;
             // A ten-second success snackbar confirms only that the request was sent; the account
             // itself is not deleted here.
-            var snackbar = Snackbar.Make(message, duration: TimeSpan.FromSeconds(10), visualOptions: StyleService.SnackbarSuccess());
+            var snackbar = Snackbar.Make(AppResources.AccountDeletionRequestSuccess, duration: TimeSpan.FromSeconds(10), visualOptions: StyleService.SnackbarSuccess());
 
             await snackbar.Show();
 

@@ -83,8 +83,7 @@ public partial class MarketingPreferencesViewModel : BaseViewModel
 
             await dataManagementService.SaveMarketingPreferencesAsync(MarketingPreferences.ToModel());
 
-            var message = AppResources.Saved;
-            var snackbar = Snackbar.Make(message, duration: TimeSpan.FromSeconds(2), visualOptions: StyleService.SnackbarSuccess());
+            var snackbar = Snackbar.Make(AppResources.Saved, duration: TimeSpan.FromSeconds(2), visualOptions: StyleService.SnackbarSuccess());
             await snackbar.Show();
 
             // Setting this starts the success animation; its completion command clears it and

@@ -21,7 +21,7 @@ public partial class DocumentAndInformationViewModel : CompanyViewModel
     /// </summary>
     internal override async Task OnAppearing()
     {
-        var t = Task.Run(() =>
+        _ = Task.Run(() =>
         {
             GetDocuments();
         });
@@ -47,10 +47,6 @@ public partial class DocumentAndInformationViewModel : CompanyViewModel
 
             result.Objects.ForEach(item =>
             {
-                var menuItem = new ExtendedMenuItem();
-                menuItem.Title = item.Title;
-                menuItem.SubTitle = item.SubTitle;
-                
                 // Each document group becomes one menu entry. Tapping it navigates to the group
                 // route and passes the whole group under the key "DocumentGroup", which
                 // DocumentGroupViewModel reads.

@@ -119,7 +119,7 @@ public partial class HelpViewModel : BaseViewModel
     /// </summary>
     internal override async Task OnAppearing()
     {
-        var t = Task.Run(() =>
+        _ = Task.Run(() =>
         {
             user = authenticationService.User;
             IsLoggedOut = !authenticationService.IsLoggedIn;

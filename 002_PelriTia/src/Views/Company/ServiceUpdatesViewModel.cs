@@ -29,7 +29,7 @@ public partial class ServiceUpdatesViewModel : BaseViewModel
     {
         // Loads the updates on a pool thread without awaiting, so the list may appear after the
         // page.
-        var t = Task.Run(() =>
+        _ = Task.Run(() =>
         {
             Get();
         });

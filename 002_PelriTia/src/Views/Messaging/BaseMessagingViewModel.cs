@@ -89,7 +89,7 @@ public partial class BaseMessagingViewModel : ObservableObject, IQueryAttributab
 				// Cancelling the token closes the popup with a false result, unlike the true
 				// result from the button. Registration errors are swallowed so that applying the
 				// attributes still completes.
-				_ = value?.Register((System.Action)(() => popupService.ClosePopupAsync<bool>(Shell.Current, false)));
+				_ = value?.Register(() => popupService.ClosePopupAsync<bool>(Shell.Current, false));
 			}
 			catch (ObjectDisposedException)
 			{

@@ -56,8 +56,7 @@ public partial class SubscriptionsViewModel : BaseViewModel
 		List<GroupedItemsList> itemsToDisplay = [];
 		foreach (var titleGroup in titles)
 		{
-			var groupedItemList = new GroupedItemsList(HeadingString(titleGroup), titleGroup);
-			itemsToDisplay.Add(groupedItemList);
+			itemsToDisplay.Add(new GroupedItemsList(HeadingString(titleGroup), titleGroup));
 		}
 
 		// Sort

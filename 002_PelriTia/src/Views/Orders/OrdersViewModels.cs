@@ -68,19 +68,17 @@ namespace PelriTia.Views.Orders
                 // refresh) null is sent and the server's defaults apply.
                 var result = await dataManagementService.GetMyOrdersAsync(Limit, (Offset.HasValue && Limit.HasValue) ? (Offset.Value + Limit.Value) : null);
 
-                var resp = result;
+                Limit = result.Meta.Limit;
+                Offset = result.Meta.Offset;
 
-                Limit = resp.Meta.Limit;
-                Offset = resp.Meta.Offset;
-
-                var loopResult = MainThread.InvokeOnMainThreadAsync(() =>
+                _ = MainThread.InvokeOnMainThreadAsync(() =>
                 {
                     // An offset of zero means the first page came back, so the list is replaced
                     // rather than appended to; later pages are added after the existing items.
                     if (Offset == 0)
                         Items.Clear();
                     
-                    resp.Objects.ForEach(o =>
+                    result.Objects.ForEach(o =>
                     {
                         Items.Add(o);
                     });
