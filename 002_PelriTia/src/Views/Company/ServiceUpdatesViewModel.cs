@@ -31,7 +31,7 @@ public partial class ServiceUpdatesViewModel : BaseViewModel
         // page.
         _ = Task.Run(() =>
         {
-            Get();
+            GetServiceUpdates();
         });
     }
 
@@ -43,7 +43,7 @@ public partial class ServiceUpdatesViewModel : BaseViewModel
 
     [ObservableProperty] public List<ServiceUpdateModel> items = new();
 
-    async Task Get()
+    async Task GetServiceUpdates()
     {
         // Skips the request while an earlier load is still running.
         if (IsBusy)
