@@ -10,7 +10,7 @@ using NameScope = Microsoft.Maui.Controls.Internals.NameScope;
 
 namespace PelriTia.Views.Tickets {
 	public partial class GroupTicketsPage : global::Microsoft.Maui.Controls.ContentPage {
-		private sealed partial class fo {
+		private sealed partial class GroupCardTemplate {
 			internal object LoadDataTemplate() {
 				// The item's bindings resolve against the group item itself. Commands are
 				// therefore taken from CurrentPage's BindingContext instead. This throws
@@ -175,7 +175,7 @@ namespace PelriTia.Views.Tickets {
 			private object FindName(string name) {
 				// Scopes are searched in this order and the first match wins. A null scope is
 				// skipped, and a name found in none of them throws.
-				foreach (INameScope scope in new INameScope[] { _scope24, _scope23, _scope0 }) {
+				foreach (INameScope scope in new INameScope[] { _scope24, _scope23, pageScope }) {
 					object found = scope?.FindByName(name);
 					if (found != null) {
 						return found;

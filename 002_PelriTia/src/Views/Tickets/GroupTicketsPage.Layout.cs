@@ -12,7 +12,7 @@ namespace PelriTia.Views.Tickets {
         private GroupTicketsPage CurrentPage;
 
         /// <summary>
-        /// The layout, with each group drawn by the fo card; the cards find the page's commands
+        /// The layout, with each group drawn by GroupCardTemplate; the cards find the page's commands
         /// under the name "CurrentPage".
         /// </summary>
         private void InitializeComponent()
@@ -24,13 +24,13 @@ namespace PelriTia.Views.Tickets {
             ((INameScope)scope).RegisterName(nameof(CurrentPage), this);
 
             BuildGroupTicketsLayout();
-            ((CollectionView)((RefreshView)Content).Content).ItemTemplate = new DataTemplate(new fo { parentValues = [this], _scope0 = scope }.LoadDataTemplate);
+            ((CollectionView)((RefreshView)Content).Content).ItemTemplate = new DataTemplate(new GroupCardTemplate { parentValues = [this], pageScope = scope }.LoadDataTemplate);
         }
 
-        private sealed partial class fo
+        private sealed partial class GroupCardTemplate
         {
             internal object[] parentValues;
-            internal INameScope _scope0, _scope23, _scope24;
+            internal INameScope pageScope, _scope23, _scope24;
         }
 
         private void BuildGroupTicketsLayout()
