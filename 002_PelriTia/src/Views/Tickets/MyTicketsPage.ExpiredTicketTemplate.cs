@@ -11,7 +11,7 @@ namespace PelriTia.Views.Tickets
 {
     public partial class MyTicketsPage : ContentPage
     {
-        private sealed partial class gc
+        private sealed partial class TicketItemTemplateExpired
         {
             /// <summary>
             /// Builds the visual tree for one ticket entry in code. It returns a fresh tree on each

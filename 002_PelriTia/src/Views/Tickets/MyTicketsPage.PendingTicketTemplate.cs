@@ -7,7 +7,7 @@ using DataTemplate = Microsoft.Maui.Controls.DataTemplate;
 namespace PelriTia.Views.Tickets;
 public partial class MyTicketsPage : ContentPage
 {
-  private sealed partial class ga
+  private sealed partial class TicketItemTemplatePending
   {
     /// <summary>
     /// Builds one ticket card per item; bindings resolve against the item, except the claimed-date
