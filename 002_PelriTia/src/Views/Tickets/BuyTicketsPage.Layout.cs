@@ -14,7 +14,7 @@ public partial class BuyTicketsPage : ContentPage
     /// </summary>
     private void InitializeComponent()
     {
-        DataTemplate ticketTemplate = CartPageTicketTemplate();
+        DataTemplate ticketTemplate = TicketCardTemplate();
 
         CurrentPage = this;
         Resources = new ResourceDictionary();

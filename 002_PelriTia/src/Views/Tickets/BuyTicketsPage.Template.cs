@@ -25,7 +25,7 @@ public partial class BuyTicketsPage : ContentPage
     /// One ticket card. Page-level values (split fares, the free-only option, the commands) bind
     /// through the page, because each card's BindingContext is the ticket.
     /// </summary>
-    private DataTemplate CartPageTicketTemplate() => new(() =>
+    private DataTemplate TicketCardTemplate() => new(() =>
     {
         var image = new Image { WidthRequest = 54, HeightRequest = 54, Aspect = Aspect.AspectFill, HorizontalOptions = LayoutOptions.Center };
         image.SetBinding(Image.SourceProperty, new Binding(nameof(TicketViewModel.Image)));
