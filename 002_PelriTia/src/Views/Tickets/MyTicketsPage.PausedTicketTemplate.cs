@@ -15,7 +15,7 @@ public partial class MyTicketsPage : ContentPage
             // Commands on the tap resolve against the page's view model, so the binding source is
             // the element named "CurrentPage" when one exists, otherwise root itself; each item's
             // own binding context is the ticket entry, not the page.
-            object currentPage = (root as Element)?.FindByName<Element>("CurrentPage") ?? root;
+            object currentPage = root?.FindByName<Element>("CurrentPage") ?? root;
 
             var tapGestureRecognizer = new TapGestureRecognizer();
             tapGestureRecognizer.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.TicketTapped_Command", source: currentPage));

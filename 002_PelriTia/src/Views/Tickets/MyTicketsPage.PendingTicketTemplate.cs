@@ -63,7 +63,7 @@ public partial class MyTicketsPage : ContentPage
       // instead of a purchase.
       DataTrigger claimedTrigger = new DataTrigger(typeof (Label))
       {
-        Binding = new Binding("BindingContext.ConfigurationService.OPTION_HAS_ONLY_FREE_TICKETS", source: ((Element) root).FindByName("CurrentPage")),
+        Binding = new Binding("BindingContext.ConfigurationService.OPTION_HAS_ONLY_FREE_TICKETS", source: root.FindByName("CurrentPage")),
         Value = "True"
       };
       // The setter value is a binding, so the claimed text still follows PurchasedDate rather than

@@ -18,7 +18,7 @@ public partial class MyTicketsPage : ContentPage
         /// </summary>
         internal object LoadDataTemplate()
         {
-            var currentPage = (root as Element)?.FindByName<object>("CurrentPage");
+            var currentPage = root?.FindByName<object>("CurrentPage");
             var fontAwesomeConverter = FindResource("FontAwesomeConverter") as IValueConverter;
 
             // ticket image

@@ -19,7 +19,7 @@ public partial class BookingPassengersPopupViewModel : BaseViewModel, IQueryAttr
         CloseCommand = new AsyncRelayCommand(async () =>
         {
             // Closes without a result, so the opener keeps its own list unchanged.
-            await popupService.ClosePopupAsync((Page)Shell.Current);
+            await popupService.ClosePopupAsync(Shell.Current);
         });
 
     }
@@ -31,7 +31,7 @@ public partial class BookingPassengersPopupViewModel : BaseViewModel, IQueryAttr
     async Task DoneCommandAsync()
     {
         // Returns the edited Items as the popup result for the opener to apply.
-        await popupService.ClosePopupAsync((Page)Shell.Current, Items);
+        await popupService.ClosePopupAsync(Shell.Current, Items);
     }
 
     internal override Task OnAppearing()
