@@ -34,11 +34,10 @@ public partial class BookingHeaderTemplate : ContentView
     #region Methods
 
     //Methods
-    async Task ActivatedETicketTapped_CommandAsync(BookingViewModelBase? bookingObj)
+    async Task ActivatedETicketTapped_CommandAsync(BookingViewModelBase? booking)
     {
-        if (bookingObj is not null)
+        if (booking is not null)
         {
-            var booking = bookingObj;
             // The QR button is shown only when Tickets holds exactly one item, so the first ticket
             // is that ticket; a null or empty list sends nothing.
             var ticket = booking.Tickets?.FirstOrDefault();
