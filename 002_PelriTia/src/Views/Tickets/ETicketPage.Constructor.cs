@@ -9,7 +9,7 @@ public partial class ETicketPage : ContentPage
 	{
 		InitializeComponent();
 		
-		// Set after InitializeComponent so XAML bindings resolve against this view model.
+		// Set after InitializeComponent so the bindings it builds in code resolve against this view model.
 		BindingContext = viewModel;
 	}
 }
