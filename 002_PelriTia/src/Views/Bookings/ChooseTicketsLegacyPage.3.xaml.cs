@@ -6,7 +6,7 @@ namespace PelriTia.Views.Bookings;
 
 public partial class ChooseTicketsLegacyPage
 {
-    private sealed partial class rc
+    private sealed partial class TicketRowTemplate
     {
         internal ChooseTicketsLegacyPage root;
         internal object[] parentValues;
@@ -69,7 +69,7 @@ public partial class ChooseTicketsLegacyPage
             var fareTemplate = new DataTemplate();
             // The fare row loader gets this template's objects first, then the inherited chain, so
             // ancestors stay ordered innermost first.
-            var fareLoader = new rd
+            var fareLoader = new FareRowTemplate
             {
                 root = root,
                 parentValues = new object[] { fareTemplate, faresLayout, contentLayout, layout }.Concat(parentValues).ToArray(),

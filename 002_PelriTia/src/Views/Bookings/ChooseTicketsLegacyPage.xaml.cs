@@ -238,5 +238,5 @@ public partial class ChooseTicketsLegacyPage : ContentPage
 
     // Item views of the two ticket lists, built by the templates in the sibling files.
     private object LoadMyTicketTemplate() => CreateMyTicketTemplate().CreateContent();
-    private object LoadTicketTemplate() => new rc { root = this, parentValues = [] }.LoadDataTemplate();
+    private object LoadTicketTemplate() => new TicketRowTemplate { root = this, parentValues = [] }.LoadDataTemplate();
 }

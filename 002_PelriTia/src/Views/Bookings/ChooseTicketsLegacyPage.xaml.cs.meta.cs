@@ -6,8 +6,8 @@ using Microsoft.Maui.Graphics;
 namespace PelriTia.Views.Bookings {
     public partial class ChooseTicketsLegacyPage : ContentPage {
 
-        private sealed partial class rc {
-            internal sealed partial class rd {
+        private sealed partial class TicketRowTemplate {
+            internal sealed partial class FareRowTemplate {
                 internal ChooseTicketsLegacyPage root;
                 internal object[] parentValues;
 
