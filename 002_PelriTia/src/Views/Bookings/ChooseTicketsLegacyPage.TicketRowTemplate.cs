@@ -96,7 +96,7 @@ public partial class ChooseTicketsLegacyPage
             // ticket, because the ticket row's binding context is the ticket itself.
             termsButton.SetBinding(Button.CommandProperty,
                 new Binding("BindingContext.ShowTermsCommand",
-                    source: ((Element)root).FindByName("CurrentPage")));
+                    source: root.FindByName("CurrentPage")));
             // The command receives this ticket's Terms, so one page-level command can serve every
             // row.
             termsButton.SetBinding(Button.CommandParameterProperty, new Binding("Terms"));

@@ -178,10 +178,9 @@ namespace PelriTia.Views.Bookings
                 // leg; otherwise the selection goes on to the booking check.
                 if (Direction == DirectionEnum.Outbound && bookingService.SubmittedForm.IsReturn)
                 {
-                    Dictionary<string, object> parameters = new Dictionary<string, object>(){
+                    await navigationService.GoToAsync("Bookings_CreateBooking_Departures_Return", new Dictionary<string, object>(){
                         {"Direction", DirectionEnum.Inbound}
-                        };
-                    await navigationService.GoToAsync("Bookings_CreateBooking_Departures_Return", parameters);
+                        });
                 }
                 else
                 {

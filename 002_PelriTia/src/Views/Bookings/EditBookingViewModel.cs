@@ -117,11 +117,9 @@ namespace PelriTia.Views.Bookings
                     // Collapses one entry per passenger into one entry per passenger type with a
                     // count, e.g. three adults and one child become Id adult/Count 3 and Id
                     // child/Count 1.
-                    var passGroups = booking.PassengerDetails.GroupBy(x => x.PassengerTypeId)
+                    this.Form.Passengers = booking.PassengerDetails.GroupBy(x => x.PassengerTypeId)
                                                              .Select(x => new PassengerTypeEditViewModel() { Id = x.Key, Count = x.Count() })
                                                              .ToList();
-
-                    this.Form.Passengers = passGroups;
                   
                 }
             }

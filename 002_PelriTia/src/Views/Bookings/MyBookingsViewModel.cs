@@ -52,10 +52,9 @@ public partial class MyBookingsViewModel : BaseBookingsViewModel
             var firstDaySelectedMonth = new DateTime(now.Year, now.Month, 1).AddMonths(m);
             // The end is capped at today, so the current month's span stops at today rather than
             // month end.
-            var firstDaySelectedMonthPlusOneMonth = firstDaySelectedMonth.AddMonths(1);
-            var lastDaySelectedMonther = firstDaySelectedMonthPlusOneMonth.AddDays(-1);
-            if (lastDaySelectedMonther > DateTime.Today) lastDaySelectedMonther = DateTime.Today;
-            return (firstDaySelectedMonth, lastDaySelectedMonther);
+            var lastDaySelectedMonth = firstDaySelectedMonth.AddMonths(1).AddDays(-1);
+            if (lastDaySelectedMonth > DateTime.Today) lastDaySelectedMonth = DateTime.Today;
+            return (firstDaySelectedMonth, lastDaySelectedMonth);
         }).Reverse().ToList();
 
         ResetMonth();
