@@ -66,7 +66,7 @@ public partial class BookingViewModel : BaseViewModel, IQueryAttributable
 
         });
     }
-    private async Task CancelCommandAsync(int arg)
+    private async Task CancelCommandAsync(int bookingId)
     {
         if (IsBusy)
             return;
@@ -74,7 +74,7 @@ public partial class BookingViewModel : BaseViewModel, IQueryAttributable
         try
         {
             IsBusy = true;
-            await dataManagementService.CancelBookingAsync(arg);
+            await dataManagementService.CancelBookingAsync(bookingId);
             await Snackbar.Make(
                     StringResources.ErrorResources.BookingCancelled,
                     null,
@@ -100,11 +100,11 @@ public partial class BookingViewModel : BaseViewModel, IQueryAttributable
         }
     }
 
-    private async Task LinkedBookingCommandAsync(int arg)
+    private async Task LinkedBookingCommandAsync(int linkedBookingId)
     {
         // The linked booking replaces the shown one by changing Id and reloading without forcing,
         // so a held copy may be used.
-        Id = arg;
+        Id = linkedBookingId;
         await GetCommandAsync(false);
     }
 

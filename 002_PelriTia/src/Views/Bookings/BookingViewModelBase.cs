@@ -45,9 +45,9 @@ namespace PelriTia.Views.Bookings
             {
                 // Stops are the sequence items across all patterns whose Id matches this journey
                 // pattern; none match gives an empty list.
-                var JourneyId = JourneyInfo.JourneyPatternId;
+                var journeyPatternId = JourneyInfo.JourneyPatternId;
 
-                return Service.Patterns.SelectMany<JourneySequenceModel, SequenceItem>(x => x.Objects.Where(o => o.Id == JourneyId)).ToList();
+                return Service.Patterns.SelectMany<JourneySequenceModel, SequenceItem>(x => x.Objects.Where(o => o.Id == journeyPatternId)).ToList();
             }
         }
 

@@ -95,19 +95,19 @@ public partial class MyBookingsViewModel : BaseBookingsViewModel
         {
             // Value holds the tuple from DateSpans, so the cast matches how the picker items were
             // built.
-            var day = ((DateTime, DateTime))result.Value;
-            CurrentDate = Tuple.Create(day.Item1, day.Item2);
+            var span = ((DateTime, DateTime))result.Value;
+            CurrentDate = Tuple.Create(span.Item1, span.Item2);
             // A picked month turns off the active view, which ResetMonth turns back on.
             ShowingActive = false;
             await GetCommandAsync();
         }
     }
 
-    private async Task SelectedItemCommandAsync(int arg)
+    private async Task SelectedItemCommandAsync(int bookingId)
     {
         await navigationService.GoToAsync("Booking",new Dictionary<string, object>
         {
-            {"Id", arg }
+            {"Id", bookingId }
         }, true);
     }
 
