@@ -9,7 +9,7 @@ public partial class BookingPage : ContentPage
     public BookingPage(BookingViewModel vm)
     {
         InitializeComponent();
-        // Set after InitializeComponent so XAML bindings resolve against this view model.
+        // Set after InitializeComponent so the bindings it builds resolve against this view model.
         BindingContext = vm;
     }
 }

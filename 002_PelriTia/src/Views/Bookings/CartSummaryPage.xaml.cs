@@ -12,7 +12,7 @@ public partial class CartSummaryPage : ContentPage
     public CartSummaryPage(CartSummaryViewModel vm)
 	{
 		InitializeComponent();
-        // Set after InitializeComponent so XAML bindings resolve against this view model.
+        // Set after InitializeComponent so the bindings it builds resolve against this view model.
         BindingContext = vm;
 	}
 }

@@ -6,7 +6,7 @@ public partial class MyBookingsPage : ContentPage
 {
 	public MyBookingsPage()
 	{
-		// Builds the XAML layout; named elements stay null until this runs.
+		// Builds the layout in code; CurrentPage stays null until this runs.
 		this.InitializeComponent();
 	}
 }

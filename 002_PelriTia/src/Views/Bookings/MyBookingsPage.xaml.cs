@@ -10,7 +10,7 @@ namespace PelriTia.Views.Bookings
         public MyBookingsPage(MyBookingsViewModel vm)
         {
             InitializeComponent();
-            // Set after InitializeComponent so XAML bindings resolve against it.
+            // Set after InitializeComponent so the bindings it builds resolve against it.
             BindingContext = vm;
         }
     }
