@@ -9,7 +9,7 @@ public partial class HomePage : ContentPage
     private double _lastPanY;
     private double _currentHeight;
 
-    // The parameterless constructor (HomePage.2) loads the page and sets its bindings.
+    // The parameterless constructor (HomePage.Bindings.cs) loads the page and sets its bindings.
     public HomePage(HomeViewModel vm) : this()
     {
         BindingContext = vm;
