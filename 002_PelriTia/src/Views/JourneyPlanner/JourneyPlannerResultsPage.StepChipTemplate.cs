@@ -6,7 +6,7 @@ namespace PelriTia.Views.JourneyPlanner;
 
 public partial class JourneyPlannerResultsPage : ContentPage
 {
-    private sealed partial class ly
+    private sealed partial class StepChipTemplate
     {
         internal JourneyPlannerResultsPage root;
 

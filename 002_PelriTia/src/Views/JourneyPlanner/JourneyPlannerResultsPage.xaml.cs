@@ -23,7 +23,7 @@ public partial class JourneyPlannerResultsPage : ContentPage
     {
         Resources = new ResourceDictionary
         {
-            { "JourneyPlannerStepsTemplate", new DataTemplate(new ly { root = this }.LoadDataTemplate) },
+            { "JourneyPlannerStepsTemplate", new DataTemplate(new StepChipTemplate { root = this }.LoadDataTemplate) },
         };
 
         Title = AppResources.Journeys;
