@@ -125,7 +125,7 @@ public partial class HomeViewModel : BaseViewModel
 		StorageHelper.Region = null;
 	}
 
-	void ServiceViewModel_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
+	void MapService_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
 	{
 		var service = (MapService)sender;
 
@@ -245,7 +245,7 @@ public partial class HomeViewModel : BaseViewModel
 			{
 				service.StartVehicleTracking();
 
-				service.PropertyChanged += ServiceViewModel_PropertyChanged;
+				service.PropertyChanged += MapService_PropertyChanged;
 			}
 		});
 	}
@@ -374,7 +374,7 @@ public partial class HomeViewModel : BaseViewModel
 		{
 			service.StopVehicleTracking();
 
-			service.PropertyChanged -= ServiceViewModel_PropertyChanged;
+			service.PropertyChanged -= MapService_PropertyChanged;
 		}
 
 		WeakReferenceMessenger.Default.Unregister<RichServicesUpdatedMessage>(this);

@@ -180,7 +180,7 @@ public partial class ServiceViewModel : BaseViewModel, IQueryAttributable
 
 
 
-            ((this.MapService as MapService) as INotifyPropertyChanged).PropertyChanged += ServiceViewModel_PropertyChanged;
+            ((this.MapService as MapService) as INotifyPropertyChanged).PropertyChanged += MapService_PropertyChanged;
 
             this.MapService.StartVehicleTracking();
             RegisterEvents();
@@ -262,10 +262,10 @@ public partial class ServiceViewModel : BaseViewModel, IQueryAttributable
         WeakReferenceMessenger.Default.Unregister<MapVehicleTappedMessage>(this);
         WeakReferenceMessenger.Default.Unregister<MapBusStopTappedMessage>(this);
         this.MapService.StopVehicleTracking();
-        ((this.MapService as MapService) as INotifyPropertyChanged).PropertyChanged -= ServiceViewModel_PropertyChanged;
+        ((this.MapService as MapService) as INotifyPropertyChanged).PropertyChanged -= MapService_PropertyChanged;
     }
 
-    private void ServiceViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+    private void MapService_PropertyChanged(object sender, PropertyChangedEventArgs e)
     {
         var mapService = (MapService)sender;
         // Nearby stops show only while no journey is listed and the map radius is 2 km or less;
