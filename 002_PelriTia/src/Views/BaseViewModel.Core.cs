@@ -172,8 +172,8 @@ public abstract partial class BaseViewModel : ObservableObject, IDisposable
             }
             // Falls back to the inner exception's message, then to an empty string, when the outer
             // message is empty.
-            var x = !string.IsNullOrEmpty(e.Message) ? e.Message : e.InnerException?.Message ?? string.Empty;
-            var exceptionMessage = x.ExtractJsonApiWebExceptionMessage(message);
+            var rawMessage = !string.IsNullOrEmpty(e.Message) ? e.Message : e.InnerException?.Message ?? string.Empty;
+            var exceptionMessage = rawMessage.ExtractJsonApiWebExceptionMessage(message);
             crashService.Log(e.Message, e.InnerException?.Message ?? "", e.InnerException?.InnerException?.Message ?? "");
             crashService.Log(title, exceptionMessage);
             if (!skipRecording)

@@ -4,7 +4,7 @@ namespace PelriTia.Views.Home;
 
 public partial class HomePage : ContentPage
 {
-    private double MAX_HEIGHT = 600;
+    private double _maxHeight = 600;
     private const double MIN_HEIGHT = 40;
     private double _lastPanY;
     private double _currentHeight;
@@ -31,7 +31,7 @@ public partial class HomePage : ContentPage
                 // Dragging up makes TotalY fall, so the panel grows; the change is taken from the
                 // last event, not the gesture start.
                 var newHeight = _currentHeight - deltaY;
-                newHeight = Math.Clamp(newHeight, MIN_HEIGHT, MAX_HEIGHT);
+                newHeight = Math.Clamp(newHeight, MIN_HEIGHT, _maxHeight);
 
                 BottomPanel.HeightRequest = newHeight;
                 _currentHeight = newHeight;
@@ -60,12 +60,12 @@ public partial class HomePage : ContentPage
         {
             await Task.Yield();
             // The drag limit follows the wrapper's measured height, replacing the starting 600.
-            MAX_HEIGHT = Wrapper.Height;
+            _maxHeight = Wrapper.Height;
             // MIN_HEIGHT acts as a percentage here: a 900-high wrapper gives 900 / 100 * 40 = 360,
             // and the panel springs to 900 - 360 = 540.
-            var minHeight = MAX_HEIGHT / 100 * MIN_HEIGHT;
+            var minHeight = _maxHeight / 100 * MIN_HEIGHT;
             RealHandle.TranslationY = minHeight;
-            var maxHeight = MAX_HEIGHT - minHeight;
+            var maxHeight = _maxHeight - minHeight;
 
             BottomPanel.Animate("HeightRequest", input => { BottomPanel.HeightRequest = input; }, BottomPanel.Height, maxHeight, 16, 1000, Easing.SpringOut);
         });

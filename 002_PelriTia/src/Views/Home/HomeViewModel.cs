@@ -259,13 +259,13 @@ public partial class HomeViewModel : BaseViewModel
 			HasEnabledUserLocationPermission = userLocationCurrentPermissionStatus == PermissionStatus.Granted;
 
 			// also we want to preload the map service, if we have it to get ready to display
-			var l = await _locationService.GetLastLocationAsync();
-			if (l != null && MapService != null)
+			var location = await _locationService.GetLastLocationAsync();
+			if (location != null && MapService != null)
 			{
 				// Simulate a change so that the map service
 				// instantly calculates the visibleRegion
 				Task.Yield();
-				MapService.EnforceRegion = MapSpan.FromCenterAndRadius(l, Distance.FromKilometers(0.1));
+				MapService.EnforceRegion = MapSpan.FromCenterAndRadius(location, Distance.FromKilometers(0.1));
 			}
 		});
 	}

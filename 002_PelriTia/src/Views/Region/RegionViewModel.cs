@@ -52,8 +52,8 @@ namespace PelriTia.Views.Region
                         // An item without a location is measured against a default Location;
                         // Latitude and Longitude are parsed as strings, so a bad value throws and
                         // is caught below.
-                        var userLocation = x.Location is null ? new Location() : new Location(double.Parse(x.Location?.Latitude, CultureInfo.InvariantCulture), double.Parse(x.Location?.Longitude, CultureInfo.InvariantCulture));
-                        return Location.CalculateDistance(UserLocation, userLocation, DistanceUnits.Kilometers);
+                        var itemLocation = x.Location is null ? new Location() : new Location(double.Parse(x.Location?.Latitude, CultureInfo.InvariantCulture), double.Parse(x.Location?.Longitude, CultureInfo.InvariantCulture));
+                        return Location.CalculateDistance(UserLocation, itemLocation, DistanceUnits.Kilometers);
                     }).ToList();
                 }
                 catch (Exception ex)

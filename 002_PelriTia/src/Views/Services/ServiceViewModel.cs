@@ -346,9 +346,9 @@ public partial class ServiceViewModel : BaseViewModel, IQueryAttributable
             if (currentListHash != _listHash)
             {
                 this.Items.Clear();
-                foreach (var i in combinedList)
+                foreach (var item in combinedList)
                 {
-                    this.Items.Add(i);
+                    this.Items.Add(item);
                 }
 
                 InvokeScroll();
