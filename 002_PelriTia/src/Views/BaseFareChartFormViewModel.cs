@@ -97,8 +97,7 @@ public abstract partial class BaseFareChartFormViewModel : BaseViewModel
 	internal async Task SwitchCommandAsync()
 	{
 		var originalOrigin = Form.OriginZone;
-		var originalDest = Form.DestinationZone;
-		Form.OriginZone = originalDest;
+		Form.OriginZone = Form.DestinationZone;
 		Form.DestinationZone = originalOrigin;
 	}
 

@@ -177,8 +177,7 @@ public partial class BaseShellViewModel : BaseViewModel
     {
         // The snackbar is shown before the fetch starts and stays for two seconds, whatever the
         // fetch's outcome.
-        var toast = Snackbar.Make("Refreshing config", null, "OK", TimeSpan.FromSeconds(2), StyleService.SnackbarWarning());
-        await toast.Show();
+        await Snackbar.Make("Refreshing config", null, "OK", TimeSpan.FromSeconds(2), StyleService.SnackbarWarning()).Show();
         await ConfigurationService.FetchConfigAsync();
     }
 

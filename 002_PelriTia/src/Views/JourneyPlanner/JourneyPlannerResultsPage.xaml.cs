@@ -201,7 +201,7 @@ public partial class JourneyPlannerResultsPage : ContentPage
 
         // InputTransparent with CascadeInputTransparent makes the whole row, children included,
         // ignore touches so taps fall through to whatever hosts this template.
-        Grid grid1 = new Grid()
+        return new Grid()
         {
             ColumnSpacing = 10.0,
             Padding = new Thickness(15.0),
@@ -226,8 +226,6 @@ public partial class JourneyPlannerResultsPage : ContentPage
                 detailsImage
             }
         };
-
-        return grid1;
     }
 
     /// <summary>

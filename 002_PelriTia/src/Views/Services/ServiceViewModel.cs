@@ -180,7 +180,7 @@ public partial class ServiceViewModel : BaseViewModel, IQueryAttributable
 
 
 
-            ((this.MapService as MapService) as INotifyPropertyChanged).PropertyChanged += MapService_PropertyChanged;
+            (this.MapService as MapService).PropertyChanged += MapService_PropertyChanged;
 
             this.MapService.StartVehicleTracking();
             RegisterEvents();
@@ -262,7 +262,7 @@ public partial class ServiceViewModel : BaseViewModel, IQueryAttributable
         WeakReferenceMessenger.Default.Unregister<MapVehicleTappedMessage>(this);
         WeakReferenceMessenger.Default.Unregister<MapBusStopTappedMessage>(this);
         this.MapService.StopVehicleTracking();
-        ((this.MapService as MapService) as INotifyPropertyChanged).PropertyChanged -= MapService_PropertyChanged;
+        (this.MapService as MapService).PropertyChanged -= MapService_PropertyChanged;
     }
 
     private void MapService_PropertyChanged(object sender, PropertyChangedEventArgs e)

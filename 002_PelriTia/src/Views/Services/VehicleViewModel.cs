@@ -36,8 +36,7 @@ public partial class VehicleViewModel : BaseViewModel, IQueryAttributable
 
         GetCommandAsync();
 
-        var destinationName = Bus!.CurrentJourney.Destination.Name ?? dataManagementService.QueryServices.GetStop(Bus.CurrentJourney.Destination.Atcocode)?.Name;
-        DestinationName = destinationName;
+        DestinationName = Bus!.CurrentJourney.Destination.Name ?? dataManagementService.QueryServices.GetStop(Bus.CurrentJourney.Destination.Atcocode)?.Name;
     }
 
     public IMapService MapService { get; }
