@@ -58,7 +58,7 @@ public partial class JourneyPlannerResultsViewModel : BaseViewModel, IQueryAttri
 
             if (results.routes != null)
             {
-                // Flags the last step of each leg, presumably for the view; assumes every route
+                // Flags the last step of each leg, whose step chip then shows no arrow; assumes every route
                 // has legs and every leg has at least one step.
                 foreach (var r in results.routes)
                     foreach (var l in r.legs)

@@ -5,7 +5,7 @@ namespace PelriTia.Views.Services;
 public partial class VehiclePage : Popup
 {
     /// <summary>
-    /// Popup whose bindings, such as the plate label, resolve against the injected view model.
+    /// Popup whose bindings, such as the destination label, resolve against the injected view model.
     /// </summary>
     public VehiclePage(VehicleViewModel vm)
     {
@@ -16,7 +16,7 @@ public partial class VehiclePage : Popup
 
 
     /// <summary>
-    /// Clicked handler for the confirm button; closes through the view model's popup service.
+    /// Clicked handler for the close button; closes through the view model's popup service.
     /// </summary>
     private void Close(object sender, EventArgs e)
     {
