@@ -9,7 +9,7 @@ namespace PelriTia.Views.Notifications;
 public partial class NotificationsPage : ContentPage
 {
     // 数据模板 (DataTemplate)，用于动态生成“联系请求”通知列表项的 UI 结构
-    private sealed partial class ContactRequestTemplate
+    private sealed partial class NotificationItemTemplate
     {
         // 引用当前的根页面
         internal NotificationsPage root;

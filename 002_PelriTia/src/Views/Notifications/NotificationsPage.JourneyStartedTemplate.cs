@@ -3,7 +3,7 @@ namespace PelriTia.Views.Notifications;
 public partial class NotificationsPage :
 global::Microsoft.Maui.Controls.ContentPage
 {
-    private sealed partial class JourneyStartedTemplate
+    private sealed partial class NotificationTemplate
     {
         /// <summary>
         /// Builds one notification row: date on top, then a horizontal row of icon, subject and

@@ -10,7 +10,7 @@ namespace PelriTia.Views.Tickets;
 
 public partial class MyTicketsPage : ContentPage
 {
-    private sealed partial class TicketItemTemplatePurchased {
+    private sealed partial class TicketItemTemplate {
         /// <summary>
         /// Builds one ticket cell in code. Page-level values (gifting flag, free-ticket option,
         /// commands) bind through the named "CurrentPage" element, because each cell's own

@@ -11,12 +11,12 @@ namespace PelriTia.Views.Tickets;
 /// </summary>
 public partial class MyTicketsPage : ContentPage
 {
-    private sealed partial class TicketItemTemplatePurchased { internal MyTicketsPage root; }
+    private sealed partial class TicketItemTemplate { internal MyTicketsPage root; }
     private sealed partial class TicketItemTemplatePending { internal MyTicketsPage root; }
     private sealed partial class TicketItemTemplatePaused { internal MyTicketsPage root; }
     private sealed partial class TicketItemTemplateExpired { internal MyTicketsPage root; }
 
-    private object LoadTicketTemplatePurchased() => new TicketItemTemplatePurchased { root = this }.LoadDataTemplate();
+    private object LoadTicketTemplatePurchased() => new TicketItemTemplate { root = this }.LoadDataTemplate();
     private object LoadTicketTemplatePending() => new TicketItemTemplatePending { root = this }.LoadDataTemplate();
     private object LoadTicketTemplatePaused() => new TicketItemTemplatePaused { root = this }.LoadDataTemplate();
     private object LoadTicketTemplateExpired() => new TicketItemTemplateExpired { root = this }.LoadDataTemplate();
