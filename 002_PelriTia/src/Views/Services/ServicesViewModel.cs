@@ -91,10 +91,7 @@ public partial class ServicesViewModel : BaseViewModel {
             // Items are wired for favourite changes at this point and again whenever the
             // collection changes.
             Items.CollectionChanged += Items_CollectionChanged;
-            foreach (var item in Items) {
-                item.PropertyChanged -= RichServiceItem_PropertyChanged;
-                item.PropertyChanged += RichServiceItem_PropertyChanged;
-            }
+            Items_CollectionChanged(Items, null);
             RecalculateGroupedItems();
         });
     }
