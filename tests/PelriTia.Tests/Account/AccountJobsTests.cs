@@ -168,6 +168,21 @@ public class AccountJobsTests
     }
 
     [Fact]
+    public async Task A_forgot_password_request_that_fails_is_not_reported_as_sent()
+    {
+        await using var app = await StartAsync();
+        app.Do("go ///Main");
+        app.Do("tap Sign in");
+        app.Do("tap Forgot password");
+        app.Do($"enter \"Email address\" {Email}");
+        await app.StopServerAsync();
+        Assert.Contains("Connection refused", app.Do("tap Submit"));
+        var after = app.Do("tap Close");
+        Assert.DoesNotContain("toast: Password reset sent", after);
+        Assert.Contains("(//Main/Authentication_Login/Authentication_ForgotPassword) ==", after);
+    }
+
+    [Fact]
     public async Task B7_an_expired_token_is_refreshed_and_sign_out()
     {
         await using var app = await StartAsync();

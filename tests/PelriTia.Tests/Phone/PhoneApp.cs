@@ -25,6 +25,9 @@ public sealed class PhoneApp : IAsyncDisposable
 
 	PhoneApp(WebApplication server) => this.server = server;
 
+	/// <summary>The server goes away, as when the phone loses its network.</summary>
+	public Task StopServerAsync() => server.StopAsync();
+
 	/// <summary>The server's address: url_nsapi and url_google, with url_portal under it.</summary>
 	public string ServerUrl => server.Urls.First();
 

@@ -34,6 +34,9 @@ public partial class ForgotPasswordViewModel : AuthenticationViewModel
                 // The reset link points back to the portal: the remote "url_portal" value with
                 // "/app/reset-password" appended.
                 await authenticationService.ForgotPassword(new ForgotPasswordInputModel { Email = Username, RedirectUrl = _configService.GetString(key: "url_portal") + "/app/reset-password" });
+                var toast = Toast.Make(ErrorResources.PasswordSentTitle, ToastDuration.Long, 14);
+                await toast.Show();
+                await navigationService.GoToAsync("///Home", true);
             }
             catch (Exception ex)
             {
@@ -41,9 +44,6 @@ public partial class ForgotPasswordViewModel : AuthenticationViewModel
             }
             finally
             {
-                var toast = Toast.Make(ErrorResources.PasswordSentTitle, ToastDuration.Long, 14);
-                await toast.Show();
-                await navigationService.GoToAsync("///Home", true);
                 IsBusy = false;
             }
         }
