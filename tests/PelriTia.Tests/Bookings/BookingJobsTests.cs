@@ -201,7 +201,8 @@ public class BookingJobsTests
     [Fact]
     public async Task A_booking_add_on_is_charged_for_each_passenger_on_the_summary_and_the_booking()
     {
-        await using var app = await StartAsync();
+        // SMS is the only add-on offered, so the add-ons page comes without a guide dog option.
+        await using var app = await StartAsync(seed => seed["AddOns"] = new JsonArray(seed["AddOns"]![0]!.DeepClone()));
         await SignInAsync(app);
         Departures(app, more: ["tap \"1 Adult\"", "tap Add Adult", "tap Done"]);
         app.Do("tap 09:00");

@@ -19,9 +19,9 @@ public partial class CartPassengersViewModel(IServiceProvider serviceProvider) :
             // ValidationException, so the session is never saved and no navigation happens.
             Passengers.ForEach(fieldGroup => fieldGroup.Options.ForEach(x => x.Fields.ForEach(f => f.ValidateOrThrow())));
             await bookingService.BookingSessionUpdateAsync();
-            // The add-ons page is shown only when the cart holds a guide dog requirement;
+            // The add-ons page is shown only when the cart holds a guide dog or SMS requirement;
             // otherwise the flow goes straight to the summary.
-            if (bookingService.Cart.Fields.Where(x => x.Name == RequirementEnum.GuideDog || x.Name == RequirementEnum.GuideDog).Count() <= 0)
+            if (bookingService.Cart.Fields.Where(x => x.Name == RequirementEnum.GuideDog || x.Name == RequirementEnum.SMS).Count() <= 0)
             {
                 await navigationService.GoToAsync("Bookings_CreateBooking_CartSummary", true);
             }
