@@ -35,13 +35,12 @@ namespace PelriTia.Views.Bookings
 
         override internal async Task ProceedCommandAsync()
         {
+            // Repeated taps while a search is running are ignored, and leave IsBusy to that search;
+            // the finally block always resets IsBusy, including after a validation failure.
+            if (IsBusy)
+                return;
             try
             {
-                // Repeated taps while a search is running are ignored; the finally block always
-                // resets IsBusy, including after a validation failure.
-                if (IsBusy)
-                    return;
-
                 IsBusy = true;
 
                 Form.ValidateOrThrow();
