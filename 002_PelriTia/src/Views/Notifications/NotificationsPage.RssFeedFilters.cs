@@ -14,6 +14,9 @@ public partial class NotificationsPage
 
     private ObservableCollection<NotificationItem> notifications = new();
 
+    // Each affected service's description as the feed sent it, before any state shortened it.
+    private readonly Dictionary<object, string?> originalDescriptions = new();
+
     private bool isInitialized;
 
     public string SelectedState = string.Empty;
@@ -96,7 +99,7 @@ public partial class NotificationsPage
         }
 
         // Tapping toggles by title: an unknown alert is saved and listed, and a known one is
-        // deleted from the repository.
+        // deleted from the repository and the list.
         var matchingItem = this.notifications
             .FirstOrDefault(x => x.Details?.ServiceUpdate?.Title == serviceUpdate.Title);
 
@@ -120,6 +123,10 @@ public partial class NotificationsPage
         else
         {
             await App.NotificationItemRepo.DeleteItemAsync(matchingItem);
+
+            this.notifications.Remove(matchingItem);
+
+            this.ApplyFilters();
         }
 
         await App.Database.SaveChangesAsync();
@@ -210,21 +217,23 @@ public partial class NotificationsPage
         SetImportantRssState(filteredNotifications);
         return;
 
-        // Each return below ends the whole scan, so items after the first important one keep their
-        // route flag unchanged.
+        // Important items, items without affected services and items whose description names the
+        // state keep their route flag; the scan goes on with the next item.
         void SetImportantRssState(IEnumerable<NotificationItem> items)
         {
             foreach (var item in items)
             {
                 if (item.Details?.ServiceUpdate?.ImportantService is true)
                 {
-                    return;
+                    continue;
                 }
 
                 if (item.Details?.ServiceUpdate?.AffectedServices is not { } services)
                 {
-                    return;
+                    continue;
                 }
+
+                var namesState = false;
 
                 foreach (var service in services.Where(service => service.IsRouteAffected.Contains(selectedState)))
                 {
@@ -242,12 +251,16 @@ public partial class NotificationsPage
 
                     if (regexMatch)
                     {
-                        return;
+                        namesState = true;
+                        break;
                     }
                 }
 
-                // Reached only when no affected service description names the state.
-                item.Details.ServiceUpdate!.ImportantStateRoute = false;
+                // Set only when no affected service description names the state.
+                if (!namesState)
+                {
+                    item.Details.ServiceUpdate!.ImportantStateRoute = false;
+                }
             }
         }
     }
@@ -264,9 +277,10 @@ public partial class NotificationsPage
                         service.AffectedHubs?.Any(hub => hub.DestinationRoutes.Contains(selectedState)) == true)
                     .ForEach(service =>
                     {
-                        // Descriptions change in place on every filter, and a second pass leaves
-                        // already shortened text the same.
-                        service.Description = this.NormalizeDescriptionStateName(service.Description, selectedState);
+                        // Each filter starts from the description as the feed sent it, so text cut
+                        // for one state comes back for a selection that keeps the full text.
+                        this.originalDescriptions.TryAdd(service, service.Description);
+                        service.Description = this.NormalizeDescriptionStateName(this.originalDescriptions[service], selectedState);
                     });
             });
     }
